@@ -1,0 +1,150 @@
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Three lights that turn on from left to right as the player gets closer to the nearest secret
+/// start point, checked once per second.
+/// </summary>
+public class FXmasLightsNode : FNode
+{
+	protected static Color[] cLightColors = new Color[] {
+		Color.red,
+		Color.yellow,
+		Color.green
+	};
+
+	protected const float cTimeBetweenUpdates = 1f;
+
+	protected const float cMaxSecretDistance = 15f;
+
+	protected FSprite[] mLights;
+
+	protected FNodeStack mLightStack;
+
+	protected FSprite mBG;
+
+	protected float mLastUpdate;
+
+	public FXmasLightsNode(string name) : base(name)
+	{
+		mBG = new FSprite(this.Name + ".BG", "BlackSquare.png");
+		mBG.ExpandToFill(this, 0.0f, 0.0f);
+		mBG.SetParent(this);
+		// The lights run horizontally on narrow screens and vertically on widescreen, following
+		// the shape of the bar.
+		mLightStack = new FNodeStack(this.Name + ".LightStack", (!Futile.Screen.IsWidescreen) ? FNodeStack.Modes.CENTERED_LEFT_TO_RIGHT : FNodeStack.Modes.CENTERED_TOP_TO_BOTTOM, 16.0f);
+		mLightStack.SetParent(mBG);
+	}
+
+	protected void Layout()
+	{
+		// Each light is square, sized to the bar's short side less 16, so a 64-high bar gives
+		// 48x48 lights.
+		float num = ((!Futile.Screen.IsWidescreen) ? Extents.height : Extents.width) - 16.0f;
+		// Lights are created only on the first layout; later resizes only re-dock the stack.
+		if (mLights == null)
+		{
+			mLights = new FSprite[3];
+			for (int i = 0; i < mLights.Length; i++)
+			{
+				mLights[i] = new FSprite(this.Name + ".Light_" + i, "WhiteSquare.png");
+				mLightStack.StackChild(mLights[i], new Vector2(num, num), new Vector2(0f, 0f));
+			}
+		}
+		if (Futile.Screen.IsWidescreen)
+		{
+			mLightStack.DockInside(mBG, FNode.InnerDock.CENTER, num, Extents.height - 32f, 0.0f, 0.0f);
+		}
+		else
+		{
+			mLightStack.DockInside(mBG, FNode.InnerDock.CENTER, Extents.width - 32f, num, 0.0f, 0.0f);
+		}
+	}
+
+	public override void SelfResizeExtents()
+	{
+		base.SelfResizeExtents();
+		Layout();
+	}
+
+	public override void HandleAddedToStage()
+	{
+		base.HandleAddedToStage();
+		Layout();
+		if (Futile.Instance != null)
+		{
+			Futile.Instance.AddSignalUpdate(HandleUpdate);
+		}
+	}
+
+	public override void HandleRemovedFromStage()
+	{
+		base.HandleRemovedFromStage();
+		if (Futile.Instance != null)
+		{
+			Futile.Instance.RemoveSignalUpdate(HandleUpdate);
+		}
+	}
+
+	protected override void HandleUpdate()
+	{
+		base.HandleUpdate();
+		// While logic is paused the lights keep their last state.
+		if (FApp.World != null && FApp.World.State == FWorld.GameState.LOGIC_PAUSED)
+		{
+			return;
+		}
+		// This matches cTimeBetweenUpdates; mLastUpdate is reset only inside UpdateLights.
+		if (Time.time - mLastUpdate >= 1f)
+		{
+			UpdateLights();
+		}
+	}
+
+	protected void UpdateLights()
+	{
+		if (FApp.World == null)
+		{
+			return;
+		}
+		// The search starts at the 15-tile cap, so secrets at 15 tiles or farther never count as
+		// found.
+		float num = 15f;
+		bool flag = false;
+		foreach (FRoom current in FApp.World.Rooms)
+		{
+			foreach (FProtoUnitStartData current2 in from sd in current.ActiveStartDatas
+			where sd.IsSecret()
+			select sd)
+			{
+				float num2 = current2.Position.DistanceTo(FWorld.Player.TilePosition);
+				if (num2 < num)
+				{
+					num = num2;
+					flag = true;
+				}
+			}
+		}
+		// 15 tiles maps to 0 and 2 tiles or closer to 1; for example 8.5 tiles gives 0.5.
+		float num3 = Mathf.InverseLerp(15f, 2f, num);
+		// Thresholds are 0, 0.5 and 1 for three lights, so with 0.5 the first two are lit; this
+		// divides by zero if only one light exists.
+		float num4 = 1f / (float)(mLights.Length - 1);
+		for (int i = 0; i < mLights.Length; i++)
+		{
+			FSprite fSprite = mLights[i];
+			float num5 = num4 * (float)i;
+			// The first light needs both a secret in range and a threshold of 0, so it lights as
+			// soon as any secret is closer than 15 tiles.
+			if (flag && num5 <= num3)
+			{
+				fSprite.Color = FXmasLightsNode.cLightColors[i];
+			}
+			else
+			{
+				fSprite.Color = Color.gray;
+			}
+		}
+		mLastUpdate = Time.time;
+	}
+}
