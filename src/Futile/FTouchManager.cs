@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Turns Input's touches (or, with none, the left mouse button) into FTouches each frame. A new touch
+/// is offered to the touchables in the order OnGetPriorityList gives, until one claims it; that one
+/// gets the touch's moves and its end.
+/// </summary>
+public class FTouchManager
+{
+    protected Dictionary<int, FSingleTouchableInterface> mOwners = new Dictionary<int, FSingleTouchableInterface>();
+    protected List<FSingleTouchableInterface> mPriorityList = new List<FSingleTouchableInterface>();
+    protected Vector2 mLastMousePosition;
+
+    /// <summary>
+    /// Fills the list with the touchables, the first to be offered a touch first.
+    /// </summary>
+    public Action<List<FSingleTouchableInterface>> OnGetPriorityList { get; set; }
+
+    public void Update()
+    {
+        if (Input.touchCount > 0)
+        {
+            Touch[] touches = Input.touches;
+            for (int i = 0; i < touches.Length; i++)
+            {
+                Dispatch(MakeTouch(touches[i].fingerId, touches[i].position, touches[i].phase));
+            }
+            return;
+        }
+
+        Vector2 mouse = Input.mousePosition;
+        if (Input.GetMouseButtonDown(0))
+        {
+            Dispatch(MakeTouch(0, mouse, TouchPhase.Began));
+        }
+        else if (Input.GetMouseButton(0) && mouse != mLastMousePosition)
+        {
+            Dispatch(MakeTouch(0, mouse, TouchPhase.Moved));
+        }
+        if (Input.GetMouseButtonUp(0))
+        {
+            Dispatch(MakeTouch(0, mouse, TouchPhase.Ended));
+        }
+        mLastMousePosition = mouse;
+    }
+
+    protected FTouch MakeTouch(int fingerId, Vector2 pixels, TouchPhase phase)
+    {
+        return new FTouch { FingerId = fingerId, RawPosition = pixels, Position = Futile.Screen.ScreenToGlobal(pixels), Phase = phase };
+    }
+
+    /// <summary>
+    /// Hands one touch to whoever it belongs to, or offers it when it is new.
+    /// </summary>
+    public void Dispatch(FTouch touch)
+    {
+        FSingleTouchableInterface owner;
+        mOwners.TryGetValue(touch.FingerId, out owner);
+        switch (touch.Phase)
+        {
+        case TouchPhase.Began:
+            mOwners.Remove(touch.FingerId);
+            if (OnGetPriorityList == null)
+            {
+                return;
+            }
+            OnGetPriorityList(mPriorityList);
+            for (int i = 0; i < mPriorityList.Count; i++)
+            {
+                if (mPriorityList[i].HandleSingleTouchBegan(touch))
+                {
+                    mOwners[touch.FingerId] = mPriorityList[i];
+                    break;
+                }
+            }
+            mPriorityList.Clear();
+            break;
+        case TouchPhase.Moved:
+            if (owner != null)
+            {
+                owner.HandleSingleTouchMoved(touch);
+            }
+            break;
+        case TouchPhase.Ended:
+        case TouchPhase.Canceled:
+            mOwners.Remove(touch.FingerId);
+            if (owner != null && touch.Phase == TouchPhase.Ended)
+            {
+                owner.HandleSingleTouchEnded(touch);
+            }
+            else if (owner != null)
+            {
+                owner.HandleSingleTouchCanceled(touch);
+            }
+            break;
+        }
+    }
+
+    /// <summary>
+    /// Gives a touch in progress to another touchable, which takes it as begun where it now is.
+    /// </summary>
+    public void HandOver(FTouch touch, FSingleTouchableInterface newOwner)
+    {
+        mOwners.Remove(touch.FingerId);
+        if (newOwner != null && newOwner.HandleSingleTouchBegan(touch))
+        {
+            mOwners[touch.FingerId] = newOwner;
+        }
+    }
+}
