@@ -1,0 +1,459 @@
+// Stands in for the Unity engine (UnityEngine), which is not rebuilt here: the asset types. Nothing is drawn
+// or played, so art is a blank placeholder that keeps its name and what it is given.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A text or binary file of the Resources folder.
+    /// </summary>
+    public class TextAsset : Object
+    {
+        private byte[] mBytes;
+
+        public TextAsset() : this(string.Empty)
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            mBytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
+        }
+
+        internal TextAsset(byte[] bytes, string name)
+        {
+            mBytes = bytes;
+            mName = name;
+        }
+
+        /// <summary>
+        /// The file as UTF-8 text, without a byte-order mark.
+        /// </summary>
+        public string text
+        {
+            get
+            {
+                string s = Encoding.UTF8.GetString(mBytes);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+
+        public byte[] bytes { get { return mBytes; } }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        ARGB4444 = 2,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+        RGB565 = 7
+    }
+
+    public enum FilterMode
+    {
+        Point,
+        Bilinear,
+        Trilinear
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat,
+        Clamp
+    }
+
+    /// <summary>
+    /// An image: its size is kept, its pixels are not.
+    /// </summary>
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+    }
+
+    /// <summary>
+    /// An image in memory. Loaded bytes are kept and its size read from a PNG header; encoding gives the
+    /// bytes it was loaded from, or a blank PNG of its size.
+    /// </summary>
+    public class Texture2D : Texture
+    {
+        private byte[] mData;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.width = width;
+            this.height = height;
+            this.format = format;
+        }
+
+        internal Texture2D() : this(1, 1)
+        {
+        }
+
+        public TextureFormat format { get; private set; }
+
+        /// <summary>
+        /// Takes PNG or JPEG bytes; false for anything else.
+        /// </summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 4)
+            {
+                return false;
+            }
+            bool png = data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G';
+            bool jpg = data[0] == 0xFF && data[1] == 0xD8;
+            if (!png && !jpg)
+            {
+                return false;
+            }
+            mData = data;
+            if (png)
+            {
+                width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            }
+            return true;
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            return Color.clear;
+        }
+
+        public void Apply()
+        {
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            return mData ?? BlankPng(width, height);
+        }
+
+        public byte[] EncodeToJPG(int quality)
+        {
+            return mData ?? BlankPng(width, height);
+        }
+
+        public byte[] EncodeToJPG()
+        {
+            return EncodeToJPG(75);
+        }
+
+        /// <summary>
+        /// A valid, fully transparent PNG of the given size.
+        /// </summary>
+        internal static byte[] BlankPng(int width, int height)
+        {
+            width = Math.Max(1, width);
+            height = Math.Max(1, height);
+            List<byte> png = new List<byte> { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
+            byte[] ihdr = new byte[13];
+            WriteInt(ihdr, 0, width);
+            WriteInt(ihdr, 4, height);
+            ihdr[8] = 8;
+            ihdr[9] = 6;
+            AddChunk(png, "IHDR", ihdr);
+            byte[] raw = new byte[(width * 4 + 1) * height];
+            using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+            {
+                using (System.IO.Compression.ZLibStream z = new System.IO.Compression.ZLibStream(ms, System.IO.Compression.CompressionLevel.Optimal, true))
+                {
+                    z.Write(raw, 0, raw.Length);
+                }
+                AddChunk(png, "IDAT", ms.ToArray());
+            }
+            AddChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        private static void WriteInt(byte[] b, int at, int v)
+        {
+            b[at] = (byte)(v >> 24);
+            b[at + 1] = (byte)(v >> 16);
+            b[at + 2] = (byte)(v >> 8);
+            b[at + 3] = (byte)v;
+        }
+
+        private static void AddChunk(List<byte> png, string type, byte[] data)
+        {
+            byte[] len = new byte[4];
+            WriteInt(len, 0, data.Length);
+            png.AddRange(len);
+            byte[] typed = new byte[4 + data.Length];
+            Encoding.ASCII.GetBytes(type).CopyTo(typed, 0);
+            data.CopyTo(typed, 4);
+            png.AddRange(typed);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in typed)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                {
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+                }
+            }
+            byte[] c = new byte[4];
+            WriteInt(c, 0, (int)(crc ^ 0xFFFFFFFF));
+            png.AddRange(c);
+        }
+    }
+
+    /// <summary>
+    /// A render target: nothing is drawn into it.
+    /// </summary>
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public static RenderTexture GetTemporary(int width, int height)
+        {
+            return new RenderTexture(width, height, 0);
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A rectangle of a texture, drawn by a SpriteRenderer (nothing is drawn here).
+    /// </summary>
+    public class Sprite : Object
+    {
+        internal Sprite()
+        {
+            texture = new Texture2D(1, 1);
+            rect = new Rect(0f, 0f, 1f, 1f);
+            pivot = new Vector2(0.5f, 0.5f);
+            pixelsPerUnit = 100f;
+        }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; }
+
+        /// <summary>
+        /// Size in world units.
+        /// </summary>
+        public Bounds bounds
+        {
+            get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); }
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            Sprite s = new Sprite();
+            s.texture = texture;
+            s.rect = rect;
+            s.pivot = pivot;
+            s.pixelsPerUnit = pixelsPerUnit;
+            s.mName = texture != null ? texture.name : string.Empty;
+            return s;
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return Create(texture, rect, pivot, 100f);
+        }
+    }
+
+    /// <summary>
+    /// A sound: nothing is played, so it is silent; its length is 1 second unless set.
+    /// </summary>
+    public class AudioClip : Object
+    {
+        internal float mLength = 1f;
+
+        public float length { get { return mLength; } }
+        public int samples { get { return (int)(mLength * frequency); } }
+        public int frequency { get { return 44100; } }
+        public int channels { get { return 2; } }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    /// <summary>
+    /// A shader, known by name only.
+    /// </summary>
+    public class Shader : Object
+    {
+        public static Shader Find(string name)
+        {
+            Shader s = new Shader();
+            s.mName = name;
+            return s;
+        }
+
+        public static int PropertyToID(string name)
+        {
+            return name.GetHashCode();
+        }
+    }
+
+    /// <summary>
+    /// A material: a shader, a colour and the values set on it.
+    /// </summary>
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> mValues = new Dictionary<string, object>();
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            color = Color.white;
+            mName = shader != null ? shader.name : string.Empty;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            color = source.color;
+            mName = source.mName;
+            mValues = new Dictionary<string, object>(source.mValues);
+        }
+
+        internal Material() : this((Shader)null)
+        {
+        }
+
+        public Shader shader { get; set; }
+        public Color color { get; set; }
+        public Texture mainTexture { get; set; }
+        public int renderQueue { get; set; }
+
+        public void SetInt(string name, int value) { mValues[name] = value; }
+        public void SetFloat(string name, float value) { mValues[name] = value; }
+        public void SetColor(string name, Color value) { mValues[name] = value; }
+        public void SetTexture(string name, Texture value) { mValues[name] = value; }
+        public void SetVector(string name, Vector4 value) { mValues[name] = value; }
+        public void SetTextureOffset(string name, Vector2 value) { mValues[name + "_ST_Offset"] = value; }
+
+        public int GetInt(string name) { return Get(name, 0); }
+        public float GetFloat(string name) { return Get(name, 0f); }
+        public Color GetColor(string name) { return Get(name, Color.white); }
+        public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_Offset", Vector2.zero); }
+        public bool HasProperty(string name) { return mValues.ContainsKey(name); }
+
+        private T Get<T>(string name, T fallback)
+        {
+            object v;
+            return mValues.TryGetValue(name, out v) && v is T ? (T)v : fallback;
+        }
+    }
+
+    /// <summary>
+    /// A font asset (text is measured by the game's own fonts; this one only has a name).
+    /// </summary>
+    public class Font : Object
+    {
+        public Font()
+        {
+        }
+
+        public Font(string name)
+        {
+            mName = name;
+        }
+    }
+
+    public enum MeshTopology
+    {
+        Triangles = 0,
+        Quads = 2,
+        Lines = 3,
+        LineStrip = 4,
+        Points = 5
+    }
+
+    /// <summary>
+    /// Geometry: vertices, colours and indices are kept.
+    /// </summary>
+    public class Mesh : Object
+    {
+        private int[][] mIndices = new int[1][];
+
+        public Vector3[] vertices { get; set; }
+        public Color[] colors { get; set; }
+        public Vector2[] uv { get; set; }
+        public int[] triangles { get; set; }
+        public int subMeshCount { get; set; }
+
+        public Bounds bounds
+        {
+            get
+            {
+                if (vertices == null || vertices.Length == 0)
+                {
+                    return new Bounds(Vector3.zero, Vector3.zero);
+                }
+                Bounds b = new Bounds(vertices[0], Vector3.zero);
+                foreach (Vector3 v in vertices)
+                {
+                    b.Encapsulate(v);
+                }
+                return b;
+            }
+        }
+
+        public void Clear()
+        {
+            vertices = new Vector3[0];
+            colors = new Color[0];
+            uv = new Vector2[0];
+            triangles = new int[0];
+            mIndices = new int[1][];
+        }
+
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh)
+        {
+            if (submesh >= mIndices.Length)
+            {
+                Array.Resize(ref mIndices, submesh + 1);
+            }
+            mIndices[submesh] = indices;
+        }
+
+        public int[] GetIndices(int submesh)
+        {
+            return submesh < mIndices.Length && mIndices[submesh] != null ? mIndices[submesh] : new int[0];
+        }
+
+        public void RecalculateBounds()
+        {
+        }
+    }
+}

@@ -1,0 +1,510 @@
+// Stands in for the Unity engine (UnityEngine), which is not rebuilt here: renderers, animation, audio, UI
+// canvas, particles, cloth and rigid bodies. Nothing is drawn, played or simulated: each keeps what it is
+// given and answers from that.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Draws something (nothing is drawn here): keeps its materials, sorting and switches.
+    /// </summary>
+    public class Renderer : Component
+    {
+        private Material mSharedMaterial;
+        private bool mMaterialIsCopy;
+        private Material[] mMaterials;
+
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public ShadowCastingMode shadowCastingMode { get; set; }
+        public bool receiveShadows { get; set; }
+
+        public Material sharedMaterial
+        {
+            get { return mSharedMaterial; }
+            set { mSharedMaterial = value; mMaterialIsCopy = false; }
+        }
+
+        /// <summary>
+        /// This renderer's own copy of the shared material, made when first asked for, as in Unity.
+        /// </summary>
+        public Material material
+        {
+            get
+            {
+                if (!mMaterialIsCopy)
+                {
+                    mSharedMaterial = mSharedMaterial != null ? new Material(mSharedMaterial) : new Material((Shader)null);
+                    mMaterialIsCopy = true;
+                }
+                return mSharedMaterial;
+            }
+            set
+            {
+                mSharedMaterial = value;
+                mMaterialIsCopy = true;
+            }
+        }
+
+        public Material[] materials
+        {
+            get { return mMaterials ?? (mMaterials = new Material[] { material }); }
+            set { mMaterials = value; }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return mMaterials ?? new Material[] { mSharedMaterial }; }
+            set { mMaterials = value; }
+        }
+
+        /// <summary>
+        /// The world box of what it draws: a sprite's size, else a unit box, scaled at its position.
+        /// </summary>
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 size = Vector3.one;
+                SpriteRenderer sr = this as SpriteRenderer;
+                if (sr != null && sr.sprite != null)
+                {
+                    size = sr.sprite.bounds.size;
+                }
+                Vector3 s = transform.lossyScale;
+                return new Bounds(transform.position, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)));
+            }
+        }
+
+        /// <summary>
+        /// True while enabled, active and inside the view of an enabled camera.
+        /// </summary>
+        public bool isVisible
+        {
+            get
+            {
+                if (!enabled || gameObject == null || !gameObject.activeInHierarchy)
+                {
+                    return false;
+                }
+                Bounds b = bounds;
+                foreach (Camera cam in Camera.allCameras)
+                {
+                    Vector3 lo = cam.WorldToViewportPoint(b.min);
+                    Vector3 hi = cam.WorldToViewportPoint(b.max);
+                    if (Math.Max(lo.x, hi.x) >= 0f && Math.Min(lo.x, hi.x) <= 1f && Math.Max(lo.y, hi.y) >= 0f && Math.Min(lo.y, hi.y) <= 1f)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Draws a sprite (nothing is drawn here).
+    /// </summary>
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public class LineRenderer : Renderer
+    {
+    }
+
+    /// <summary>
+    /// Holds the mesh a MeshRenderer draws.
+    /// </summary>
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+
+        public Mesh mesh
+        {
+            get { return sharedMesh ?? (sharedMesh = new Mesh()); }
+            set { sharedMesh = value; }
+        }
+    }
+
+    /// <summary>
+    /// State of an Animator layer.
+    /// </summary>
+    public struct AnimatorStateInfo
+    {
+        public int fullPathHash { get; set; }
+        public float normalizedTime { get; set; }
+        public float length { get; set; }
+
+        public bool IsName(string name)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Plays animation state machines (nothing is animated here): keeps the parameters it is given.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
+        private readonly HashSet<string> mTriggers = new HashSet<string>();
+
+        public float speed { get; set; } = 1f;
+
+        public void SetTrigger(string name) { mTriggers.Add(name); }
+        public void ResetTrigger(string name) { mTriggers.Remove(name); }
+        public void SetBool(string name, bool value) { mParameters[name] = value; }
+        public void SetFloat(string name, float value) { mParameters[name] = value; }
+        public void SetInteger(string name, int value) { mParameters[name] = value; }
+        public bool GetBool(string name) { return Get(name, false); }
+        public float GetFloat(string name) { return Get(name, 0f); }
+        public int GetInteger(string name) { return Get(name, 0); }
+
+        public void Play(string stateName)
+        {
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo();
+        }
+
+        private T Get<T>(string name, T fallback)
+        {
+            object v;
+            return mParameters.TryGetValue(name, out v) && v is T ? (T)v : fallback;
+        }
+    }
+
+    /// <summary>
+    /// A script run by Animator states; the Animator here has no states, so it is never called.
+    /// </summary>
+    public class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Legacy animation player: it has no clips here.
+    /// </summary>
+    public class Animation : Behaviour, IEnumerable
+    {
+        public bool isPlaying { get { return false; } }
+
+        public void Sample()
+        {
+        }
+
+        public bool Play()
+        {
+            return false;
+        }
+
+        public void Stop()
+        {
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new object[0].GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// Plays a clip (silently): it counts as playing for the clip's length, scaled by pitch, or until
+    /// stopped; a looping one until stopped.
+    /// </summary>
+    public class AudioSource : Behaviour
+    {
+        private bool mPlaying;
+        private float mStartTime;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float panStereo { get; set; }
+        public float spatialBlend { get; set; }
+        public int priority { get; set; } = 128;
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (!mPlaying || clip == null)
+                {
+                    return false;
+                }
+                if (!loop && time >= clip.length)
+                {
+                    mPlaying = false;
+                }
+                return mPlaying;
+            }
+        }
+
+        /// <summary>
+        /// Seconds into the clip.
+        /// </summary>
+        public float time
+        {
+            get
+            {
+                float t = (Time.unscaledTime - mStartTime) * Math.Abs(pitch);
+                return loop && clip != null && clip.length > 0f ? t % clip.length : t;
+            }
+            set
+            {
+                mStartTime = Time.unscaledTime - value / Math.Max(Math.Abs(pitch), 0.0001f);
+            }
+        }
+
+        public void Play()
+        {
+            mPlaying = true;
+            mStartTime = Time.unscaledTime;
+        }
+
+        public void Play(ulong delay)
+        {
+            Play();
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+        }
+
+        public void Stop()
+        {
+            mPlaying = false;
+        }
+
+        public void Pause()
+        {
+            mPlaying = false;
+        }
+
+        public void UnPause()
+        {
+            mPlaying = true;
+        }
+    }
+
+    /// <summary>
+    /// Hears the scene (nothing is heard here).
+    /// </summary>
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    /// <summary>
+    /// Root of Unity UI (nothing is drawn here).
+    /// </summary>
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
+        public Camera worldCamera { get; set; }
+    }
+
+    /// <summary>
+    /// A particle effect (no particles here): it only knows whether it plays.
+    /// </summary>
+    public class ParticleSystem : Component
+    {
+        private bool mPlaying;
+
+        public bool isPlaying { get { return mPlaying; } }
+        public bool isStopped { get { return !mPlaying; } }
+
+        public void Play() { mPlaying = true; }
+        public void Play(bool withChildren) { mPlaying = true; }
+        public void Stop() { mPlaying = false; }
+        public void Stop(bool withChildren) { mPlaying = false; }
+        public void Clear() { }
+        public void Clear(bool withChildren) { }
+        public void Pause() { mPlaying = false; }
+        public void Emit(int count) { }
+    }
+
+    /// <summary>
+    /// Cloth simulation (none here): keeps its accelerations.
+    /// </summary>
+    public class Cloth : Component
+    {
+        public Vector3 externalAcceleration { get; set; }
+        public Vector3 randomAcceleration { get; set; }
+    }
+
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
+    }
+
+    /// <summary>
+    /// A rigid body: forces change its velocities as Unity's would (nothing integrates them here).
+    /// </summary>
+    public class Rigidbody : Component
+    {
+        private bool mSleeping;
+
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public float maxAngularVelocity { get; set; } = 7f;
+        public bool detectCollisions { get; set; } = true;
+
+        public Vector3 worldCenterOfMass { get { return transform.position; } }
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+
+        public bool IsSleeping()
+        {
+            return mSleeping;
+        }
+
+        public void Sleep()
+        {
+            mSleeping = true;
+            velocity = Vector3.zero;
+            angularVelocity = Vector3.zero;
+        }
+
+        public void WakeUp()
+        {
+            mSleeping = false;
+        }
+
+        private Vector3 Change(Vector3 force, ForceMode mode)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force:
+                    return force * (Time.fixedDeltaTime / mass);
+                case ForceMode.Acceleration:
+                    return force * Time.fixedDeltaTime;
+                case ForceMode.Impulse:
+                    return force / mass;
+                default:
+                    return force;
+            }
+        }
+
+        public void AddForce(Vector3 force)
+        {
+            AddForce(force, ForceMode.Force);
+        }
+
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (isKinematic)
+            {
+                return;
+            }
+            mSleeping = false;
+            velocity += Change(force, mode);
+        }
+
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+
+        public void AddTorque(Vector3 torque, ForceMode mode)
+        {
+            if (isKinematic)
+            {
+                return;
+            }
+            Vector3 w = angularVelocity + Change(torque, mode);
+            angularVelocity = w.magnitude > maxAngularVelocity ? w.normalized * maxAngularVelocity : w;
+        }
+
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode)
+        {
+            AddTorque(transform.TransformDirection(torque), mode);
+        }
+
+        /// <summary>
+        /// A push away from the explosion, weaker with distance, none beyond the radius.
+        /// </summary>
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
+        {
+            Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
+            Vector3 d = worldCenterOfMass - from;
+            float distance = d.magnitude;
+            if (explosionRadius > 0f && distance > explosionRadius)
+            {
+                return;
+            }
+            float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
+            AddForce((distance > 0f ? d / distance : Vector3.up) * explosionForce * falloff, ForceMode.Force);
+        }
+
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
+        {
+            AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f);
+        }
+    }
+
+    /// <summary>
+    /// A link between two bodies (nothing is simulated here).
+    /// </summary>
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+        public float breakForce { get; set; } = float.PositiveInfinity;
+        public float breakTorque { get; set; } = float.PositiveInfinity;
+    }
+
+    public class FixedJoint : Joint
+    {
+    }
+}
