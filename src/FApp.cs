@@ -1342,7 +1342,7 @@ public class FApp
 		
 		// Deferred one frame, because Screen.width and Screen.height only report the new size
 		// after Unity has applied the resolution change.
-		FGameUtil.DoExecuteNextFrame(() => SyncCursorLimits());
+		FGameUtil.ExecuteNextFrame(() => SyncCursorLimits());
 		
 		FPageOkDialog dialog = new FPageOkDialog("OkDialog");
 		// The countdown starts before the buttons are wired, because the Keep handler must capture

@@ -7,6 +7,6 @@ public class FAppInit : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		FApp.Init();
+		StartCoroutine(FApp.Init());
 	}
 }

@@ -378,7 +378,7 @@ public class FDownloadManager
         return mCacheEntries.ContainsKey(url);
     }
 
-    public static FDownloadEntry DownloadURL(string url, bool saveToCache, bool loadFromCache, float cacheTTL)
+    public static FDownloadEntry DownloadURL(string url, bool saveToCache, bool loadFromCache, float cacheTTL = -1f)
     {
         if (loadFromCache)
         {

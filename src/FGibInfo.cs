@@ -92,7 +92,7 @@ public class FGibInfo {
 		}
 	}
 
-	public void SpawnGibs( GameObject source, Transform launchPointTransform, Vector3 simpleForceDirection, Color? xform1, Color? xform2 )
+	public void SpawnGibs( GameObject source, Transform launchPointTransform, Vector3 simpleForceDirection = default(Vector3), Color? xform1 = null, Color? xform2 = null )
 	{
 		// HACK: We need better ways of accessing player preferences.
 		if ( FApp.PlayerData != null ) {

@@ -180,8 +180,10 @@ public class FHUD : MonoBehaviour
 		FLog.UnityLog("FHUD.Start");
 
 		mUIStage = Futile.GetStage("UI");
+		mDebugStage = Futile.GetStage("Debug");
 
 		CreateUIPages();
+		CreateDebugPages();
 
 		// Need to relayout page whenever screen is rotated.
 		Futile.Screen.AddSignalResize(RelayoutStackedPages);
@@ -231,7 +233,7 @@ public class FHUD : MonoBehaviour
 		PageDungeonComplete.LayoutPage();
 
 		PageGameModeChoice = new FPageGameModeChoice("PageGameModeChoice");
-		PageDungeonComplete.LayoutPage();
+		PageGameModeChoice.LayoutPage();
 
 		PageTheaterWorld = new FPageTheaterWorld("PageTheaterWorld");
 		PageTheaterWorld.LayoutPage();
@@ -244,6 +246,9 @@ public class FHUD : MonoBehaviour
 
 		PageLoadingScreen = new FPageLoadingScreen("PageLoadingScreen");
 		PageLoadingScreen.LayoutPage();
+
+		PageLoad = new FPageLoad("PageLoad");
+		PageLoad.LayoutPage();
 
 		// Setup keyboard, others
 		PageKeyboard = new FPageKeyboard();
@@ -567,7 +572,7 @@ public class FHUD : MonoBehaviour
 	{
 		FPageOkDialog dialog = new FPageOkDialog("OkDialog");
 		
-		dialog.SetupText(titleText, bodyText, markup:true);
+		dialog.SetupText(titleText, bodyText, useMarkup:true);
 		dialog.SetupSingleButton(FLoc.GetString("OkButton"), 192.0f, okPress, returnPress, escapePress);
 		
 		dialog.SetupFinalize();
@@ -592,7 +597,7 @@ public class FHUD : MonoBehaviour
 		FPageOkDialog dialog = new FPageOkDialog("OkDialog");
 
 
-		dialog.SetupText(titleText, bodyText, markup:false);
+		dialog.SetupText(titleText, bodyText, useMarkup:false);
 		dialog.SetupSingleButton(FLoc.GetString("OkButton"), 192.0f, okPress, returnPress, escapePress);
 		
 		dialog.SetupFinalize();
@@ -619,7 +624,7 @@ public class FHUD : MonoBehaviour
 	{
 		FPageOkDialog dialog = new FPageOkDialog("OkDialog");
 		
-		dialog.SetupText(titleText, bodyText, markup:true);
+		dialog.SetupText(titleText, bodyText, useMarkup:true);
 		dialog.SetupDoubleButton(buttonText0, press0, buttonText1, press1, returnPress, escapePress);
 
 		dialog.SetupFinalize();
@@ -645,7 +650,7 @@ public class FHUD : MonoBehaviour
 	{
 		FPageOkDialog dialog = new FPageOkDialog("WaitDialog");
 		
-		dialog.SetupText(titleText, bodyText, markup:true);
+		dialog.SetupText(titleText, bodyText, useMarkup:true);
 		dialog.SetupSingleButton(FLoc.GetString("CancelButton"), 192.0f, cancelPress, returnPress, escapePress);
 		if (!cancelButton) {
 			dialog.SetButton0Visible(false);
@@ -956,7 +961,7 @@ public class FHUD : MonoBehaviour
 	#endregion
 
 	#region Mode Switching
-	public void LoadLevel(string mapName, Action onSuccess, Action onFailure, bool editorStart)
+	public void LoadLevel(string mapName, Action onSuccess, Action onFailure, bool editorStart = false)
 	{
 		// Only one load runs at a time; a second request while loading is dropped without calling
 		// either callback.
@@ -1135,7 +1140,7 @@ public class FHUD : MonoBehaviour
 			PageDebug.Console.Size = new Vector2(Futile.Screen.Width, Futile.Screen.Height*v);
 			// The console is full screen width and v times the screen height, docked to the top;
 			// e.g. v = 0.4 on a 1000-high screen gives 400.
-			PageDebug.Console.DockInside(PageDebug, InnerDock.Top, PageDebug.Console.Size, 0.0f, 0.0f);
+			PageDebug.Console.DockInside(PageDebug, FNode.InnerDock.Top, PageDebug.Console.Size, 0.0f, 0.0f);
 		}
 	}
 	#endregion

@@ -1,5 +1,4 @@
 using System;
-using Futile;
 using UnityEngine;
 
 public class FObjectSpawner : MonoBehaviour

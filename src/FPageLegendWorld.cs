@@ -617,7 +617,7 @@ public class FPageLegendWorld : FUIPage
             FEntityActionSequence seq = new FEntityActionSequence();
             seq.AddAction(new FEntityActionTweenPropertyToFloat(0.5f, "Alpha", 0, 1));
             seq.AddAction(new FEntityActionDelay(3));
-            seq.AddAction(new FEntityActionTweenPropertyToFloat(0.5f, "Alpha", 1, 0));
+            seq.AddAction(new FEntityActionTweenPropertyToFloat(0.5f, "Alpha", 1, 0f));
             seq.AddAction(new FEntityActionCallMethod(mAreaNameLabel.Unparent));
 
             mAreaNameLabel.AddAction(seq);
@@ -1655,7 +1655,7 @@ public class FPageLegendWorld : FUIPage
     {
         mLoopingSoundHelper.StopLoopingSound("UITextTyping");
 
-        FEntityActionSpawn spawn = new FEntityActionSpawn(new FEntityActionTweenPropertyToFloat(0.25f, "ScaleX", 1, 0));
+        FEntityActionSpawn spawn = new FEntityActionSpawn(new FEntityActionTweenPropertyToFloat(0.25f, "ScaleX", 1, 0f));
         // The box shrinks to zero width before it is unparented. Unparenting at once would cut the
         // closing animation.
         mDialogueBG.AddAction(new FEntityActionSequence(

@@ -178,7 +178,7 @@ public class FPageOkDialog : FUIPage
 	/// Uses the fixed 828x544 size and always creates both labels. Buttons must be added afterwards
 	/// with SetupSingleButton or SetupDoubleButton.
 	/// </summary>
-	public void SetupText(string titleText, string bodyText, bool useMarkup, float bodyPtSize)
+	public void SetupText(string titleText, string bodyText, bool useMarkup = true, float bodyPtSize = 48f)
 	{
 		this.mCollider = new FUICollider("OkDialog", false);
 		this.mCollider.SetParent(this);

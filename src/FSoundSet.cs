@@ -30,7 +30,7 @@ public class FSoundSet
 		Name = xmlRoot.GetAttribute("Name");
 
 		// An unparsable SelectType leaves the current value, which defaults to Random.
-		FEnum.TryParse<SelectType>(xmlRoot.GetAttribute("SelectType"), ref mSelectType);
+		FEnum.TryParse<SelectType>(xmlRoot.GetAttribute("SelectType"), out mSelectType);
         MinTimeBetweenPlays = xmlRoot.GetAttrib("MinTimeBetweenPlays", MinTimeBetweenPlays);
         PlaybackInfo.LoadXml(xmlRoot);
         foreach (XmlNode child in xmlRoot.ChildNodes)

@@ -173,8 +173,8 @@ public class FUIScrollbar : FNode
 		
 		// Removing before adding keeps the update handler registered once, even if the node is
 		// staged twice.
-		Futile.instance.RemoveSignalUpdate(HandleUpdate);
-		Futile.instance.AddSignalUpdate(HandleUpdate);
+		Futile.Instance.RemoveSignalUpdate(HandleUpdate);
+		Futile.Instance.AddSignalUpdate(HandleUpdate);
 		
 		// Forces one full refresh on the next frame, even though the list position has not
 		// changed.
@@ -185,7 +185,7 @@ public class FUIScrollbar : FNode
 	{
 		base.HandleRemovedFromStage();
 		
-		Futile.instance.RemoveSignalUpdate(HandleUpdate);
+		Futile.Instance.RemoveSignalUpdate(HandleUpdate);
 	}
 
 	protected override void HandleUpdate()

@@ -588,7 +588,7 @@ public class FUnit : IAnimTagResponder
 			mUINode = new FNode("UINode" + this.ToString());
 		}
 		mUINode.SetParent(FApp.World.RenderStage);
-		mUINode.DockInside(FApp.World.RenderStage, InnerDock.Center, mUINodeSize, 0f, 0f);
+		mUINode.DockInside(FApp.World.RenderStage, FNode.InnerDock.Center, mUINodeSize, 0f, 0f);
 
 		if(this.PurchasePrice > 0)
 		{
@@ -598,7 +598,7 @@ public class FUnit : IAnimTagResponder
 			}
 			mPurchasePriceLabel.Scale			= aspectScaleRatio;
 			mPurchasePriceLabel.SetParent(mUINode);
-			mPurchasePriceLabel.DockInside(mUINode, InnerDock.Center, mUINodeSize, 0, 0);
+			mPurchasePriceLabel.DockInside(mUINode, FNode.InnerDock.Center, mUINodeSize, 0, 0);
 			mPurchasePriceLabel.Text			= this.PurchasePrice.ToString();
 
 			// Subscribing here is undone in Release; a unit whose node is built twice subscribes
@@ -659,7 +659,7 @@ public class FUnit : IAnimTagResponder
 
 		Vector3 screenPos = FApp.World.GetScreenPosition(position);
 
-		mUINode.DockInside(FApp.World.RenderStage, InnerDock.Center, mUINodeSize, screenPos);
+		mUINode.DockInside(FApp.World.RenderStage, FNode.InnerDock.Center, mUINodeSize, screenPos);
 		mUINode.Scale = World.OrthographicBasedFNodeScale;
 	}
 
@@ -1202,7 +1202,7 @@ public class FUnit : IAnimTagResponder
 		return DistanceToUnitEdge(other, false) < FUnitAIBase.cMoveTolerance;
 	}
 	
-	public float DistanceToUnitEdge(FUnit other, bool singleAxis)
+	public float DistanceToUnitEdge(FUnit other, bool singleAxis = false)
 	{
 		if(other == null) { return 0f; }
 		// Both radii are subtracted in the overload below, so this measures the gap between two
@@ -2264,7 +2264,7 @@ public class FUnit : IAnimTagResponder
 	}
 
 	private RaycastHit2D[] mRaycastHits = new RaycastHit2D[20];
-	public bool CanSee(FUnit other, bool checkUnits)
+	public bool CanSee(FUnit other, bool checkUnits = false)
 	{
 		Vector2 dir		= new Vector2(other.Position.x - Position.x, other.Position.y - Position.y);
 		Vector2 myPos	= Position;
@@ -2382,7 +2382,7 @@ public class FUnit : IAnimTagResponder
 		}
 	}
 
-	public void EnableInput(bool enable)
+	public void EnableInput(bool enable = true)
 	{
 		if(AI == null) { return; }
 		AI.InputEnabled = enable;
@@ -2838,7 +2838,7 @@ public class FUnit : IAnimTagResponder
 		return animDefName + "_" + animName;
 	}
 
-	public void ShowEmote(string emote, bool loop, float offsetX = -0.5f, float offsetY = 0.5f)
+	public void ShowEmote(string emote, bool loop = false, float offsetX = -0.5f, float offsetY = 0.5f)
 	{
 		if(mCurrentEmote != null)
 		{

@@ -41,7 +41,7 @@ public class FUnitAIBear : FUnitAIBase
          var aMoveResult = mOwner.MoveTowards(mPath, 1, mOwner.Speed, deltaTime, true, out aIndex);
          // A move counts as ended when it stops moving or comes within cMoveTolerance of the last
          // waypoint.
-         if (aMoveResult != FUnit.FUnitMoveResult.Moving || Vector2.Distance(mOwner.Position, mPath.LastWaypoint.ToVector2()) <= cMoveTolerance)
+         if (aMoveResult != FUnit.FUnitMoveResult.Success || Vector2.Distance(mOwner.Position, mPath.LastWaypoint.ToVector2()) <= cMoveTolerance)
          {
             mPath = null;
             mOwner.SetIdle();

@@ -161,7 +161,7 @@ public class FUnitAIBossTentacles : FUnitAIBase
 		}
 
 		// Play death anim
-		mOwner.World.EndBossEncounter();
+		mOwner.World.EndBossEncounter(true);
 		mOwner.PlayAnim("Dying", false);
 		mOwner.QueueAnim("Dead", true);
 		// DoBossHit paused the world before reaching here, so it must be unpaused for the death
@@ -573,7 +573,7 @@ public class FUnitAIBossTentacles : FUnitAIBase
 	protected IEnumerator DoBossHit()
 	{
 		mOwner.World.ZoomInToPosition(mZoomPos);
-		mOwner.PlayAnim("Hit", looping: true);
+		mOwner.PlayAnim("Hit", loop: true);
 
 		Coroutine explosionsRoutine = FGameUtil.StartCoroutine(DoExplosions());
 

@@ -117,7 +117,7 @@ public class FUnitAIBossVanIntro : FUnitAIBase
 		}
 		else
 		{
-			FApp.DestroyWorld();
+			FApp.DestroyWorld(false);
 			FGameUtil.StartCoroutine(FWorld.Init(FApp.PlayerStats.CurrentWorld, new FPlayerStartParams()));
 		}
 	}

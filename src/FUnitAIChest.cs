@@ -31,7 +31,7 @@ public class FUnitAIChest : FUnitAIBase
 		}
 
 		mOwner.SetIdle("Idle_Opened");
-		mOwner.PlayAnim("Open", false, frozenEnd:true);
+		mOwner.PlayAnim("Open", false);
 
 		// Loot appears only after the open animation has finished.
 		FGameUtil.DelayExecute(mOwner.GetCurrentAnimLength(), DoLoot);

@@ -24,7 +24,7 @@ public class FUnitAIEnemySecurityCamera : FUnitAIBase
     {
         base.Init();
         // The beam starts one unit below and one unit ahead of the camera.
-        mRaycastPos = mOwner.Position + Vector2.down + mOwner.Forward();
+        mRaycastPos = (Vector2)mOwner.Position + Vector2.down + mOwner.Forward();
         if (mOwner.HasSavedUnitInfo("Watching"))
         {
             mWatchingForPlayer = mOwner.GetSavedUnitInfo<bool>("Watching");

@@ -72,7 +72,7 @@ public class FUnitActionMove : FUnitActionBase {
     //--------------------
     //Methods
     //--------------------
-    public void SetPath( FPath path, FUnit targetUnit, float targetRange, bool singleAxis) {
+    public void SetPath( FPath path, FUnit targetUnit, float targetRange = 0f, bool singleAxis = false) {
         if(mState != States.None) {
             FLog.UnityWarning("SetPath called on Move action out of None state.");
             return;

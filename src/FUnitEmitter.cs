@@ -13,7 +13,7 @@ public class FUnitEmitter : FUnit {
         EmitUnit = ProtoUnit.EmitUnit;
         // A saved "EmitterOn" value overrides the StartOff property; it must parse as a bool or
         // construction throws.
-        if(pusd.GetObjectProperty<bool>("StartOff", false)) {
+        if(pusd.GetObjectProperty<bool>("StartOff")) {
             mOn = false;
         }
 

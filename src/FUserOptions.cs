@@ -199,7 +199,7 @@ public class FUserOptions
 				KeyCode key = KeyCode.None;
 				// Names that do not parse as a KeyCode are skipped, so one bad entry does not drop
 				// the rest of the map.
-				if (!FEnum.TryParse(keyAttrib, ref key))
+				if (!FEnum.TryParse(keyAttrib, out key))
 				{
 					FLog.UnityWarning("User Keymapping Action (" + nameAttrib + ") could not find KeyCode (" + keyAttrib + ")");
 					continue;

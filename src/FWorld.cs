@@ -1597,7 +1597,7 @@ public class FWorld : MonoBehaviour
 		return result;
 	}
 
-	public void TryWorldTransition(string mapName, FUnit door, FPlayerStartParams startParams = null)
+	public void TryWorldTransition(string mapName, FUnit door = null, FPlayerStartParams startParams = null)
 	{
 		if (!FApp.WorldManager.ProtoWorlds.ContainsKey(mapName))
 			return;
@@ -1689,8 +1689,8 @@ public class FWorld : MonoBehaviour
 
 		// Dialogue goes to the half of the screen away from the player.
 		FPageLegendWorld.DialoguePlacement placement = mCamera.WorldToViewportPoint(Player.Position).y >= 0.5f
-			? FPageLegendWorld.DialoguePlacement.Bottom
-			: FPageLegendWorld.DialoguePlacement.Top;
+			? FPageLegendWorld.DialoguePlacement.BOTTOM
+			: FPageLegendWorld.DialoguePlacement.TOP;
 		FApp.HUD.PageLegendWorld.DisplayDialogue(lines, unitTarget ?? Player, placement);
 	}
 
@@ -2087,8 +2087,8 @@ public class FWorld : MonoBehaviour
 		label.SetParent(holderNode);
 
 		Vector2 screenPos = GetScreenPosition(position);
-		holderNode.DockInside(RenderStage, InnerDock.Center, 96f, 64f, screenPos);
-		label.DockInside(holderNode, InnerDock.Center, 96f, 64f, offset.Value);
+		holderNode.DockInside(RenderStage, FNode.InnerDock.Center, 96f, 64f, screenPos);
+		label.DockInside(holderNode, FNode.InnerDock.Center, 96f, 64f, offset.Value);
 
 		FEntityActionSpawn tweens = new FEntityActionSpawn(new FEntityAction[]
 		{

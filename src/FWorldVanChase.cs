@@ -170,7 +170,7 @@ public class FWorldVanChase : FWorld
 		world2.transform.position = mCurrentRoom.transform.position + Vector3.right * mCurrentRoom.Width;
 		world2.GetOrCreateComponent<SpriteRenderer>().sprite = mCurrentRoom.RoomSprite.sprite;
 		mWorldSprites.Add(world2.transform);
-		FApp.HUD.PageLegendWorld.EnableCharacterSwitching(enabled: false);
+		FApp.HUD.PageLegendWorld.EnableCharacterSwitching(enable: false);
 		FPageLegendWorld.TouchHoldInterval = 0f;
 		mCamera.orthographicSize = 3f;
 		float cameraHeight = mCamera.orthographicSize * 2f;
@@ -493,7 +493,7 @@ public class FWorldVanChase : FWorld
 		else
 		{
 			mVanContestant.State = FBikeContestant.ContestantStates.STUNNED;
-			mVanContestant.Unit.PlayAnim("Stun", force: true);
+			mVanContestant.Unit.PlayAnim("Stun");
 		}
 		Go.to(vis, 0.6f, new GoTweenConfig().localPosition(Vector3.zero).setEaseType(GoEaseType.ExpoInOut));
 		yield return new WaitForSeconds(0.6f);
@@ -510,7 +510,7 @@ public class FWorldVanChase : FWorld
 		mVanContestant.Unit.ShowEmote("Surprise");
 		mVanContestant.State = FBikeContestant.ContestantStates.FIRING;
 		yield return new WaitForSeconds(1f);
-		mVanContestant.Unit.AI.AddAction(new FUnitActionAttack(GetNextActionID(), mVanContestant.Unit, FWorld.Player, advanceUntilInRange: false, "Attack"));
+		mVanContestant.Unit.AI.AddAction(new FUnitActionAttack(GetNextActionID(), mVanContestant.Unit, FWorld.Player, false, "Attack"));
 		yield return new WaitForSeconds(1f);
 		mVanContestant.State = FBikeContestant.ContestantStates.IDLE;
 		mVanEventRoutine = null;
@@ -526,7 +526,7 @@ public class FWorldVanChase : FWorld
 			if (!wasActive && isNowActive)
 			{
 				mLaneWarningBubbles[i].PlayAnim(FAnimDefManager.GetAnimTypeID("Spawn"));
-				mLaneWarningBubbles[i].QueueAnim(FAnimDefManager.GetAnimTypeID("Play"), isLooping: true);
+				mLaneWarningBubbles[i].QueueAnim(FAnimDefManager.GetAnimTypeID("Play"), loop: true);
 			}
 		}
 		for (int num = mLaneWarningBubbles.Length - 1; num >= 0; num--)
@@ -553,8 +553,8 @@ public class FWorldVanChase : FWorld
 		// A long shake keeps the van trembling through the whole explosion sequence.
 		van.ShakeUntilTime = Gametime + 200f;
 		InputEnabled = false;
-		EndBossEncounter(wasVictorious: true);
-		van.Unit.PlayAnim("Hit", force: true);
+		EndBossEncounter(win: true);
+		van.Unit.PlayAnim("Hit");
 		Go.killAllAbstractTweensWithTarget(van.Unit.GO.transform);
 		// The wreck sinks to 1 unit below the bottom screen edge over 7s, so it is still visible
 		// when EndLevel starts after 5s.
@@ -566,7 +566,7 @@ public class FWorldVanChase : FWorld
 		while (blowUpTime > 0f)
 		{
 			Vector2 explosionPos = new Vector3(FRandom.Generic.RangeFloat(0f, 1f), FRandom.Generic.RangeFloat(-0.5f, 0.5f));
-			SpawnEffect("SmallExplosion", van.Unit.GO.transform, explosionPos, 200, localOffset: true);
+			SpawnEffect("SmallExplosion", van.Unit.GO.transform, explosionPos, 200, positionIsRelative: true);
 			yield return new WaitForSeconds(0.15f);
 			if (spawnIndex >= 6)
 			{
@@ -586,7 +586,7 @@ public class FWorldVanChase : FWorld
 			FGameUtil.StopCoroutine(mVanEventRoutine);
 		}
 		FWorld.Player.Die();
-		EndBossEncounter(wasVictorious: false);
+		EndBossEncounter(win: false);
 	}
 
 	public override void ReleaseStuff()
@@ -621,7 +621,7 @@ public class FWorldVanChase : FWorld
 		}
 		else
 		{
-			FApp.DestroyWorld();
+			FApp.DestroyWorld(true);
 		}
 	}
 

@@ -121,7 +121,7 @@ namespace FUI {
                                                        Action<FNode, String, bool> onTab,
                                                        Action<FNode, String> onEscape,
                                                        Action<FNode, String> onEnter,
-                                                       bool wantsFocus) {
+                                                       bool wantsFocus = false) {
             // The node name is "Button_" plus the id. AllocateStandardButton2 uses "Button."
             // instead, so the two give different names for the same id.
             FUIButton button = new FUIButton("Button_" + stringId);
