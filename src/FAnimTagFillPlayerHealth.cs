@@ -1,0 +1,6 @@
+/// <summary>
+/// Fills the player's health.
+/// </summary>
+public class FAnimTagFillPlayerHealth : FAnimTag
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The difficulty a game starts with.
+/// </summary>
+public enum GameDifficulties
+{
+    Normal
+}
