@@ -26,30 +26,19 @@ public abstract class FRequirement<T>
         FRequirement<T> requirement = requirementManager.AllocateRequirementForXmlElement(element);
         if (requirement == null)
         {
-            FLog.UnityWarning("Unknown requirement type '" + element.GetAttribute("Type") + "'.");
             return null;
         }
 
         requirement.Init();
-        if (!requirement.LoadXml(element))
-        {
-            FLog.UnityWarning("Requirement of type '" + element.GetAttribute("Type") + "' failed to load.");
-            return null;
-        }
-        return requirement;
+        return requirement.LoadXml(element) ? requirement : null;
     }
 
     /// <summary>
-    /// True when the requirement is met; an ERROR counts as not met and is logged.
+    /// True when the requirement is met; an ERROR counts as not met.
     /// </summary>
     public bool Evaluate(T data)
     {
-        EvaluateReturnCode result = EvaluateCore(data);
-        if (result == EvaluateReturnCode.ERROR)
-        {
-            FLog.UnityWarning("Requirement " + GetType().Name + " could not be evaluated.");
-        }
-        return result == EvaluateReturnCode.SUCCESS;
+        return EvaluateCore(data) == EvaluateReturnCode.SUCCESS;
     }
 
     /// <summary>
