@@ -141,7 +141,7 @@ namespace UnityEngine
         internal static void ComponentActivated(Component c)
         {
             UnityEngine.Video.VideoPlayer vp = c as UnityEngine.Video.VideoPlayer;
-            if (vp != null && vp.playOnAwake)
+            if (vp != null && vp.playOnAwake && vp.clip != null)
             {
                 vp.Play();
             }

@@ -41,6 +41,7 @@ namespace UnityEngine.Video
 
         private bool mPlaying;
         private bool mPrepared;
+        private bool mPreparing;
         private double mStartTime;
         private VideoPlayerClock mClock;
 
@@ -72,36 +73,41 @@ namespace UnityEngine.Video
             set { mStartTime = Time.unscaledTime - value; }
         }
 
+        /// <summary>
+        /// Prepares the clip: prepareCompleted is raised in the next frame, as in Unity.
+        /// </summary>
         public void Prepare()
         {
-            if (mPrepared)
+            if (mPrepared || mPreparing)
             {
                 return;
             }
-            mPrepared = true;
-            if (prepareCompleted != null)
-            {
-                prepareCompleted(this);
-            }
+            mPreparing = true;
+            EnsureClock();
         }
 
         public void Play()
         {
-            Prepare();
+            mPrepared = true;
             if (mPlaying)
             {
                 return;
             }
             mPlaying = true;
             mStartTime = Time.unscaledTime;
+            EnsureClock();
+            if (started != null)
+            {
+                started(this);
+            }
+        }
+
+        private void EnsureClock()
+        {
             if (mClock == null)
             {
                 mClock = gameObject.AddComponent<VideoPlayerClock>();
                 mClock.Player = this;
-            }
-            if (started != null)
-            {
-                started(this);
             }
         }
 
@@ -114,6 +120,7 @@ namespace UnityEngine.Video
         {
             mPlaying = false;
             mPrepared = false;
+            mPreparing = false;
         }
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)
@@ -129,6 +136,15 @@ namespace UnityEngine.Video
         /// </summary>
         internal void Tick()
         {
+            if (mPreparing)
+            {
+                mPreparing = false;
+                mPrepared = true;
+                if (prepareCompleted != null)
+                {
+                    prepareCompleted(this);
+                }
+            }
             if (!mPlaying || !enabled)
             {
                 return;
