@@ -192,6 +192,10 @@ namespace UnityEngine
             string text = message == null ? "Null" : message.ToString();
             string prefix = type == LogType.Log ? string.Empty : type.ToString() + ": ";
             Console.WriteLine(prefix + text);
+            if (type == LogType.Exception && !string.IsNullOrEmpty(stackTrace))
+            {
+                Console.WriteLine(stackTrace);
+            }
             Application.RaiseLog(text, stackTrace ?? string.Empty, type);
         }
     }
