@@ -42,10 +42,12 @@ public class FStage : FNode
     }
 
     /// <summary>
-    /// Futile's per-frame work for the stage: the z sort, and the layout of what was marked dirty.
+    /// Futile's per-frame work for the stage: its size (the screen's), the z sort, and the layout
+    /// of what was marked dirty.
     /// </summary>
     public void Redraw()
     {
+        SetNaturalSize(Futile.Screen.Size);
         if (mShouldSortByZ)
         {
             List<FNode> sorted = new List<FNode>(mChildren);
