@@ -1,0 +1,7 @@
+/// <summary>
+/// An object whose disposal FDelayedDestroyQueue runs on a later frame.
+/// </summary>
+public interface IDelayedDispose
+{
+    void DelayedDispose();
+}
