@@ -311,10 +311,20 @@ namespace UnityEngine
     /// </summary>
     public class Shader : Object
     {
+        private static readonly Dictionary<string, Shader> sShaders = new Dictionary<string, Shader>();
+
+        /// <summary>
+        /// The shader of that name; the same object each time.
+        /// </summary>
         public static Shader Find(string name)
         {
-            Shader s = new Shader();
-            s.mName = name;
+            Shader s;
+            if (!sShaders.TryGetValue(name, out s))
+            {
+                s = new Shader();
+                s.mName = name;
+                sShaders[name] = s;
+            }
             return s;
         }
 
