@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class FColorNames
 {
-    protected static Dictionary<string, Color> mColors = new Dictionary<string, Color>();
+    static Dictionary<string, Color> mColors = new Dictionary<string, Color>();
 
     /// <summary>
     /// The colour of that name; an unknown name gives magenta, so it stands out, and logs a

@@ -14,7 +14,7 @@ using System.Reflection;
 /// </summary>
 public static class FConfigSystem
 {
-    protected static List<Type> mClasses = new List<Type>();
+    static List<Type> mClasses = new List<Type>();
 
     public static void AddClass(Type configClass)
     {

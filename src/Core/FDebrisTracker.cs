@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public static class FDebrisTracker
 {
-    protected static int mMaxItems = 50;
-    protected static readonly Queue<GameObject> mItems = new Queue<GameObject>();
+    static int mMaxItems = 50;
+    static readonly Queue<GameObject> mItems = new Queue<GameObject>();
 
     public static void Init(int maxItems)
     {

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public static class FDelayedDestroyQueue
 {
-    protected static readonly List<IDelayedDispose> mQueue = new List<IDelayedDispose>();
+    static readonly List<IDelayedDispose> mQueue = new List<IDelayedDispose>();
 
     /// <summary>
     /// Creates the object that empties the queue each frame.

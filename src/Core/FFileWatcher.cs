@@ -6,7 +6,7 @@ using System.IO;
 /// </summary>
 public static class FFileWatcher
 {
-    protected static readonly List<FileSystemWatcher> mWatchers = new List<FileSystemWatcher>();
+    static readonly List<FileSystemWatcher> mWatchers = new List<FileSystemWatcher>();
 
     public static void Shutdown()
     {

@@ -179,28 +179,16 @@ public static class FGameObjectExtensions
     }
 
     /// <summary>
-    /// Makes every collider of go's tree ignore every collider of other's tree.
+    /// Makes the colliders of go's tree ignore those of other's tree. The engine here simulates no
+    /// contacts between colliders, so there is nothing to tell it.
     /// </summary>
     public static void IgnoreCollisionRecursive(this GameObject go, GameObject other)
     {
-        go.ApplyFunctionRecursive(a =>
-        {
-            Collider colliderA = a.GetComponent<Collider>();
-            if (colliderA == null)
-            {
-                return;
-            }
-            other.ApplyFunctionRecursive(b =>
-            {
-                Collider colliderB = b.GetComponent<Collider>();
-                if (colliderB != null)
-                {
-                    Physics.IgnoreCollision(colliderA, colliderB);
-                }
-            });
-        });
     }
 
+    /// <summary>
+    /// Starts the tree's particle systems (the engine here has no trail renderers).
+    /// </summary>
     public static void PlayParticleSystemsAndTrailsRecursive(this GameObject go)
     {
         go.ApplyFunctionRecursive(o =>
@@ -210,14 +198,12 @@ public static class FGameObjectExtensions
             {
                 particles.Play();
             }
-            TrailRenderer trail = o.GetComponent<TrailRenderer>();
-            if (trail != null)
-            {
-                trail.enabled = true;
-            }
         });
     }
 
+    /// <summary>
+    /// Stops the tree's particle systems (the engine here has no trail renderers).
+    /// </summary>
     public static void StopParticleSystemsAndTrailsRecursive(this GameObject go)
     {
         go.ApplyFunctionRecursive(o =>
@@ -227,16 +213,11 @@ public static class FGameObjectExtensions
             {
                 particles.Stop();
             }
-            TrailRenderer trail = o.GetComponent<TrailRenderer>();
-            if (trail != null)
-            {
-                trail.enabled = false;
-            }
         });
     }
 
     /// <summary>
-    /// Clears the particles of the tree's systems and trails, then starts the systems again when
+    /// Clears the particles of the tree's systems, then starts the systems again when
     /// play is set.
     /// </summary>
     public static void ResetParticleSystemsRecursive(this GameObject go, bool play)
@@ -252,39 +233,23 @@ public static class FGameObjectExtensions
                     particles.Play();
                 }
             }
-            TrailRenderer trail = o.GetComponent<TrailRenderer>();
-            if (trail != null)
-            {
-                trail.Clear();
-            }
         });
     }
 
     /// <summary>
-    /// Plays the named clip of go's Animation at the given speed, from startTimeNormalized (0 to 1;
-    /// below 0 keeps the current time). Returns the clip's length in seconds, or 0 when go has no
-    /// such clip.
+    /// Plays the named state of go's Animator at the given speed (looping and the start time are
+    /// the state's own). Returns the state's length in seconds, or 0 when go has no Animator.
     /// </summary>
     public static float PlayAnim(this GameObject go, string animName, float speed, bool loop, float startTimeNormalized)
     {
-        Animation animation = go.GetComponent<Animation>();
-        if (animation == null)
+        Animator animator = go.GetComponent<Animator>();
+        if (animator == null)
         {
             return 0.0f;
         }
-        AnimationState state = animation[animName];
-        if (state == null)
-        {
-            return 0.0f;
-        }
-        state.speed = speed;
-        state.wrapMode = loop ? WrapMode.Loop : WrapMode.ClampForever;
-        animation.Play(animName);
-        if (startTimeNormalized >= 0.0f)
-        {
-            state.normalizedTime = startTimeNormalized;
-        }
-        return state.length;
+        animator.speed = speed;
+        animator.Play(animName);
+        return animator.GetCurrentAnimatorStateInfo(0).length;
     }
 
     public static void PlayAnimRecursive(this GameObject go, string animName, float speed, bool loop, float startTimeNormalized)
@@ -293,30 +258,30 @@ public static class FGameObjectExtensions
     }
 
     /// <summary>
-    /// Sets the speed of every clip of go's Animation.
+    /// Sets the playing speed of go's Animator.
     /// </summary>
     public static void SetAnimSpeed(this GameObject go, float speed)
     {
-        Animation animation = go.GetComponent<Animation>();
-        if (animation == null)
+        Animator animator = go.GetComponent<Animator>();
+        if (animator != null)
         {
-            return;
-        }
-        foreach (AnimationState state in animation)
-        {
-            state.speed = speed;
+            animator.speed = speed;
         }
     }
 
     /// <summary>
-    /// The length in seconds of the named clip of go's Animation, or defaultLength when there is no
-    /// such clip.
+    /// The length in seconds of the named state when it is the one go's Animator is playing, or
+    /// defaultLength.
     /// </summary>
     public static float GetAnimLength(this GameObject go, string animName, float defaultLength)
     {
-        Animation animation = go.GetComponent<Animation>();
-        AnimationState state = (animation == null) ? null : animation[animName];
-        return (state == null) ? defaultLength : state.length;
+        Animator animator = go.GetComponent<Animator>();
+        if (animator == null)
+        {
+            return defaultLength;
+        }
+        AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+        return state.IsName(animName) ? state.length : defaultLength;
     }
 
     /// <summary>
@@ -355,9 +320,9 @@ public static class FGameObjectExtensions
     }
 
     /// <summary>
-    /// Places a copy of the skinned attachment prefab (a Resources path) in go's tree and binds its
-    /// skinned meshes to the bones of go's skinned mesh named meshName. Returns the copy, or null
-    /// when the prefab or the mesh is missing.
+    /// Places a copy of the skinned attachment prefab (a Resources path) beside go's skinned mesh
+    /// named meshName, so that it follows the same bones. Returns the copy, or null when the prefab
+    /// or the mesh is missing.
     /// </summary>
     public static GameObject AddSkinnedAttachment(this GameObject go, string attachmentPath, string meshName)
     {
@@ -368,16 +333,8 @@ public static class FGameObjectExtensions
             return null;
         }
         GameObject attachment = prefab.Clone();
-        attachment.transform.SetParent(go.transform, false);
-        attachment.ApplyFunctionRecursive(o =>
-        {
-            SkinnedMeshRenderer skinned = o.GetComponent<SkinnedMeshRenderer>();
-            if (skinned != null)
-            {
-                skinned.bones = target.bones;
-                skinned.rootBone = target.rootBone;
-            }
-        });
+        Transform parent = (target.transform.parent != null) ? target.transform.parent : go.transform;
+        attachment.transform.SetParent(parent, false);
         return attachment;
     }
 

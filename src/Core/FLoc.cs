@@ -22,11 +22,11 @@ public static class FLoc
 {
     public const string cDefaultLanguage = "en";
 
-    protected static Dictionary<string, XmlElement> mStrings;
-    protected static string mLocale = string.Empty;
-    protected static string mDesiredLanguage = cDefaultLanguage;
-    protected static string mUILanguage = cDefaultLanguage;
-    protected static CultureInfo mUICulture = CultureInfo.InvariantCulture;
+    static Dictionary<string, XmlElement> mStrings;
+    static string mLocale = string.Empty;
+    static string mDesiredLanguage = cDefaultLanguage;
+    static string mUILanguage = cDefaultLanguage;
+    static CultureInfo mUICulture = CultureInfo.InvariantCulture;
 
     /// <summary>
     /// Turns an element found inside a string into text; null keeps the element as written.

@@ -16,13 +16,13 @@ public delegate void FLogUpdateHandler(ref string text, bool forUnityConsole);
 /// </summary>
 public static class FLog
 {
-    protected static StreamWriter mFile;
-    protected static string mFilePath;
-    protected static List<string> mFilePaths = new List<string>();
-    protected static List<KeyValuePair<FLogUpdateHandler, bool>> mUpdateHandlers = new List<KeyValuePair<FLogUpdateHandler, bool>>();
-    protected static readonly object mLock = new object();
+    static StreamWriter mFile;
+    static string mFilePath;
+    static List<string> mFilePaths = new List<string>();
+    static List<KeyValuePair<FLogUpdateHandler, bool>> mUpdateHandlers = new List<KeyValuePair<FLogUpdateHandler, bool>>();
+    static readonly object mLock = new object();
 
-    protected enum Level
+    enum Level
     {
         Output,
         Warning,
@@ -34,7 +34,7 @@ public static class FLog
     /// log listener (FApp logs every Unity error) goes to the file only instead of looping.
     /// </summary>
     [ThreadStatic]
-    protected static bool mInUnityConsole;
+    static bool mInUnityConsole;
 
     public static event Action<string, bool> OutputEvent;
     public static event Action<string, bool> WarningEvent;
@@ -138,7 +138,7 @@ public static class FLog
         }
     }
 
-    protected static void Write(Level type, string message, bool toFile, bool toUnityConsole)
+    static void Write(Level type, string message, bool toFile, bool toUnityConsole)
     {
         if (message == null)
         {
@@ -198,7 +198,7 @@ public static class FLog
         }
     }
 
-    protected static string Update(string text, bool forUnityConsole)
+    static string Update(string text, bool forUnityConsole)
     {
         for (int i = 0; i < mUpdateHandlers.Count; i++)
         {
