@@ -7,10 +7,8 @@ using UnityEngine;
 #endif
 
 // The game's own rules: animation tags, paths, requirements, loot and the saved player state.
-// RULES_CORE_TESTS needs the rules files that use the core library (src/Core) in the build,
-// RULES_GAME_TESTS the game files (FWorld, FPlayerStats, LootMachine); drop each #if once its
-// files compile.
-#if RULES_CORE_TESTS
+// RULES_GAME_TESTS needs the game files (FWorld, FPlayerStats, LootMachine) in the build; drop
+// the #if once they compile.
 [Collection("Rules")]
 public class RulesAnimationTests : IAnimTagResponder
 {
@@ -49,7 +47,6 @@ public class RulesAnimationTests : IAnimTagResponder
         Assert.Equal(new[] { "Attack@2", "PlaySound@3" }, mFired);
     }
 }
-#endif
 
 #if RULES_GAME_TESTS
 [Collection("Rules")]
