@@ -10,6 +10,7 @@ public class FGameObjectNode : FNode
     protected GameObject mGameObject;
     protected GameObject mPrefab;
     protected Vector2 mAnchor;
+    protected FAnimDef mAnimDef;
 
     public FGameObjectNode(string prefabPath) : base(prefabPath)
     {
@@ -36,6 +37,22 @@ public class FGameObjectNode : FNode
     public GameObject GameObject
     {
         get { return mGameObject; }
+    }
+
+    /// <summary>
+    /// The animation the object plays: an FAnimRunner on the object runs it.
+    /// </summary>
+    public FAnimDef AnimDef
+    {
+        get { return mAnimDef; }
+        set
+        {
+            mAnimDef = value;
+            if (mGameObject != null && value != null)
+            {
+                FUtil.GetOrCreateComponent<FAnimRunner>(mGameObject).AnimDef = value;
+            }
+        }
     }
 
     /// <summary>
