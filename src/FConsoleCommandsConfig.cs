@@ -4,8 +4,9 @@ using System.Reflection;
 
 /// <summary>
 /// Console commands that read and set the FConfig keys, the same keys the config files set:
-/// `Config Name` prints a key and `SetConfig Name Value` sets it. Names ignore case. A key is set
-/// through its property, so keys that push their value on (Music, ConsoleAlpha...) do so.
+/// `Config Name` prints a key and `SetConfig Name Value` sets it. Names ignore case, and values are
+/// read as the console reads arguments. A key is set through its property, so keys that push their
+/// value on (Music, ConsoleAlpha...) do so.
 /// </summary>
 public static class FConsoleCommandsConfig
 {
@@ -33,11 +34,7 @@ public static class FConsoleCommandsConfig
         PropertyInfo property = key as PropertyInfo;
         Type keyType = (property != null) ? property.PropertyType : ((FieldInfo)key).FieldType;
         object converted;
-        try
-        {
-            converted = ConvertValue(value, keyType);
-        }
-        catch (Exception)
+        if (!FXmlElementExtensions.TryConvert(value, keyType, out converted))
         {
             FConsole.Error("Config key " + key.Name + " takes a " + keyType.Name + "; '" + value + "' is not one.");
             return;
@@ -84,27 +81,5 @@ public static class FConsoleCommandsConfig
         IFormattable formattable = value as IFormattable;
         string text = (value == null) ? "null" : (formattable != null) ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
         FConsole.Output(key.Name + " = " + text);
-    }
-
-    /// <summary>
-    /// Numbers are read the invariant way; "null" clears a string key. Other value types (Fix64)
-    /// are made from a number through their explicit conversion.
-    /// </summary>
-    private static object ConvertValue(string value, Type keyType)
-    {
-        if (keyType == typeof(string))
-        {
-            return (value == "null") ? null : value;
-        }
-        if (typeof(IConvertible).IsAssignableFrom(keyType))
-        {
-            return Convert.ChangeType(value, keyType, CultureInfo.InvariantCulture);
-        }
-        MethodInfo conversion = keyType.GetMethod("op_Explicit", new Type[] { typeof(double) });
-        if (conversion == null)
-        {
-            throw new FormatException();
-        }
-        return conversion.Invoke(null, new object[] { double.Parse(value, CultureInfo.InvariantCulture) });
     }
 }

@@ -1,49 +1,92 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game's own pieces: the player's taps through its AI, and the config console commands.
+/// The game's own pieces, with the game booted in this process on the engine stand-in: the
+/// player's taps through its AI, and the config console commands.
 /// </summary>
+[Collection("PiecesGame")]
 public class PiecesTests
 {
+    private static bool sBooted;
+
     /// <summary>
-    /// Loads a level, as the console's Load command does, and runs frames until the player stands
-    /// in it.
+    /// Boots the game once, as the start does (a GameObject with FBootstrap), with its own data
+    /// folder, and runs frames until the HUD is up.
     /// </summary>
-    private static FUnit StartLevel(string worldName)
+    private static void Boot()
     {
-        PiecesGame.Boot();
-        FConsoleCore.Execute("Load " + worldName, false);
-        PiecesGame.RunUntil(() => FApp.World != null && FWorld.Player != null && FApp.World.InputEnabled, 600);
-        Assert.IsType<FUnitAIPlayer>(FWorld.Player.AI);
-        return FWorld.Player;
+        if (sBooted)
+        {
+            return;
+        }
+        sBooted = true;
+        string dataDir = Path.Combine(Path.GetTempPath(), "PiecesTests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        new GameObject("Bootstrap").AddComponent<FBootstrap>();
+        RunUntil(() => FApp.HUD != null && FApp.HUD.Initialized, 1200);
+    }
+
+    private static void RunUntil(Func<bool> done, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            EngineHost.RunFrame(1f / 60f);
+        }
+        Assert.True(done());
+    }
+
+    /// <summary>
+    /// A tap as the player makes it: a touch down and up at the tile's screen pixel.
+    /// </summary>
+    private static void TapTile(FPoint2 tile)
+    {
+        Vector3 screen = FApp.World.Camera.WorldToScreenPoint(new Vector3(tile.x, tile.y, 0f));
+        EngineHost.TouchBegin(0, screen.x, screen.y);
+        EngineHost.RunFrame(1f / 60f);
+        EngineHost.TouchEnd(0, screen.x, screen.y);
+        EngineHost.RunFrame(1f / 60f);
     }
 
     [Fact]
     public void TapsMoveThePlayerToAnOpenTileAndAttackAnAttackableUnit()
     {
-        FUnit player = StartLevel(PiecesGame.cTestWorld);
-        FWorld world = FApp.World;
+        Boot();
+        FConsoleCore.Execute("Load " + FApp.WorldManager.DefaultWorldName, false);
+        RunUntil(() => FApp.World != null && FWorld.Player != null && FApp.World.InputEnabled, 1200);
+        FUnit player = FWorld.Player;
+        Assert.IsType<FUnitAIPlayer>(player.AI);
 
-        // A tap on an open tile two steps away walks the player there.
-        FPoint2 open = player.TilePosition + new FPoint2(2, 0);
-        Assert.True(world.HandleWorldTap(world.GetScreenPosition(new Vector3(open.x, open.y, 0f))));
-        PiecesGame.RunUntil(() => player.TilePosition == open, 300);
+        // The nearest free, passable tile at least two steps from the player.
+        FTile open = null;
+        foreach (FTile tile in FApp.World.CurrentRoom.GetFlatTileList())
+        {
+            int distance = Math.Abs(tile.Position.x - player.TilePosition.x) + Math.Abs(tile.Position.y - player.TilePosition.y);
+            int best = (open == null) ? int.MaxValue : Math.Abs(open.Position.x - player.TilePosition.x) + Math.Abs(open.Position.y - player.TilePosition.y);
+            if (distance >= 2 && distance < best && tile.Units.Count == 0 && tile.GetPassable())
+            {
+                open = tile;
+            }
+        }
+        Assert.NotNull(open);
+        TapTile(open.Position);
+        RunUntil(() => player.TilePosition == open.Position && !player.AI.GetHasMoveAction(), 600);
 
-        // A tap on an attackable unit starts an attack on it (after walking up to it, if need be).
-        FUnit enemy = world.CurrentRoom.Units.Find(u => u != player && u.IsTag("Attackable"));
+        FUnit enemy = FApp.World.CurrentRoom.Units.Find(u => u != player && u.IsTag("Attackable"));
         Assert.NotNull(enemy);
-        Assert.True(world.HandleWorldTap(world.GetScreenPosition(new Vector3(enemy.TilePosition.x, enemy.TilePosition.y, 0f))));
-        PiecesGame.RunUntil(() => player.AI.GetHasActionOfType<FUnitActionAttack>(), 300);
+        TapTile(enemy.TilePosition);
+        RunUntil(() => player.AI.GetHasActionOfType<FUnitActionAttack>(), 600);
         Assert.Equal(enemy.ID, player.AI.LastAttackTargetID);
     }
 
     [Fact]
     public void ConfigCommandsSetAKeyAndReportABadOne()
     {
-        PiecesGame.Boot();
+        FConsole.Init();
         List<string> errors = new List<string>();
         Action<string> onError = text => errors.Add(text);
         FConsoleCore.ErrorEvent += onError;
