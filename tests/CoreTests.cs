@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
+using UnityEngine;
 using Xunit;
 
 public class CoreTests
@@ -96,5 +97,39 @@ public class CoreTests
         {
             FSaveFile.BadHashEvent -= onBadHash;
         }
+    }
+
+    [Fact]
+    public void NodeActionsRunInSequenceAndComplete()
+    {
+        FNode node = new FNode("Actions");
+        node.Alpha = 0.0f;
+        List<string> calls = new List<string>();
+        FEntityActionSequence sequence = new FEntityActionSequence(
+            new FEntityActionTweenPropertyToFloat(1.0f, "Alpha", 1.0f),
+            new FEntityActionCallMethod(() => calls.Add("faded")),
+            new FEntityActionRepeat(2, new FEntityActionSequence(
+                new FEntityActionDelay(0.5f),
+                new FEntityActionTweenPropertyByFloat(0.0f, "x", 10.0f))),
+            new FEntityActionCallMethod(() => calls.Add("done")));
+
+        Assert.False(sequence.Update(node, 0.5f));
+        Assert.Equal(0.5f, node.Alpha, 3);
+        Assert.False(sequence.Update(node, 0.5f));
+        Assert.Equal(1.0f, node.Alpha);
+        Assert.Equal(new[] { "faded" }, calls);
+        Assert.False(sequence.Update(node, 0.5f));
+        Assert.Equal(10.0f, node.x);
+        Assert.True(sequence.Update(node, 0.5f));
+        Assert.Equal(20.0f, node.x);
+        Assert.Equal(new[] { "faded", "done" }, calls);
+
+        node.AddAction(new FEntityActionSequence(
+            new FEntityActionTweenPropertyToVector2(2.0f, "Position", new Vector2(5.0f, 6.0f)),
+            new FEntityActionTweenPropertyToFloat(1.0f, "NoSuchProperty", 1.0f),
+            new FEntityActionCallMethod(() => calls.Add("stopped"))));
+        node.StopAllActions(true);
+        Assert.Equal(new Vector2(5.0f, 6.0f), node.Position);
+        Assert.Equal("stopped", calls[2]);
     }
 }
