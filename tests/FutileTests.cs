@@ -1,43 +1,62 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
+// The tests of this project share the engine stand-in's frames, input and the game's static state,
+// so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The UI framework (src/Futile): the docking layout, the order in which a touch is offered, and a
-// button's handlers, driven through the engine stand-in's frames and input.
-[Collection("Futile")]
-public class FutileTests
+// button's handlers, driven through the engine stand-in's frames and input. Each test works on a
+// stage of its own and puts back the touch priority list it borrows.
+public class FutileTests : IDisposable
 {
     private List<FSingleTouchableInterface> mPriority = new List<FSingleTouchableInterface>();
+    private Action<List<FSingleTouchableInterface>> mOldPriorityList;
+    private FStage mStage;
 
-    private FStage NewStage()
+    public FutileTests()
     {
         if (Futile.Instance == null)
         {
             new GameObject("Futile").AddComponent<Futile>();
         }
-        EngineHost.SetScreenSize(1334, 750);
-        Futile.Instance.Init(new FutileParams(true, true, false, false, ScreenOrientation.LandscapeRight));
-        FStage stage = new FStage("Test");
-        Futile.AddStage(stage);
-        Futile.TouchManager.OnGetPriorityList = list => list.AddRange(mPriority);
-        return stage;
+        if (Futile.Screen == null)
+        {
+            Futile.Instance.Init(new FutileParams(true, true, false, false, ScreenOrientation.LandscapeRight));
+        }
+        mStage = new FStage("FutileTests");
+        Futile.AddStage(mStage);
+        mOldPriorityList = Futile.TouchManager.OnGetPriorityList;
+        Futile.TouchManager.OnGetPriorityList = list => { list.Clear(); list.AddRange(mPriority); };
     }
 
-    // A tap at the screen pixel (origin bottom left): down in one frame, up (at the end point) in the next.
+    public void Dispose()
+    {
+        Futile.RemoveStage(mStage);
+        Futile.TouchManager.OnGetPriorityList = mOldPriorityList;
+    }
+
+    // A touch at the global point: down in one frame, moved to the end point, up in the next.
     private static void Tap(float x, float y, float endX, float endY)
     {
-        EngineHost.TouchBegin(1, x, y);
+        Vector2 start = Futile.Screen.GlobalToScreen(new Vector2(x, y));
+        Vector2 end = Futile.Screen.GlobalToScreen(new Vector2(endX, endY));
+        EngineHost.TouchBegin(1, start.x, start.y);
         EngineHost.RunFrame(1.0f / 60);
-        EngineHost.TouchMove(1, endX, endY);
+        EngineHost.TouchMove(1, end.x, end.y);
         EngineHost.RunFrame(1.0f / 60);
-        EngineHost.TouchEnd(1, endX, endY);
+        EngineHost.TouchEnd(1, end.x, end.y);
         EngineHost.RunFrame(1.0f / 60);
     }
 
     [Fact]
     public void DockedNodesGetTheirRectanglesAndFollowTheirTarget()
     {
-        FStage stage = NewStage();
+        FNode stage = new FNode("Screen");
+        stage.SetParent(mStage);
+        stage.DockInside(mStage, FNode.InnerDock.Center, 1334, 750);
         FNode dialog = new FNode("Dialog");
         dialog.SetParent(stage);
         dialog.DockInside(stage, FNode.InnerDock.Middle, new Vector2(800, 600), 0, 0);
@@ -83,7 +102,7 @@ public class FutileTests
     [Fact]
     public void ATouchGoesToTheFirstTouchableInPriorityOrderThatTakesIt()
     {
-        FStage stage = NewStage();
+        FStage stage = mStage;
         List<string> got = new List<string>();
         FUICollider back = new FUICollider("Back");
         FUICollider front = new FUICollider("Front");
@@ -94,33 +113,33 @@ public class FutileTests
             collider.AddSignalPress((c, t) => got.Add(c.Name + " press"));
             collider.AddSignalRelease((c, t) => got.Add(c.Name + " release"));
         }
-        back.ExpandToFill(stage);
+        back.DockInside(stage, FNode.InnerDock.Center, 1334, 750);
         front.DockInside(stage, FNode.InnerDock.Center, 200, 200);
-        elsewhere.DockInside(stage, FNode.InnerDock.TopLeft, 100, 100);
+        elsewhere.DockInside(back, FNode.InnerDock.TopLeft, 100, 100);
         mPriority.AddRange(new FSingleTouchableInterface[] { elsewhere, front, back });
 
-        Tap(667, 375, 667, 375);
+        Tap(0, 0, 0, 0);
         Assert.Equal(new[] { "Front press", "Front release" }, got);
 
         // A hidden or disabled collider lets the touch pass on to the next one.
         got.Clear();
         front.Visible = false;
-        Tap(667, 375, 667, 375);
+        Tap(0, 0, 0, 0);
         front.Visible = true;
         front.Enabled = false;
-        Tap(667, 375, 667, 375);
+        Tap(0, 0, 0, 0);
         Assert.Equal(new[] { "Back press", "Back release", "Back press", "Back release" }, got);
 
         // Ended outside the collider that took it, the touch is not a release there.
         got.Clear();
-        Tap(10, 740, 400, 375);
+        Tap(-657, 365, -267, 0);
         Assert.Equal(new[] { "Elsewhere press" }, got);
     }
 
     [Fact]
     public void AButtonCallsItsHandlersOnTapReleaseAndCancel()
     {
-        FStage stage = NewStage();
+        FStage stage = mStage;
         List<string> got = new List<string>();
         FUIButton button = new FUIButton("Ok");
         button.SetParent(stage);
@@ -132,17 +151,17 @@ public class FutileTests
         button.AddHandleCancel((b, t) => got.Add("cancel"));
         mPriority.Add(button.Collider);
 
-        Tap(700, 400, 700, 400);
+        Tap(33, 25, 33, 25);
         Assert.Equal(new[] { "tap", "release Ok" }, got);
 
         got.Clear();
-        Tap(700, 400, 1000, 700);
+        Tap(33, 25, 333, 325);
         Assert.Equal(new[] { "tap", "cancel" }, got);
 
         // Disabled, it swallows the touch and calls nothing.
         got.Clear();
         button.Disable(true);
-        Tap(700, 400, 700, 400);
+        Tap(33, 25, 33, 25);
         Assert.Empty(got);
     }
 }

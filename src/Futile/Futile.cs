@@ -49,7 +49,7 @@ public class Futile : MonoBehaviour
 
     protected void Update()
     {
-        if (Screen == null)
+        if (Screen == null || sInstance != this)
         {
             return;
         }
