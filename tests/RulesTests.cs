@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Xml;
 using Xunit;
-#if RULES_GAME_TESTS
 using UnityEngine;
-#endif
 
 // The game's own rules: animation tags, paths, requirements, loot and the saved player state.
-// RULES_GAME_TESTS needs the game files (FWorld, FPlayerStats, LootMachine) in the build; drop
-// the #if once they compile.
 [Collection("Rules")]
 public class RulesAnimationTests : IAnimTagResponder
 {
@@ -48,7 +44,6 @@ public class RulesAnimationTests : IAnimTagResponder
     }
 }
 
-#if RULES_GAME_TESTS
 [Collection("Rules")]
 public class RulesGameTests
 {
@@ -181,4 +176,3 @@ public class RulesGameTests
         Assert.Equal("", loaded.SavedUnitInfo[0].GetValue("Unknown"));
     }
 }
-#endif
