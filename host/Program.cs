@@ -1,13 +1,213 @@
 using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 /// <summary>
-/// The start: does Unity's part for the game (README).
+/// The start: does Unity's part for the game. It builds the one scene object the game needs (FBootstrap,
+/// with its loading text), runs frames of 1/60 s, and plays commands, one a line, from the script named by
+/// the first argument or from standard input:
+///   tap X Y | press X Y | move X Y | release X Y   the mouse at a screen pixel, origin bottom left
+///   key NAME                                       a KeyCode, down then up
+///   text STRING                                    typed text
+///   wait SECONDS                                   runs frames
+///   screen                                         lists what is shown: texts, labels, buttons and their rectangles
+///   quit
+/// Blank lines and lines starting with '#' are skipped. The game's log goes to standard output.
 /// </summary>
 public static class Program
 {
+    private const float cFrameTime = 1.0f / 60.0f;
+
+    /// <summary>
+    /// Frames the mouse button is held down in a tap.
+    /// </summary>
+    private const int cTapFrames = 6;
+
+    /// <summary>
+    /// The stages the game adds, in draw order.
+    /// </summary>
+    private static readonly string[] cStageNames = { "World2", "UI", "Debug" };
+
     public static int Main(string[] args)
     {
-        Console.WriteLine("The game does not build yet.");
+        CreateScene();
+
+        TextReader input = (args.Length > 0) ? File.OpenText(args[0]) : Console.In;
+        string line;
+        while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            Console.WriteLine("> " + line);
+            try
+            {
+                if (!RunCommand(line))
+                {
+                    break;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine("Bad command: " + line + " (" + e.Message + ")");
+            }
+        }
         return 0;
+    }
+
+    /// <summary>
+    /// The boot scene: a GameObject with FBootstrap, and under it the loading canvas with the percentage text.
+    /// </summary>
+    private static void CreateScene()
+    {
+        GameObject bootstrapObject = new GameObject("Bootstrap");
+        bootstrapObject.SetActive(false);
+        GameObject canvasObject = new GameObject("LoadingCanvas");
+        canvasObject.transform.SetParent(bootstrapObject.transform);
+        GameObject percentObject = new GameObject("PercentInitialized");
+        percentObject.transform.SetParent(canvasObject.transform);
+
+        FBootstrap bootstrap = bootstrapObject.AddComponent<FBootstrap>();
+        bootstrap.LoadingCanvas = canvasObject.AddComponent<Canvas>();
+        bootstrap.PercentInitializedText = percentObject.AddComponent<Text>();
+        bootstrapObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// Runs one command; false for quit.
+    /// </summary>
+    private static bool RunCommand(string line)
+    {
+        string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
+        {
+            case "tap":
+                MouseTo(words);
+                EngineHost.MouseButtonDown(0);
+                RunFrames(cTapFrames);
+                EngineHost.MouseButtonUp(0);
+                RunFrames(1);
+                break;
+            case "press":
+                MouseTo(words);
+                EngineHost.MouseButtonDown(0);
+                RunFrames(1);
+                break;
+            case "move":
+                MouseTo(words);
+                RunFrames(1);
+                break;
+            case "release":
+                MouseTo(words);
+                EngineHost.MouseButtonUp(0);
+                RunFrames(1);
+                break;
+            case "key":
+                KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+                EngineHost.KeyDown(key);
+                RunFrames(1);
+                EngineHost.KeyUp(key);
+                RunFrames(1);
+                break;
+            case "text":
+                EngineHost.TypeText(line.Substring(words[0].Length).Trim());
+                RunFrames(1);
+                break;
+            case "wait":
+                RunFrames(Mathf.Max(1, Mathf.RoundToInt(float.Parse(words[1], CultureInfo.InvariantCulture) / cFrameTime)));
+                break;
+            case "screen":
+                PrintScreen();
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("Unknown command: " + words[0] + " (tap, press, move, release, key, text, wait, screen, quit)");
+                break;
+        }
+        return true;
+    }
+
+    private static void MouseTo(string[] words)
+    {
+        EngineHost.MouseMove(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+    }
+
+    private static void RunFrames(int count)
+    {
+        for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
+        {
+            EngineHost.RunFrame(cFrameTime);
+        }
+    }
+
+    /// <summary>
+    /// Stands in for looking at the screen: the scene's shown texts, then each stage's visible labels and
+    /// buttons, a button with its text and its rectangle in screen pixels.
+    /// </summary>
+    private static void PrintScreen()
+    {
+        foreach (Text text in Object.FindObjectsOfType<Text>())
+        {
+            if (text.enabled && text.gameObject.activeInHierarchy && text.text.Length > 0)
+            {
+                Console.WriteLine("  text \"" + text.text + "\"");
+            }
+        }
+        foreach (string stageName in cStageNames)
+        {
+            FStage stage = Futile.GetStage(stageName);
+            if (stage != null)
+            {
+                PrintNode(stage);
+            }
+        }
+    }
+
+    private static void PrintNode(FNode node)
+    {
+        if (!node.Visible)
+        {
+            return;
+        }
+        FUIButton button = node as FUIButton;
+        FLabel label = node as FLabel;
+        if (button != null)
+        {
+            Rect rect = button.ScreenRect;
+            Vector2 min = Futile.Screen.GlobalToScreen(rect.min);
+            Vector2 max = Futile.Screen.GlobalToScreen(rect.max);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  button {0} \"{1}\" ({2:0},{3:0})-({4:0},{5:0})",
+                button.Name, FirstLabelText(button), min.x, min.y, max.x, max.y));
+            return;
+        }
+        if (label != null && label.Text.Length > 0)
+        {
+            Console.WriteLine("  label \"" + label.Text + "\"");
+        }
+        for (int i = 0; i < node.GetChildCount(); i++)
+        {
+            PrintNode(node.GetChildAt(i));
+        }
+    }
+
+    private static string FirstLabelText(FNode node)
+    {
+        for (int i = 0; i < node.GetChildCount(); i++)
+        {
+            FNode child = node.GetChildAt(i);
+            FLabel label = child as FLabel;
+            string text = (label != null) ? label.Text : FirstLabelText(child);
+            if (child.Visible && text.Length > 0)
+            {
+                return text;
+            }
+        }
+        return string.Empty;
     }
 }
