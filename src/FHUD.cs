@@ -175,8 +175,6 @@ public class FHUD : MonoBehaviour
 
 	private void Start()
 	{
-		ShowFPS(false);
-
 		FLog.UnityLog("FHUD.Start");
 
 		mUIStage = Futile.GetStage("UI");
@@ -184,6 +182,7 @@ public class FHUD : MonoBehaviour
 
 		CreateUIPages();
 		CreateDebugPages();
+		ShowFPS(false);
 
 		// Need to relayout page whenever screen is rotated.
 		Futile.Screen.AddSignalResize(RelayoutStackedPages);
