@@ -183,7 +183,7 @@ public static class Program
             Vector2 min = Futile.Screen.GlobalToScreen(rect.min);
             Vector2 max = Futile.Screen.GlobalToScreen(rect.max);
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  button {0} \"{1}\" ({2:0},{3:0})-({4:0},{5:0})",
-                button.Name, FirstLabelText(button), min.x, min.y, max.x, max.y));
+                button.Name, LabelTexts(button), min.x, min.y, max.x, max.y));
             return;
         }
         if (label != null && label.Text.Length > 0)
@@ -196,18 +196,22 @@ public static class Program
         }
     }
 
-    private static string FirstLabelText(FNode node)
+    /// <summary>
+    /// The texts of the visible labels under the node, joined by " | ".
+    /// </summary>
+    private static string LabelTexts(FNode node)
     {
+        string texts = string.Empty;
         for (int i = 0; i < node.GetChildCount(); i++)
         {
             FNode child = node.GetChildAt(i);
             FLabel label = child as FLabel;
-            string text = (label != null) ? label.Text : FirstLabelText(child);
-            if (child.Visible && text.Length > 0)
+            string text = !child.Visible ? string.Empty : (label != null) ? label.Text : LabelTexts(child);
+            if (text.Length > 0)
             {
-                return text;
+                texts += ((texts.Length > 0) ? " | " : string.Empty) + text;
             }
         }
-        return string.Empty;
+        return texts;
     }
 }
