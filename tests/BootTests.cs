@@ -13,8 +13,8 @@ public class BootTests
         string dataDir = Path.Combine(Path.GetTempPath(), "BootTests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataDir);
         string script = Path.Combine(dataDir, "boot.txt");
-        // The tap skips the intro; the Start button blinks, so the screen is looked at twice, a blink apart.
-        File.WriteAllText(script, "wait 3\ntap 667 500\nwait 1\nscreen\nwait 0.4\nscreen\nquit\n");
+        // The tap skips the intro. The Start button blinks (0.35 s), so the screen is looked at three times.
+        File.WriteAllText(script, "wait 3\ntap 667 500\nwait 1\nscreen\nwait 0.2\nscreen\nwait 0.2\nscreen\nquit\n");
 
         ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" \"" + script + "\"");
         info.UseShellExecute = false;
