@@ -2,22 +2,34 @@ using System.Reflection;
 
 /// <summary>
 /// Base of the tweens: moves a property of the node, found by name ("Alpha", "Scale", "x",
-/// "Position", "Color"...), from a start value to an end value over a duration, along a GoKit
-/// ease curve.
+/// "Position", "Color"...), to an end value over a duration along a GoKit ease curve, from its
+/// value at the start or from a given start value.
 /// </summary>
-public abstract class FEntityActionTweenProperty : FEntityAction
+public abstract class FEntityActionTweenProperty<T> : FEntityAction
 {
     protected float mDuration;
     protected string mPropertyName;
     protected GoEaseType mEaseType;
+    protected bool mHasStartValue;
+    protected T mStartValue;
+    protected T mEndValue;
+    protected T mFrom;
     protected float mElapsed;
     protected PropertyInfo mProperty;
 
-    protected FEntityActionTweenProperty(float duration, string propertyName, GoEaseType easeType)
+    protected FEntityActionTweenProperty(float duration, string propertyName, T endValue, GoEaseType easeType)
     {
         mDuration = duration;
         mPropertyName = propertyName;
+        mEndValue = endValue;
         mEaseType = easeType;
+    }
+
+    protected FEntityActionTweenProperty(float duration, string propertyName, T startValue, T endValue, GoEaseType easeType)
+        : this(duration, propertyName, endValue, easeType)
+    {
+        mHasStartValue = true;
+        mStartValue = startValue;
     }
 
     public override void Stop(FNode node, bool complete)
@@ -32,13 +44,28 @@ public abstract class FEntityActionTweenProperty : FEntityAction
     protected override void Begin(FNode node)
     {
         mElapsed = 0.0f;
-        mProperty = node.GetType().GetProperty(mPropertyName, BindingFlags.Public | BindingFlags.Instance);
-        if (mProperty == null)
+        mProperty = null;
+        for (System.Type type = node.GetType(); type != null && mProperty == null; type = type.BaseType)
         {
-            FLog.UnityError("Tween: " + node.GetType().Name + " has no property " + mPropertyName);
+            // The most derived declaration wins, as when a node class hides a property with 'new'.
+            mProperty = type.GetProperty(mPropertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+        }
+        if (mProperty == null || mProperty.PropertyType != typeof(T))
+        {
+            FLog.UnityError("Tween: " + node.GetType().Name + " has no " + typeof(T).Name + " property " + mPropertyName);
+            mProperty = null;
             return;
         }
-        BeginTween(node);
+        if (mHasStartValue)
+        {
+            mFrom = mStartValue;
+            mProperty.SetValue(node, mFrom, null);
+        }
+        else
+        {
+            mFrom = (T)mProperty.GetValue(node, null);
+        }
+        BeginTween();
     }
 
     protected override bool Step(FNode node, float deltaTime)
@@ -57,23 +84,20 @@ public abstract class FEntityActionTweenProperty : FEntityAction
         return false;
     }
 
-    protected object GetValue(FNode node)
+    /// <summary>
+    /// Called when the start value is known.
+    /// </summary>
+    protected virtual void BeginTween()
     {
-        return mProperty.GetValue(node, null);
-    }
-
-    protected void SetValue(FNode node, object value)
-    {
-        mProperty.SetValue(node, value, null);
     }
 
     /// <summary>
-    /// Reads or sets the start value when the tween starts.
+    /// The value at fraction t of the way from a to b (eases may go past 0 and 1).
     /// </summary>
-    protected abstract void BeginTween(FNode node);
+    protected abstract T Lerp(T a, T b, float t);
 
-    /// <summary>
-    /// Sets the property to the value at fraction t of the way (0 start, 1 end; eases may go past).
-    /// </summary>
-    protected abstract void Apply(FNode node, float t);
+    protected void Apply(FNode node, float t)
+    {
+        mProperty.SetValue(node, Lerp(mFrom, mEndValue, t), null);
+    }
 }

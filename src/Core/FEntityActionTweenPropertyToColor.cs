@@ -4,42 +4,20 @@ using UnityEngine;
 /// Tweens a Color property to an end colour, from its colour at the start or from a given start
 /// colour.
 /// </summary>
-public class FEntityActionTweenPropertyToColor : FEntityActionTweenProperty
+public class FEntityActionTweenPropertyToColor : FEntityActionTweenProperty<Color>
 {
-    protected bool mHasStartValue;
-    protected Color mStartValue;
-    protected Color mEndValue;
-    protected Color mFrom;
-
     public FEntityActionTweenPropertyToColor(float duration, string propertyName, Color endValue, GoEaseType easeType = GoEaseType.Linear)
-        : base(duration, propertyName, easeType)
+        : base(duration, propertyName, endValue, easeType)
     {
-        mEndValue = endValue;
     }
 
     public FEntityActionTweenPropertyToColor(float duration, string propertyName, Color startValue, Color endValue, GoEaseType easeType = GoEaseType.Linear)
-        : base(duration, propertyName, easeType)
+        : base(duration, propertyName, startValue, endValue, easeType)
     {
-        mHasStartValue = true;
-        mStartValue = startValue;
-        mEndValue = endValue;
     }
 
-    protected override void BeginTween(FNode node)
+    protected override Color Lerp(Color a, Color b, float t)
     {
-        if (mHasStartValue)
-        {
-            mFrom = mStartValue;
-            SetValue(node, mFrom);
-        }
-        else
-        {
-            mFrom = (Color)GetValue(node);
-        }
-    }
-
-    protected override void Apply(FNode node, float t)
-    {
-        SetValue(node, Color.Lerp(mFrom, mEndValue, t));
+        return Color.Lerp(a, b, t);
     }
 }

@@ -3,24 +3,15 @@ using UnityEngine;
 /// <summary>
 /// Tweens a Vector2 property to an end value from its value at the start.
 /// </summary>
-public class FEntityActionTweenPropertyToVector2 : FEntityActionTweenProperty
+public class FEntityActionTweenPropertyToVector2 : FEntityActionTweenProperty<Vector2>
 {
-    protected Vector2 mEndValue;
-    protected Vector2 mFrom;
-
     public FEntityActionTweenPropertyToVector2(float duration, string propertyName, Vector2 endValue, GoEaseType easeType = GoEaseType.Linear)
-        : base(duration, propertyName, easeType)
+        : base(duration, propertyName, endValue, easeType)
     {
-        mEndValue = endValue;
     }
 
-    protected override void BeginTween(FNode node)
+    protected override Vector2 Lerp(Vector2 a, Vector2 b, float t)
     {
-        mFrom = (Vector2)GetValue(node);
-    }
-
-    protected override void Apply(FNode node, float t)
-    {
-        SetValue(node, mFrom + (mEndValue - mFrom) * t);
+        return a + (b - a) * t;
     }
 }
