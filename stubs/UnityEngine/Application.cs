@@ -225,10 +225,13 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get { return sFrameCount; } }
 
+        private static readonly System.Diagnostics.Stopwatch sWallClock = System.Diagnostics.Stopwatch.StartNew();
+
         /// <summary>
-        /// Seconds of frames run so far (the frame loop's clock, not the wall clock).
+        /// Seconds of frames run so far plus the wall time spent running them, so that long work
+        /// inside one frame counts as it does in Unity.
         /// </summary>
-        public static float realtimeSinceStartup { get { return sUnscaledTime; } }
+        public static float realtimeSinceStartup { get { return sUnscaledTime + (float)sWallClock.Elapsed.TotalSeconds; } }
 
         internal static void BeginFrame(float seconds)
         {
