@@ -133,6 +133,8 @@ public class FApp
     public static DateTime TimeUserMultitaskedOut { get; set; }
 
     protected static bool mInitComplete = false;
+    // Set when the profile had no saved player data at boot; PostInit gets it.
+    protected static bool mIsNewPlayer = false;
     public static bool InitComplete
     {
         get { return mInitComplete; }
@@ -649,7 +651,7 @@ public class FApp
 		// ApplyVolumes and ApplySpecialEffects need it populated.
 		PlayerData = new FPlayerData();
         FProfileManager.Init();
-		PlayerData.PreLoad();
+		mIsNewPlayer = PlayerData.PreLoad() == 0;
 		
 		if (CheckStartupYield())
 		{
@@ -926,6 +928,7 @@ public class FApp
 	
 	public static void BootstrapComplete()
 	{
+		PostInit(mIsNewPlayer);
 		ExecuteStartupCommands();
 	}
 
