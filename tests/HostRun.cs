@@ -1,0 +1,52 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>
+/// Runs the start (host/) in its own process, as a player would, with a script of input commands and a
+/// data folder of its own (GAME_DATA_DIR), and gives back what it printed.
+/// </summary>
+public static class HostRun
+{
+    /// <summary>
+    /// A new empty data folder; the caller may put files in it (UserCommands.txt, saves) before a run.
+    /// </summary>
+    public static string NewDataDir()
+    {
+        string dataDir = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataDir);
+        return dataDir;
+    }
+
+    /// <summary>
+    /// Runs the script (one command a line) against the data folder, or against a new one that is deleted
+    /// afterwards when none is given.
+    /// </summary>
+    public static string Run(string script, string dataDir = null)
+    {
+        bool ownDataDir = dataDir == null;
+        if (ownDataDir)
+        {
+            dataDir = NewDataDir();
+        }
+        string scriptPath = Path.Combine(dataDir, "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(scriptPath, script);
+
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" \"" + scriptPath + "\"");
+        info.UseShellExecute = false;
+        info.RedirectStandardOutput = true;
+        info.Environment["GAME_DATA_DIR"] = dataDir;
+        string output;
+        using (Process process = Process.Start(info))
+        {
+            output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+        }
+        File.Delete(scriptPath);
+        if (ownDataDir)
+        {
+            Directory.Delete(dataDir, true);
+        }
+        return output;
+    }
+}
