@@ -85,9 +85,10 @@ public class FAnimator : MonoBehaviour
         {
             Loop = loop;
             CurrentAnimation = animation;
-            CurrentFrame = Mathf.Clamp(startFrame, 0, CurrentAnimation.Frames.Length - 1);
+            CurrentFrame = Mathf.Min(Mathf.Max(startFrame, 0), CurrentAnimation.Frames.Length - 1);
 
-            // Clamp gives -1 for an empty clip, which clears playback.
+            // An empty clip gives -1 whatever the start frame (a replay passes the last frame, -1),
+            // which clears playback.
             if (CurrentFrame < 0)
             {
                 CurrentAnimation = null;
