@@ -79,7 +79,12 @@ public class FPather
 
         resultPath.Clear();
         float maxRange = range + mStopRange + cRangeTolerance;
-        if (IsInRange(start, goal, targetUnit != null, maxRange, singleAxis))
+        // A unit between tiles is measured from where it stands, as its move action measures it,
+        // so a move that stopped in range is not sent on again by a path from its tile.
+        bool startInRange = (unit != null && targetUnit != null && start == unit.TilePosition)
+            ? unit.DistanceToUnitEdge(targetUnit, singleAxis) <= maxRange
+            : IsInRange(start, goal, targetUnit != null, maxRange, singleAxis);
+        if (startInRange)
         {
             return PathResult.InRangeAtStart;
         }
