@@ -84,7 +84,7 @@ namespace UnityEngine
 
     /// <summary>
     /// An image in memory. Loaded bytes are kept and its size read from a PNG header; encoding gives the
-    /// bytes it was loaded from, or a blank PNG of its size.
+    /// bytes it was loaded from, or a blank PNG (transparent) or JPEG (black) of its size.
     /// </summary>
     public class Texture2D : Texture
     {
@@ -157,7 +157,7 @@ namespace UnityEngine
 
         public byte[] EncodeToJPG(int quality)
         {
-            return mData ?? BlankPng(width, height);
+            return mData ?? BlankJpg(width, height);
         }
 
         public byte[] EncodeToJPG()
@@ -190,6 +190,83 @@ namespace UnityEngine
             }
             AddChunk(png, "IEND", new byte[0]);
             return png.ToArray();
+        }
+
+        /// <summary>
+        /// A valid baseline JPEG, one grey channel, all black, of the given size. Every 8x8 block has
+        /// no detail: the first block's DC coefficient is -1024 (black), each later block repeats it
+        /// (DC difference 0) and ends at once (EOB). Huffman codes: DC size 0 is '0', size 11 is '10';
+        /// the AC end of block is '0'.
+        /// </summary>
+        internal static byte[] BlankJpg(int width, int height)
+        {
+            width = Math.Max(1, width);
+            height = Math.Max(1, height);
+            List<byte> jpg = new List<byte> { 0xFF, 0xD8 };
+            AddSegment(jpg, 0xE0, new byte[] { (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 1, 1, 0, 0, 1, 0, 1, 0, 0 });
+            byte[] quantization = new byte[65];
+            for (int i = 1; i < quantization.Length; i++)
+            {
+                quantization[i] = 1;
+            }
+            AddSegment(jpg, 0xDB, quantization);
+            AddSegment(jpg, 0xC0, new byte[] { 8, (byte)(height >> 8), (byte)height, (byte)(width >> 8), (byte)width, 1, 1, 0x11, 0 });
+            byte[] tables = new byte[1 + 16 + 2 + 1 + 16 + 1];
+            tables[0] = 0x00;
+            tables[1] = 1;
+            tables[2] = 1;
+            tables[17] = 0;
+            tables[18] = 11;
+            tables[19] = 0x10;
+            tables[20] = 1;
+            tables[36] = 0x00;
+            AddSegment(jpg, 0xC4, tables);
+            AddSegment(jpg, 0xDA, new byte[] { 1, 1, 0x00, 0, 63, 0 });
+
+            // First block: DC size 11 ('10'), -1024 as its 11 bits (1023), EOB; then '0' '0' a block.
+            int blocks = ((width + 7) / 8) * ((height + 7) / 8);
+            int bits = 0;
+            int bitCount = 0;
+            Action<int, int> put = (value, count) =>
+            {
+                for (int k = count - 1; k >= 0; k--)
+                {
+                    bits = (bits << 1) | ((value >> k) & 1);
+                    if (++bitCount == 8)
+                    {
+                        jpg.Add((byte)bits);
+                        if (bits == 0xFF)
+                        {
+                            jpg.Add(0);
+                        }
+                        bits = 0;
+                        bitCount = 0;
+                    }
+                }
+            };
+            put(2, 2);
+            put(1023, 11);
+            put(0, 1);
+            for (int i = 1; i < blocks; i++)
+            {
+                put(0, 2);
+            }
+            if (bitCount > 0)
+            {
+                put(0xFF, 8 - bitCount);
+            }
+            jpg.Add(0xFF);
+            jpg.Add(0xD9);
+            return jpg.ToArray();
+        }
+
+        private static void AddSegment(List<byte> jpg, byte marker, byte[] data)
+        {
+            jpg.Add(0xFF);
+            jpg.Add(marker);
+            jpg.Add((byte)((data.Length + 2) >> 8));
+            jpg.Add((byte)(data.Length + 2));
+            jpg.AddRange(data);
         }
 
         private static void WriteInt(byte[] b, int at, int v)
