@@ -10,6 +10,7 @@ using Object = UnityEngine.Object;
 /// with its loading text), runs frames of 1/60 s, and plays commands, one a line, from the script named by
 /// the first argument or from standard input:
 ///   tap X Y | press X Y | move X Y | release X Y   the mouse at a screen pixel, origin bottom left
+///   touch X Y                                      a finger taps the screen there (a phone's tap)
 ///   key NAME                                       a KeyCode, down then up
 ///   text STRING                                    typed text
 ///   wait SECONDS                                   runs frames
@@ -93,6 +94,13 @@ public static class Program
                 EngineHost.MouseButtonUp(0);
                 RunFrames(1);
                 break;
+            case "touch":
+                Vector2 finger = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                EngineHost.TouchBegin(0, finger.x, finger.y);
+                RunFrames(cTapFrames);
+                EngineHost.TouchEnd(0, finger.x, finger.y);
+                RunFrames(1);
+                break;
             case "press":
                 MouseTo(words);
                 EngineHost.MouseButtonDown(0);
@@ -127,7 +135,7 @@ public static class Program
             case "quit":
                 return false;
             default:
-                Console.WriteLine("Unknown command: " + words[0] + " (tap, press, move, release, key, text, wait, screen, quit)");
+                Console.WriteLine("Unknown command: " + words[0] + " (tap, touch, press, move, release, key, text, wait, screen, quit)");
                 break;
         }
         return true;

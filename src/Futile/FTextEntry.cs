@@ -4,9 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// An editable text field: a label over a collider that fills the node. A tap asks for focus (the
-/// want-focus handlers decide); while it has focus (Futile.AddFocusNode) the typed keys
-/// (Input.inputString) go into the text at its end, up to the maximum length, backspace removes
-/// the last character, and Return, Escape, Tab and ` go to their handlers.
+/// want-focus handlers decide; with none the entry takes it); while it has focus (Futile.AddFocusNode)
+/// the typed keys (Input.inputString) go into the text at its end, up to the maximum length, backspace
+/// removes the last character, and Return, Escape, Tab and ` go to their handlers. A finger tap on a
+/// device with an on-screen keyboard also opens the app's keyboard (Futile.OpenAppKeyboard) on the
+/// text; when that is done its text is taken, and a single-line entry then finishes as on Return.
 /// </summary>
 public class FTextEntry : FNode
 {
@@ -91,9 +93,31 @@ public class FTextEntry : FNode
 
     protected void HandlePress(FUICollider collider, FTouch touch)
     {
+        if (mHandleWantFocus.Count == 0)
+        {
+            Futile.Instance.AddFocusNode(this);
+        }
         foreach (Action<FNode> handler in mHandleWantFocus.ToArray())
         {
             handler(this);
+        }
+        if (Input.touchCount > 0 && TouchScreenKeyboard.isSupported && Futile.Instance.OpenAppKeyboard != null)
+        {
+            FKeyboardOptions options = new FKeyboardOptions();
+            options.Multiline = !mSingleLine;
+            Futile.Instance.OpenAppKeyboard(HandleKeyboardFinish, options, mText, string.Empty);
+        }
+    }
+
+    protected void HandleKeyboardFinish(bool done, string text)
+    {
+        if (done)
+        {
+            SetText(text);
+            if (mSingleLine)
+            {
+                Fire(mHandleEnter);
+            }
         }
     }
 

@@ -301,7 +301,10 @@ namespace UnityEngine
                 applied++;
             }
             sQueue.RemoveRange(0, applied);
-            TouchScreenKeyboard.TypeIntoOpen();
+            if (TouchScreenKeyboard.TypeIntoOpen())
+            {
+                sInputString = string.Empty;
+            }
         }
 
         private static long KeyOf(InputEvent e)
@@ -415,8 +418,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The on-screen keyboard of a phone, here fed by the typed text: Input.inputString goes into the
-    /// open keyboard's text ('\b' removes a letter), Return ends it done, Escape ends it cancelled.
+    /// The on-screen keyboard of a phone, here fed by the typed text: while one is open the typed text
+    /// goes into its text, not into Input.inputString ('\b' removes a letter), Return ends it done,
+    /// Escape ends it cancelled.
     /// </summary>
     public class TouchScreenKeyboard
     {
@@ -446,9 +450,13 @@ namespace UnityEngine
         public bool done { get { return mDone; } }
         public bool wasCanceled { get { return mCanceled; } }
 
-        internal static void TypeIntoOpen()
+        /// <summary>
+        /// Types this frame's text into the open keyboards; true when one was open (it took the text).
+        /// </summary>
+        internal static bool TypeIntoOpen()
         {
             sOpen.RemoveAll(k => !k.active || k.mDone || k.mCanceled);
+            bool anyOpen = sOpen.Count > 0;
             foreach (TouchScreenKeyboard k in sOpen)
             {
                 foreach (char c in Input.inputString)
@@ -471,6 +479,7 @@ namespace UnityEngine
                     k.mCanceled = true;
                 }
             }
+            return anyOpen;
         }
     }
 }
