@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Turns Input's touches (or, with none, the left mouse button) into FTouches each frame. A new touch
 /// is offered to the touchables in the order OnGetPriorityList gives, until one claims it; that one
-/// gets the touch's moves and its end.
+/// gets the touch's moves and its end. The touchables of stages drawn over all those that the list
+/// reaches (the debug stage over the HUD's pages) are offered it first, front-most first.
 /// </summary>
 public class FTouchManager
 {
@@ -67,6 +68,7 @@ public class FTouchManager
                 return;
             }
             OnGetPriorityList(mPriorityList);
+            AddFrontStages(mPriorityList);
             for (int i = 0; i < mPriorityList.Count; i++)
             {
                 if (mPriorityList[i].HandleSingleTouchBegan(touch))
@@ -95,6 +97,42 @@ public class FTouchManager
                 owner.HandleSingleTouchCanceled(touch);
             }
             break;
+        }
+    }
+
+    protected void AddFrontStages(List<FSingleTouchableInterface> list)
+    {
+        HashSet<FNode> listedStages = new HashSet<FNode>();
+        foreach (FSingleTouchableInterface touchable in list)
+        {
+            FNode root = touchable as FNode;
+            while (root != null && root.Parent != null)
+            {
+                root = root.Parent;
+            }
+            listedStages.Add(root);
+        }
+        List<FSingleTouchableInterface> front = new List<FSingleTouchableInterface>();
+        IList<FStage> stages = Futile.Stages;
+        for (int i = stages.Count - 1; i >= 0 && !listedStages.Contains(stages[i]); i--)
+        {
+            AddTouchables(stages[i], front);
+        }
+        list.InsertRange(0, front);
+    }
+
+    /// <summary>
+    /// The touchables under node, the last drawn first.
+    /// </summary>
+    protected static void AddTouchables(FNode node, List<FSingleTouchableInterface> list)
+    {
+        for (int i = node.GetChildCount() - 1; i >= 0; i--)
+        {
+            AddTouchables(node.GetChildAt(i), list);
+        }
+        if (node is FSingleTouchableInterface)
+        {
+            list.Add((FSingleTouchableInterface)node);
         }
     }
 

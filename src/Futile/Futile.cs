@@ -135,6 +135,14 @@ public class Futile : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The stages in draw order (the first is drawn beneath the others).
+    /// </summary>
+    public static IList<FStage> Stages
+    {
+        get { return sStages.AsReadOnly(); }
+    }
+
     public static FStage GetStage(string name)
     {
         for (int i = 0; i < sStages.Count; i++)
