@@ -43,13 +43,13 @@ public static class FAssert
 
     /// <summary>
     /// Asks the player for a name and comments for a report. There is no native dialog here to ask
-    /// with, so the dialog counts as cancelled: it returns false, with the given name and no
-    /// comments.
+    /// with, so the dialog counts as answered at once with the given name and no comments (true),
+    /// and the report goes on.
     /// </summary>
     public static bool ShowCommentsDialog(string title, string initialName, bool allowComments, out string name, out string comments)
     {
         name = initialName;
         comments = string.Empty;
-        return false;
+        return true;
     }
 }
