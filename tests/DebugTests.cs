@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+// The debug, report and caller-facing jobs, each through the start (host/) in its own process with its
+// own data folder: saves and profiles, crash and assert reports, the console, config, screenshots, the
+// bug report, the save slots, dialogs and the on-screen keyboard.
+public class DebugTests
+{
+    private const string cBoot = "wait 3\ntap 667 500\nwait 1\n";
+
+    /// <summary>
+    /// The listings of the script's screen commands, in order.
+    /// </summary>
+    private static string[] Screens(string output)
+    {
+        return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+    }
+
+    [Fact]
+    public void BugReportIsZippedAndItsNameIsSavedAndReadBackNextStart()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            // F11; the name field by mouse and keys; the details field by a finger, through the
+            // on-screen keyboard page; then Submit.
+            string erase = string.Concat(Enumerable.Repeat("key Backspace\n", 19));
+            string output = HostRun.Run(cBoot + "key F11\nwait 1\ntap 600 590\n" + erase + "text Ann\n"
+                + "touch 600 300\nwait 1\ntext It broke\nscreen\nkey Return\nwait 0.5\ntap 667 50\nwait 1\nquit\n", dataDir);
+
+            Assert.Contains("label \"It broke\"", Screens(output)[0]);
+            Assert.Contains("From: Ann", output);
+            Assert.Contains("OpenURL: http://example.com", output);
+            string zip = Directory.GetFiles(dataDir, "BugReport-*.zip").Single();
+            using (ZipArchive archive = ZipFile.OpenRead(zip))
+            {
+                string[] names = archive.Entries.Select(e => e.Name).ToArray();
+                Assert.Contains("Legend.txt", names);
+                Assert.Contains(names, n => n.StartsWith("Screenshot ") && n.EndsWith(".jpg"));
+                Assert.Contains(names, n => n.StartsWith("PlayerData_export"));
+            }
+            Assert.Contains("Active=\"Online\"", File.ReadAllText(Path.Combine(dataDir, "PlayerProfiles.xml")));
+
+            // The save edited outside the game: its hash no longer matches, and it is still read.
+            string savePath = Path.Combine(dataDir, "PlayerData_Online.xml");
+            string save = File.ReadAllText(savePath);
+            Assert.Contains("<BugReportName>Ann</BugReportName>", save);
+            File.WriteAllText(savePath, save.Replace(">Ann<", ">Bob<"));
+            foreach (string shot in Directory.GetFiles(dataDir, "Screenshot *"))
+            {
+                File.Delete(shot);
+            }
+
+            // Next start: F10 takes a screenshot (a blank JPEG, nothing is drawn here); F11 shows the name.
+            output = HostRun.Run(cBoot + "key F10\nwait 0.5\nkey F11\nwait 1\nscreen\nquit\n", dataDir);
+
+            Assert.Contains("does not match its hash", output);
+            Assert.Contains("label \"Bob\"", Screens(output)[0]);
+            byte[] jpg = File.ReadAllBytes(Directory.GetFiles(dataDir, "Screenshot *.jpg").Single());
+            Assert.True(jpg[0] == 0xFF && jpg[1] == 0xD8);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void UserConfigAndUserCommandsRunAtStartAndBadLinesAreReported()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserConfig.txt"), "LogFileOn=false\nMusic=false\nNoSuchKey=1\nnot a setting\n");
+            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Config Music\nLoad NoSuchWorld\nBogus 1\n");
+
+            string output = HostRun.Run("wait 3\nquit\n", dataDir);
+
+            Assert.Contains("Music = False", output);
+            Assert.Contains("Unknown config setting: NoSuchKey", output);
+            Assert.Contains("Config line is not Name=Value: not a setting", output);
+            Assert.Contains("Tried to load a world that does not exist: NoSuchWorld", output);
+            Assert.Contains("Unknown command: Bogus", output);
+            Assert.False(File.Exists(Path.Combine(dataDir, "Legend.txt")));
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void AnExceptionWritesACrashReportAndQuits()
+    {
+        // A save whose saved state is not XML: reading it at boot throws.
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "PlayerData_Online.xml"), "<LegendSave Version=\"18\"><SavedState>not a saved state</SavedState></LegendSave>");
+
+            string output = HostRun.Run("wait 3\nscreen\nquit\n", dataDir);
+
+            Assert.Contains("Exception: XmlException", File.ReadAllText(Path.Combine(dataDir, "CrashReport.txt")));
+            Assert.DoesNotContain("> screen", output);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void OldSaveSlotsAreDroppedWithAnOkDialogAndAYesNoDialogTakesReturn()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "PlayerData_Online.xml"), "<LegendSave Version=\"18\"><SavedState>"
+                + "&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState&gt;&lt;SaveVersion&gt;5&lt;/SaveVersion&gt;&lt;/FPlayerState&gt;&lt;/ArrayOfFPlayerState&gt;"
+                + "</SavedState></LegendSave>");
+
+            // OK on the old-saves dialog; then Options, Reset save, and Return in its Yes/No dialog.
+            string[] screens = Screens(HostRun.Run("wait 3\nscreen\ntap 667 200\nwait 1\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n"
+                + "tap 667 137\nwait 1\nscreen\nkey Return\nwait 1\nscreen\nquit\n", dataDir));
+
+            Assert.Contains("label \"Old saves\"", screens[0]);
+            Assert.DoesNotContain("Old saves", screens[1]);
+            Assert.Contains("button Button0 \"No\"", screens[1]);
+            Assert.DoesNotContain("button Button0", screens[2]);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+}
