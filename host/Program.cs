@@ -13,7 +13,9 @@ using Object = UnityEngine.Object;
 ///   key NAME                                       a KeyCode, down then up
 ///   text STRING                                    typed text
 ///   wait SECONDS                                   runs frames
-///   screen                                         lists what is shown: texts, labels, buttons and their rectangles
+///   screen                                         lists what is shown and heard: texts, labels, buttons and their
+///                                                  rectangles, the sounds playing and their volumes
+///   pause | resume                                 the program goes to the background, or comes back
 ///   quit
 /// Blank lines and lines starting with '#' are skipped. The game's log goes to standard output.
 /// </summary>
@@ -124,10 +126,15 @@ public static class Program
             case "screen":
                 PrintScreen();
                 break;
+            case "pause":
+            case "resume":
+                EngineHost.SetPaused(words[0] == "pause");
+                RunFrames(1);
+                break;
             case "quit":
                 return false;
             default:
-                Console.WriteLine("Unknown command: " + words[0] + " (tap, press, move, release, key, text, wait, screen, quit)");
+                Console.WriteLine("Unknown command: " + words[0] + " (tap, press, move, release, key, text, wait, screen, pause, resume, quit)");
                 break;
         }
         return true;
@@ -147,8 +154,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Stands in for looking at the screen: the scene's shown texts, then each stage's visible labels and
-    /// buttons, a button with its text and its rectangle in screen pixels.
+    /// Stands in for looking at the screen and listening: the scene's shown texts, then each stage's visible
+    /// labels and buttons, a button with its text and its rectangle in screen pixels, then the sounds playing.
     /// </summary>
     private static void PrintScreen()
     {
@@ -165,6 +172,13 @@ public static class Program
             if (stage != null)
             {
                 PrintNode(stage);
+            }
+        }
+        foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>())
+        {
+            if (source.isPlaying)
+            {
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  sound {0} volume {1:0.##}", source.clip.name, source.volume));
             }
         }
     }
