@@ -4,28 +4,10 @@ using System.IO;
 /// <summary>
 /// Reads back, in the same order, what FSavegameWriter wrote to a stream.
 /// </summary>
-public class FSavegameReader
+public class FSavegameReader : FBinReader
 {
-    protected BinaryReader mReader;
-
-    public FSavegameReader(Stream stream)
+    public FSavegameReader(Stream stream) : base(stream)
     {
-        mReader = new BinaryReader(stream);
-    }
-
-    public bool ReadBool()
-    {
-        return mReader.ReadBoolean();
-    }
-
-    public int ReadInt()
-    {
-        return mReader.ReadInt32();
-    }
-
-    public string ReadString()
-    {
-        return mReader.ReadString();
     }
 
     /// <summary>
