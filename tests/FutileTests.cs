@@ -121,14 +121,14 @@ public class FutileTests : IDisposable
         Tap(0, 0, 0, 0);
         Assert.Equal(new[] { "Front press", "Front release" }, got);
 
-        // A hidden or disabled collider lets the touch pass on to the next one.
+        // A disabled collider lets the touch pass on to the next one; a hidden one still takes it.
         got.Clear();
         front.Visible = false;
         Tap(0, 0, 0, 0);
         front.Visible = true;
         front.Enabled = false;
         Tap(0, 0, 0, 0);
-        Assert.Equal(new[] { "Back press", "Back release", "Back press", "Back release" }, got);
+        Assert.Equal(new[] { "Front press", "Front release", "Back press", "Back release" }, got);
 
         // Ended outside the collider that took it, the touch is not a release there.
         got.Clear();

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// An invisible touch target. It takes a touch that begins inside its rectangle while it is enabled,
-/// visible and on stage (and inside any clipping scroll node above it), even with no handler, so
-/// it blocks what is behind it. Press, move, release (inside it, within an optional move distance)
+/// An invisible touch target. It takes a touch that begins inside its rectangle while it is enabled
+/// and on stage (and inside any clipping scroll node above it), even with no handler, so it blocks
+/// what is behind it. Hiding does not disable it: the main menu's blinking Start button takes taps
+/// while off, and dialogs disable a button they hide. Press, move, release (inside it, within an optional move distance)
 /// and cancel (ended outside, or taken away) go to its handlers. Nested in a container collider (a
 /// scroll list), a touch that moves farther than cHandOverDistance goes to the container.
 /// </summary>
@@ -89,7 +90,7 @@ public class FUICollider : FNode, FSingleTouchableInterface
 
     public bool HandleSingleTouchBegan(FTouch touch)
     {
-        if (!Enabled || !OnStage || !VisibleInHierarchy || !ContainsPoint(touch.Position, null))
+        if (!Enabled || !OnStage || !ContainsPoint(touch.Position, null))
         {
             return false;
         }
