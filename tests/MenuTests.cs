@@ -25,16 +25,22 @@ public class MenuTests
     }
 
     [Fact]
-    public void BootSignsInAndLogsTheVersionThenTheMainMenuPlaysItsMusicOpensTheShowAndOptions()
+    public void BootSignsInAndLogsTheVersionThenTheMainMenuPlaysItsMusicOpensTheShowOptionsAndStart()
     {
-        string output = HostRun.Run("wait 3\ntap 667 500\nwait 1\ntap 140 660\ntap 1254 670\nscreen\nquit\n");
+        // Watch the show (top left), Options, a tap outside Options closes it, then Start (it blinks, and
+        // takes taps while off).
+        string output = HostRun.Run("wait 3\ntap 667 500\nwait 1\ntap 140 660\ntap 1254 670\nscreen\ntap 16 16\nwait 1\n" +
+            "tap 200 205\nwait 1\nscreen\nquit\n");
+        string[] screens = Screens(output);
 
         Assert.Contains("Version: 1.0.0 (1) -- release BUILD_FINAL (1)", output);
         Assert.Contains("Social login succeeded!", output);
         Assert.Contains("OpenURL: http://m.vqs.com", output);
-        Assert.Contains("button PagePregameOptions.ResetSaveButton \"Reset save\"", output);
-        Assert.Contains("sound MenuTheme volume 0.2", output);
-        Assert.Contains("sound Success volume 0.5", output);
+        Assert.Contains("button PagePregameOptions.ResetSaveButton \"Reset save\"", screens[1]);
+        Assert.Contains("sound MenuTheme volume 0.2", screens[1]);
+        Assert.Contains("sound Success volume 0.5", screens[1]);
+        Assert.Contains("label \"Choose a game\"", screens[2]);
+        Assert.DoesNotContain("PagePregameOptions", screens[2]);
     }
 
     [Fact]
