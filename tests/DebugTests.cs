@@ -137,4 +137,34 @@ public class DebugTests
             Directory.Delete(dataDir, true);
         }
     }
+
+    [Fact]
+    public void AFailedAssertWritesAnAssertReportZip()
+    {
+        // In-process: no assert of the game can be reached from the start on purpose. FApp.Init makes
+        // the same subscription.
+        string dataDir = HostRun.NewDataDir();
+        string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        FAssert.SendReportEvent += FApp.SendAssertExceptionReport;
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserConfig.txt"), "Music=false\n");
+            FAssertHandler.Init();
+
+            FAssert.Fail("Test assert");
+
+            string zip = Directory.GetFiles(dataDir, "AssertReport-*.zip").Single();
+            using (ZipArchive archive = ZipFile.OpenRead(zip))
+            {
+                Assert.Contains(archive.Entries, e => e.Name == "UserConfig.txt");
+            }
+        }
+        finally
+        {
+            FAssert.SendReportEvent -= FApp.SendAssertExceptionReport;
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
+            Directory.Delete(dataDir, true);
+        }
+    }
 }
