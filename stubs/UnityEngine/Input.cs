@@ -304,6 +304,8 @@ namespace UnityEngine
             if (TouchScreenKeyboard.TypeIntoOpen())
             {
                 sInputString = string.Empty;
+                sDown.RemoveWhere(code => code < (int)KeyCode.Mouse0);
+                sUp.RemoveWhere(code => code < (int)KeyCode.Mouse0);
             }
         }
 
@@ -419,8 +421,8 @@ namespace UnityEngine
 
     /// <summary>
     /// The on-screen keyboard of a phone, here fed by the typed text: while one is open the typed text
-    /// goes into its text, not into Input.inputString ('\b' removes a letter), Return ends it done,
-    /// Escape ends it cancelled.
+    /// and the keys go to it, not to Input ('\b' removes a letter), Return ends it done, Escape ends it
+    /// cancelled.
     /// </summary>
     public class TouchScreenKeyboard
     {
