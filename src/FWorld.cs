@@ -1289,6 +1289,7 @@ public class FWorld : MonoBehaviour
 
 	public bool SetMoveIndicator(FUnit unit)
 	{
+		ClearMoveIndicator();
 		mPlayerCurrentUnitIndicator = unit;
 		mPlayerCurrentUnitFlashRoutine = StartCoroutine(FlashCurrentUnit());
 		return true;
