@@ -34,7 +34,12 @@ public class FSprite : FNode
         mElement = Futile.AtlasManager != null ? Futile.AtlasManager.GetElementWithName(elementName) : null;
         if (mElement == null)
         {
-            Debug.LogWarning("FSprite " + Name + ": no atlas element " + elementName);
+            // An empty name is a sprite with no art (a button with no background); only a name the
+            // atlases lack is worth a warning.
+            if (!string.IsNullOrEmpty(elementName))
+            {
+                Debug.LogWarning("FSprite " + Name + ": no atlas element " + elementName);
+            }
             return;
         }
         SetNaturalSize(mElement.Size);
