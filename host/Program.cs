@@ -14,8 +14,9 @@ using Object = UnityEngine.Object;
 ///   key NAME                                       a KeyCode, down then up
 ///   text STRING                                    typed text
 ///   wait SECONDS                                   runs frames
-///   screen                                         lists what is shown and heard: texts, labels, buttons and their
-///                                                  rectangles, the sounds playing and their volumes
+///   screen                                         lists what is shown and heard: texts, labels, buttons with their
+///                                                  rectangles and sprites, the world's sprites (room pictures, the
+///                                                  world map), the sounds playing and their volumes
 ///   pause | resume                                 the program goes to the background, or comes back
 ///   quit
 /// Blank lines and lines starting with '#' are skipped. The game's log goes to standard output.
@@ -163,7 +164,8 @@ public static class Program
 
     /// <summary>
     /// Stands in for looking at the screen and listening: the scene's shown texts, then each stage's visible
-    /// labels and buttons, a button with its text and its rectangle in screen pixels, then the sounds playing.
+    /// labels and buttons, a button with its text, its rectangle in screen pixels and its sprites, then the
+    /// world's sprites that have art, then the sounds playing.
     /// </summary>
     private static void PrintScreen()
     {
@@ -180,6 +182,13 @@ public static class Program
             if (stage != null)
             {
                 PrintNode(stage);
+            }
+        }
+        foreach (SpriteRenderer renderer in Object.FindObjectsOfType<SpriteRenderer>())
+        {
+            if (renderer.enabled && renderer.gameObject.activeInHierarchy && renderer.sprite != null)
+            {
+                Console.WriteLine("  sprite " + renderer.sprite.name);
             }
         }
         foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>())
@@ -204,8 +213,8 @@ public static class Program
             Rect rect = button.ScreenRect;
             Vector2 min = Futile.Screen.GlobalToScreen(rect.min);
             Vector2 max = Futile.Screen.GlobalToScreen(rect.max);
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  button {0} \"{1}\" ({2:0},{3:0})-({4:0},{5:0})",
-                button.Name, LabelTexts(button), min.x, min.y, max.x, max.y));
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  button {0} \"{1}\" ({2:0},{3:0})-({4:0},{5:0}){6}",
+                button.Name, LabelTexts(button), min.x, min.y, max.x, max.y, SpriteNames(button)));
             return;
         }
         if (label != null && label.Text.Length > 0)
@@ -216,6 +225,23 @@ public static class Program
         {
             PrintNode(node.GetChildAt(i));
         }
+    }
+
+    /// <summary>
+    /// The atlas elements of the button's visible sprites (its background and icon), each after a space.
+    /// </summary>
+    private static string SpriteNames(FNode button)
+    {
+        string names = string.Empty;
+        for (int i = 0; i < button.GetChildCount(); i++)
+        {
+            FSprite sprite = button.GetChildAt(i) as FSprite;
+            if (sprite != null && sprite.Visible && !string.IsNullOrEmpty(sprite.ElementName))
+            {
+                names += " " + sprite.ElementName;
+            }
+        }
+        return names;
     }
 
     /// <summary>
