@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using Xunit;
@@ -6,18 +7,27 @@ using Xunit;
 // (Room_0) centred on tile (4,3): tile (x,y) is at screen pixel (560 + (x-4)*94, 375 + (y-3)*94).
 public class PlayTests
 {
-    // From the main menu to the world: the tap skips the intro; Start blinks, so it is tapped four times,
-    // each followed by a tap where Normal is. Start at (200,205) and Normal at (667,615) fall on wall tiles
-    // once the world is up, so the taps after the one that worked do nothing.
-    private const string cStartNormalGame =
-        "wait 3\ntap 667 500\nwait 0.5\n" +
-        "tap 200 205\nwait 0.5\ntap 667 615\nwait 0.2\n" +
-        "tap 200 205\nwait 0.5\ntap 667 615\nwait 0.2\n" +
-        "tap 200 205\nwait 0.5\ntap 667 615\nwait 0.2\n" +
-        "tap 200 205\nwait 0.5\ntap 667 615\nwait 3\n";
+    // From the main menu to the world: the tap skips the intro, then Start (it blinks, and takes taps while
+    // off) and Normal.
+    private const string cStartNormalGame = "wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n";
 
     // The door at (8,3): the player opens it and walks into the Store (Room_1), which autosaves.
     private const string cLeaveHall = "tap 935 375\nwait 4\n";
+
+    // The keeper at (2,5) talks; Next, then Done at (939,366) after the second line, which grants the quest.
+    // The crate at (4,4) is pushed east. The chest at (6,5) gives a key card and two coins, each shown off
+    // for a while. The door, then the Store's locked door at (17,3), which takes the key card, lead to the
+    // Vault, where the gem at (22,3) is picked up: the world's only collectible, so the 100% page opens.
+    private const string cFindTheGem = "tap 373 562\nwait 2\ntap 939 366\nwait 3\ntap 939 366\nwait 1\n" +
+        "tap 560 469\nwait 2\ntap 748 562\nwait 12\n" + cLeaveHall + "tap 935 375\nwait 5\ntap 560 375\nwait 5\n";
+
+    /// <summary>
+    /// What each `screen` of the run listed, with what was printed after it, in order.
+    /// </summary>
+    private static string[] Screens(string output)
+    {
+        return output.Split(new[] { "> screen" }, StringSplitOptions.None);
+    }
 
     /// <summary>
     /// The saved player states (the SavedState element of the profile's player data), as XML text.
@@ -58,6 +68,93 @@ public class PlayTests
         Assert.Matches("<Coins>[1-9]</Coins>", state);
         Assert.Contains("<string>Default|Room_0|Coin|4,2</string>", state);
         Assert.Contains("<string>Default|Room_0|Slime|6,1</string>", state);
+        Directory.Delete(dataDir, true);
+    }
+
+    [Fact]
+    public void ThePickerTheCycleAndTheWeaponButtonSwitchCharacters()
+    {
+        // The head button opens the picker: Robin (667,483), then Select. The cycle button swaps back to
+        // Hopper. In the picker again, Mike (803,483) pressed twice closes it; his weapon button puts him
+        // on his bike.
+        string dataDir = HostRun.NewDataDir();
+        string output = HostRun.Run(cStartNormalGame + "tap 1278 206\nwait 1\ntap 667 483\nwait 0.5\nscreen\n" +
+            "tap 1139 139\nwait 1\nscreen\ntap 1278 318\nwait 1\nscreen\n" +
+            "tap 1278 206\nwait 1\ntap 803 483\nwait 0.5\ntap 803 483\nwait 1\ntap 1174 206\nwait 1\nscreen\n" +
+            cLeaveHall + "quit\n", dataDir);
+        string[] screens = Screens(output);
+
+        Assert.Contains("label \"Runner\"", screens[1]);
+        Assert.Contains("ChangeCharButton \"\" (1230,158)-(1326,254) Button001.png Robin_Icon_Head.png", screens[2]);
+        Assert.Contains("ChangeCharButton \"\" (1230,158)-(1326,254) Button001.png Hopper_Icon_Head.png", screens[3]);
+        Assert.Contains("CharacterWeapon \"\" (1126,158)-(1222,254) Button003.png Mike_Icon_Weapon.png", screens[4]);
+        Assert.Contains("<CurrentCharacter>Mike</CurrentCharacter><LastCharacter>Hopper</LastCharacter>", SavedState(dataDir));
+        Directory.Delete(dataDir, true);
+    }
+
+    [Fact]
+    public void TheKeepersQuestTheHundredPercentPageItsShareAndTheInventory()
+    {
+        // The 100% page: Share (its lower half is on screen), Continue. The inventory: the gem among the
+        // quest items (147,133), then the Hearts, Gnomes and Waffles tabs, Close. Back in the Hall (the west
+        // edges at 185,375), the keeper takes the gem; the door leads out again, which saves.
+        string dataDir = HostRun.NewDataDir();
+        string output = HostRun.Run(cStartNormalGame + cFindTheGem + "screen\ntap 619 32\nwait 2\ntap 539 112\nwait 3\n" +
+            "tap 1178 422\nwait 1\ntap 147 133\nwait 0.5\nscreen\ntap 518 692\nwait 0.5\nscreen\ntap 816 692\nwait 0.5\nscreen\n" +
+            "tap 1114 692\nwait 0.5\nscreen\ntap 1139 139\nwait 1\nscreen\n" +
+            "tap 185 375\nwait 5\ntap 185 375\nwait 5\ntap 373 562\nwait 3\nscreen\ntap 939 366\nwait 6\n" + cLeaveHall + "quit\n", dataDir);
+        string[] screens = Screens(output);
+
+        Assert.Contains("label \"100%\"", screens[1]);
+        Assert.Contains("label \"100% complete\"", screens[1]);
+        Assert.Contains("button PageDungeonComplete.CloseButton \"Continue\"", screens[1]);
+        Assert.Contains("NativeShare: " + Path.Combine(dataDir, "LatestScreenshot.jpg"), screens[1]);
+        Assert.True(File.Exists(Path.Combine(dataDir, "LatestScreenshot.jpg")));
+        Assert.Contains("label \"Find the keeper's gem in the vault.\"", screens[2]);
+        Assert.Contains("label \"0 of 0 heart pieces found.", screens[3]);
+        Assert.Contains("label \"Gnomes hidden around the world.\"", screens[4]);
+        Assert.Contains("label \"Waffles and film reels found on the way.\"", screens[5]);
+        Assert.DoesNotContain("PageInventory", screens[6]);
+        Assert.Contains("label \"My gem! Thank you.\"", screens[7]);
+        Assert.Contains("<CompletedQuests><int>1</int></CompletedQuests>", SavedState(dataDir));
+        Directory.Delete(dataDir, true);
+    }
+
+    [Fact]
+    public void TheWorldMapShowsTheRoomsVisitedAndClosesBackToTheWorld()
+    {
+        // In the Store, the map button; a drag on the map; Close (bottom right).
+        string output = HostRun.Run(cStartNormalGame + cLeaveHall + "tap 1278 422\nwait 1\nscreen\n" +
+            "press 600 400\nmove 650 420\nmove 700 440\nrelease 700 440\nwait 1\ntap 1206 64\nwait 1\nscreen\nquit\n");
+        string[] screens = Screens(output);
+
+        Assert.Contains("button PageWorldMap.CloseButton \"Close\"", screens[1]);
+        Assert.Contains("sprite Default,Room_0", screens[1]);
+        Assert.Contains("sprite Default,Room_1", screens[1]);
+        Assert.DoesNotContain("sprite Default,Room_2", screens[1]);
+        Assert.Contains("sprite Hopper_Head", screens[1]);
+        Assert.DoesNotContain("PageWorldMap", screens[2]);
+        Assert.DoesNotContain("sprite Default,Room_0", screens[2]);
+        Assert.Contains("button PageLegendWorld.MapButton", screens[2]);
+    }
+
+    [Fact]
+    public void EscapePausesATapResumesAndQuittingFromThePauseMenuDiscardsWhatWasNotSaved()
+    {
+        // The coin at (4,2) is picked up; Escape pauses, a tap outside the menu resumes; the menu button
+        // (top right) pauses, Quit game (667,577), Yes (815,199). The game again, then out of the Hall.
+        string dataDir = HostRun.NewDataDir();
+        string output = HostRun.Run(cStartNormalGame + "tap 560 281\nwait 2\nkey Escape\nwait 1\nscreen\ntap 300 600\nwait 1\nscreen\n" +
+            "tap 1278 694\nwait 1\ntap 667 577\nwait 1\ntap 815 199\nwait 2\nscreen\n" + cStartNormalGame + cLeaveHall + "quit\n", dataDir);
+        string[] screens = Screens(output);
+
+        Assert.Contains("label \"Paused\"", screens[1]);
+        Assert.DoesNotContain("Paused", screens[2]);
+        Assert.Contains("button PageMainMenu.NewGameButton", screens[3]);
+        Assert.DoesNotContain("PageLegendWorld", screens[3]);
+        string state = SavedState(dataDir);
+        Assert.Contains("<Coins>0</Coins>", state);
+        Assert.DoesNotContain("Coin|4,2", state);
         Directory.Delete(dataDir, true);
     }
 }
