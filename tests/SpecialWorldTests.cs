@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The special worlds of Data/Worlds, each through the start (host/) with its own data folder, loaded by the
+// console command Load in UserCommands.txt: the van chase (J14), the cinematic (J15) and the theater (J16).
+// Load leaves the console open over the top of the screen; each script first taps its Close button.
+public class SpecialWorldTests
+{
+    private const string cCloseConsole = "wait 0.5\ntap 72 710\n";
+
+    // In the cinematic: the dialogue's Done button once the line is typed out.
+    private const string cTapDialogueDone = "tap 939 366\n";
+
+    /// <summary>
+    /// Runs the script after the startup command, and gives the listings of its screen commands in order.
+    /// </summary>
+    private static string[] RunScreens(string startupCommand, string script, Action<string> prepare = null)
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), startupCommand + "\n");
+            if (prepare != null)
+            {
+                prepare(dataDir);
+            }
+            string output = HostRun.Run(cCloseConsole + script + "quit\n", dataDir);
+            return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void VanChaseShowsTheVanThatFollowsThePlayerIntoTheLaneATapBelowMovesTo()
+    {
+        // The intro ends about 3 s in (the boss bar shows the van); the first obstacles come a second
+        // later and reach no one before 3 s more. A tap below the player moves it one lane down; the
+        // van follows a second later, revving.
+        string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\ntap 667 150\nwait 1.3\nscreen\n");
+
+        Assert.Contains("label \"The van\"", screens[0]);
+        Assert.DoesNotContain("sound Rev", screens[0]);
+        Assert.Contains("sound Rev", screens[1]);
+    }
+
+    [Fact]
+    public void CinematicShowsItsDialogueAfterTwoSecondsAndLeadsOnOnlyOnceItIsClosed()
+    {
+        string[] screens = RunScreens("Load Cinematic",
+            "wait 1\nscreen\nwait 1.5\nscreen\nwait 4\nscreen\n" + cTapDialogueDone + "wait 2.5\nscreen\n");
+
+        const string line = "label \"That van won't chase anyone again. Let's watch it once more.\"";
+        Assert.DoesNotContain(line, screens[0]);
+        Assert.Contains(line, screens[1]);
+        // Its Time (3 s) is over, but the dialogue is still open: no transition yet.
+        Assert.Contains(line, screens[2]);
+        Assert.DoesNotContain("PageTheaterWorld.CloseButton", screens[2]);
+        // Closed: it leads to the theater.
+        Assert.DoesNotContain(line, screens[3]);
+        Assert.Contains("button PageTheaterWorld.CloseButton", screens[3]);
+    }
+
+    [Fact]
+    public void TheaterMutesTheMusicWhileTheClipPlaysAndItsCloseButtonGoesBackToTheSavedWorld()
+    {
+        // A save whose world is the van chase, as winning it leaves; the cinematic leads to the theater.
+        Action<string> saveInVanChase = dataDir => File.WriteAllText(Path.Combine(dataDir, "PlayerData_Online.xml"),
+            "<LegendSave Version=\"18\"><SavedState>&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState&gt;&lt;SaveVersion&gt;6&lt;/SaveVersion&gt;"
+            + "&lt;CurrentWorld&gt;VanChase&lt;/CurrentWorld&gt;&lt;/FPlayerState&gt;&lt;/ArrayOfFPlayerState&gt;</SavedState></LegendSave>");
+        string[] screens = RunScreens("Load Cinematic",
+            "wait 4\n" + cTapDialogueDone + "wait 2\nscreen\ntap 1238 654\nwait 0.3\nscreen\nwait 5\nscreen\n", saveInVanChase);
+
+        Assert.Contains("button PageTheaterWorld.CloseButton", screens[0]);
+        Assert.Contains("sound CinematicTheme volume 0" + Environment.NewLine, screens[0]);
+        Assert.Contains("sound CinematicTheme volume 0.2", screens[1]);
+        Assert.Contains("label \"The van\"", screens[2]);
+    }
+}
