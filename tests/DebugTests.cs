@@ -94,6 +94,30 @@ public class DebugTests
     }
 
     [Fact]
+    public void LoadOpensTheConsoleWhereACommandIsTypedAndItsSavesButtonOpensTheSaveSlots()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Load Default\n");
+
+            // The console's command line; its Saves button; in the save slots, New save, then Normal.
+            string[] screens = Screens(HostRun.Run("wait 5\ntap 400 550\ntext ChangeCharacter Nobody\nkey Return\nwait 0.5\nscreen\n"
+                + "tap 872 710\nwait 1\ntap 667 555\nwait 1\ntap 815 200\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\nquit\n", dataDir));
+
+            Assert.Contains("label \"Invalid character name.\"", screens[0]);
+            Assert.Contains("PageSaveSlots.SaveSlot_0", screens[1]);
+            Assert.DoesNotContain("PanelConsole", screens[1]);
+            Assert.DoesNotContain("PageSaveSlots", screens[2]);
+            Assert.Contains("<Command Name=\"ChangeCharacter Nobody\" />", File.ReadAllText(Path.Combine(dataDir, "PlayerData_Online.xml")));
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
     public void AnExceptionWritesACrashReportAndQuits()
     {
         // A save whose saved state is not XML: reading it at boot throws.
