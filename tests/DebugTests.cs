@@ -2,12 +2,11 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using Xunit;
 
-// The debug, report and caller-facing jobs, each through the start (host/) in its own process with its
-// own data folder: saves and profiles, crash and assert reports, the console, config, screenshots, the
-// bug report, the save slots, dialogs and the on-screen keyboard.
+// The debug, report and caller-facing jobs through the start (host/), each run in its own process with its
+// own data folder: saves and profiles, crash reports, the console, config, screenshots, the bug report,
+// the save slots, dialogs and the on-screen keyboard; and the assert report, in-process.
 public class DebugTests
 {
     private const string cBoot = "wait 3\ntap 667 500\nwait 1\n";
