@@ -429,6 +429,27 @@ public class FPageOkDialog : FUIPage
 		base.TransitionOut(this.mDialog);
 	}
 
+	/// <summary>
+	/// The back key presses the button AndroidBackButton names; a dialog whose Escape has its own
+	/// action leaves the key to it.
+	/// </summary>
+	public override bool HandleBackKey()
+	{
+		if (this.mEscapePress != null || this.AndroidBackButton == FPageOkDialog.AndroidBackButtonType.None)
+		{
+			return false;
+		}
+		if (this.AndroidBackButton == FPageOkDialog.AndroidBackButtonType.Button0)
+		{
+			this.DoButton0Action();
+		}
+		else
+		{
+			this.DoButton1Action();
+		}
+		return true;
+	}
+
 	protected void HandleButton0Release(FUIButton button, FTouch touch)
 	{
 		if (this.PlaySounds)

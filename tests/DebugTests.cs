@@ -137,7 +137,7 @@ public class DebugTests
     }
 
     [Fact]
-    public void OldSaveSlotsAreDroppedWithAnOkDialogAndAYesNoDialogTakesReturn()
+    public void OldSaveSlotsAreDroppedWithAnOkDialogAndAYesNoDialogTakesReturnAndTheBackKey()
     {
         string dataDir = HostRun.NewDataDir();
         try
@@ -146,14 +146,16 @@ public class DebugTests
                 + "&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState&gt;&lt;SaveVersion&gt;5&lt;/SaveVersion&gt;&lt;/FPlayerState&gt;&lt;/ArrayOfFPlayerState&gt;"
                 + "</SavedState></LegendSave>");
 
-            // OK on the old-saves dialog; then Options, Reset save, and Return in its Yes/No dialog.
+            // OK on the old-saves dialog; then Options, Reset save, and Return in its Yes/No dialog; again,
+            // and the back key (Escape) presses its No.
             string[] screens = Screens(HostRun.Run("wait 3\nscreen\ntap 667 200\nwait 1\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n"
-                + "tap 667 137\nwait 1\nscreen\nkey Return\nwait 1\nscreen\nquit\n", dataDir));
+                + "tap 667 137\nwait 1\nscreen\nkey Return\nwait 1\nscreen\ntap 667 137\nwait 1\nkey Escape\nwait 1\nscreen\nquit\n", dataDir));
 
             Assert.Contains("label \"Old saves\"", screens[0]);
             Assert.DoesNotContain("Old saves", screens[1]);
             Assert.Contains("button Button0 \"No\"", screens[1]);
             Assert.DoesNotContain("button Button0", screens[2]);
+            Assert.DoesNotContain("button Button0", screens[3]);
         }
         finally
         {
