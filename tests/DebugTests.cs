@@ -2,12 +2,11 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using Xunit;
 
-// The debug, report and caller-facing jobs, each through the start (host/) in its own process with its
-// own data folder: saves and profiles, crash and assert reports, the console, config, screenshots, the
-// bug report, the save slots, dialogs and the on-screen keyboard.
+// The debug, report and caller-facing jobs through the start (host/), each run in its own process with its
+// own data folder: saves and profiles, crash reports, the console, config, screenshots, the bug report,
+// the save slots, dialogs and the on-screen keyboard; and the assert report, in-process.
 public class DebugTests
 {
     private const string cBoot = "wait 3\ntap 667 500\nwait 1\n";
@@ -94,6 +93,30 @@ public class DebugTests
     }
 
     [Fact]
+    public void LoadOpensTheConsoleWhereACommandIsTypedAndItsSavesButtonOpensTheSaveSlots()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Load Default\n");
+
+            // The console's command line; its Saves button; in the save slots, New save, then Normal.
+            string[] screens = Screens(HostRun.Run("wait 5\ntap 400 550\ntext ChangeCharacter Nobody\nkey Return\nwait 0.5\nscreen\n"
+                + "tap 872 710\nwait 1\ntap 667 555\nwait 1\ntap 815 200\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\nquit\n", dataDir));
+
+            Assert.Contains("label \"Invalid character name.\"", screens[0]);
+            Assert.Contains("PageSaveSlots.SaveSlot_0", screens[1]);
+            Assert.DoesNotContain("PanelConsole", screens[1]);
+            Assert.DoesNotContain("PageSaveSlots", screens[2]);
+            Assert.Contains("<Command Name=\"ChangeCharacter Nobody\" />", File.ReadAllText(Path.Combine(dataDir, "PlayerData_Online.xml")));
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
     public void AnExceptionWritesACrashReportAndQuits()
     {
         // A save whose saved state is not XML: reading it at boot throws.
@@ -114,7 +137,7 @@ public class DebugTests
     }
 
     [Fact]
-    public void OldSaveSlotsAreDroppedWithAnOkDialogAndAYesNoDialogTakesReturn()
+    public void OldSaveSlotsAreDroppedWithAnOkDialogAndAYesNoDialogTakesReturnAndTheBackKey()
     {
         string dataDir = HostRun.NewDataDir();
         try
@@ -123,14 +146,16 @@ public class DebugTests
                 + "&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState&gt;&lt;SaveVersion&gt;5&lt;/SaveVersion&gt;&lt;/FPlayerState&gt;&lt;/ArrayOfFPlayerState&gt;"
                 + "</SavedState></LegendSave>");
 
-            // OK on the old-saves dialog; then Options, Reset save, and Return in its Yes/No dialog.
+            // OK on the old-saves dialog; then Options, Reset save, and Return in its Yes/No dialog; again,
+            // and the back key (Escape) presses its No.
             string[] screens = Screens(HostRun.Run("wait 3\nscreen\ntap 667 200\nwait 1\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n"
-                + "tap 667 137\nwait 1\nscreen\nkey Return\nwait 1\nscreen\nquit\n", dataDir));
+                + "tap 667 137\nwait 1\nscreen\nkey Return\nwait 1\nscreen\ntap 667 137\nwait 1\nkey Escape\nwait 1\nscreen\nquit\n", dataDir));
 
             Assert.Contains("label \"Old saves\"", screens[0]);
             Assert.DoesNotContain("Old saves", screens[1]);
             Assert.Contains("button Button0 \"No\"", screens[1]);
             Assert.DoesNotContain("button Button0", screens[2]);
+            Assert.DoesNotContain("button Button0", screens[3]);
         }
         finally
         {
