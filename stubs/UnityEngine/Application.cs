@@ -225,13 +225,12 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get { return sFrameCount; } }
 
-        private static readonly System.Diagnostics.Stopwatch sWallClock = System.Diagnostics.Stopwatch.StartNew();
+        private static readonly DateTime sProcessStart = System.Diagnostics.Process.GetCurrentProcess().StartTime.ToUniversalTime();
 
         /// <summary>
-        /// Seconds of frames run so far plus the wall time spent running them, so that long work
-        /// inside one frame counts as it does in Unity.
+        /// Real seconds since the program started, as in Unity (the wall clock, not the frames' clock).
         /// </summary>
-        public static float realtimeSinceStartup { get { return sUnscaledTime + (float)sWallClock.Elapsed.TotalSeconds; } }
+        public static float realtimeSinceStartup { get { return (float)(DateTime.UtcNow - sProcessStart).TotalSeconds; } }
 
         internal static void BeginFrame(float seconds)
         {
