@@ -11,14 +11,6 @@ public class DebugTests
 {
     private const string cBoot = "wait 3\ntap 667 500\nwait 1\n";
 
-    /// <summary>
-    /// The listings of the script's screen commands, in order.
-    /// </summary>
-    private static string[] Screens(string output)
-    {
-        return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
-    }
-
     [Fact]
     public void BugReportIsZippedAndItsNameIsSavedAndReadBackNextStart()
     {
@@ -31,7 +23,7 @@ public class DebugTests
             string output = HostRun.Run(cBoot + "key F11\nwait 1\ntap 600 590\n" + erase + "text Ann\n"
                 + "touch 600 300\nwait 1\ntext It broke\nscreen\nkey Return\nwait 0.5\ntap 667 50\nwait 1\nquit\n", dataDir);
 
-            Assert.Contains("label \"It broke\"", Screens(output)[0]);
+            Assert.Contains("label \"It broke\"", HostRun.Screens(output)[1]);
             Assert.Contains("From: Ann", output);
             Assert.Contains("OpenURL: http://example.com", output);
             string zip = Directory.GetFiles(dataDir, "BugReport-*.zip").Single();
@@ -58,7 +50,7 @@ public class DebugTests
             output = HostRun.Run(cBoot + "key F10\nwait 0.5\nkey F11\nwait 1\nscreen\nquit\n", dataDir);
 
             Assert.Contains("does not match its hash", output);
-            Assert.Contains("label \"Bob\"", Screens(output)[0]);
+            Assert.Contains("label \"Bob\"", HostRun.Screens(output)[1]);
             byte[] jpg = File.ReadAllBytes(Directory.GetFiles(dataDir, "Screenshot *.jpg").Single());
             Assert.True(jpg[0] == 0xFF && jpg[1] == 0xD8);
         }
@@ -101,13 +93,13 @@ public class DebugTests
             File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Load Default\n");
 
             // The console's command line; its Saves button; in the save slots, New save, then Normal.
-            string[] screens = Screens(HostRun.Run("wait 5\ntap 400 550\ntext ChangeCharacter Nobody\nkey Return\nwait 0.5\nscreen\n"
+            string[] screens = HostRun.Screens(HostRun.Run("wait 5\ntap 400 550\ntext ChangeCharacter Nobody\nkey Return\nwait 0.5\nscreen\n"
                 + "tap 872 710\nwait 1\ntap 667 555\nwait 1\ntap 815 200\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\nquit\n", dataDir));
 
-            Assert.Contains("label \"Invalid character name.\"", screens[0]);
-            Assert.Contains("PageSaveSlots.SaveSlot_0", screens[1]);
-            Assert.DoesNotContain("PanelConsole", screens[1]);
-            Assert.DoesNotContain("PageSaveSlots", screens[2]);
+            Assert.Contains("label \"Invalid character name.\"", screens[1]);
+            Assert.Contains("PageSaveSlots.SaveSlot_0", screens[2]);
+            Assert.DoesNotContain("PanelConsole", screens[2]);
+            Assert.DoesNotContain("PageSaveSlots", screens[3]);
             Assert.Contains("<Command Name=\"ChangeCharacter Nobody\" />", File.ReadAllText(Path.Combine(dataDir, "PlayerData_Online.xml")));
         }
         finally
@@ -148,14 +140,14 @@ public class DebugTests
 
             // OK on the old-saves dialog; then Options, Reset save, and Return in its Yes/No dialog; again,
             // and the back key (Escape) presses its No.
-            string[] screens = Screens(HostRun.Run("wait 3\nscreen\ntap 667 200\nwait 1\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n"
+            string[] screens = HostRun.Screens(HostRun.Run("wait 3\nscreen\ntap 667 200\nwait 1\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n"
                 + "tap 667 137\nwait 1\nscreen\nkey Return\nwait 1\nscreen\ntap 667 137\nwait 1\nkey Escape\nwait 1\nscreen\nquit\n", dataDir));
 
-            Assert.Contains("label \"Old saves\"", screens[0]);
-            Assert.DoesNotContain("Old saves", screens[1]);
-            Assert.Contains("button Button0 \"No\"", screens[1]);
-            Assert.DoesNotContain("button Button0", screens[2]);
+            Assert.Contains("label \"Old saves\"", screens[1]);
+            Assert.DoesNotContain("Old saves", screens[2]);
+            Assert.Contains("button Button0 \"No\"", screens[2]);
             Assert.DoesNotContain("button Button0", screens[3]);
+            Assert.DoesNotContain("button Button0", screens[4]);
         }
         finally
         {

@@ -49,4 +49,13 @@ public static class HostRun
         }
         return output;
     }
+
+    /// <summary>
+    /// The output cut at each `screen` command: [0] is what was printed before the first listing,
+    /// [i] the i-th listing with what was printed after it.
+    /// </summary>
+    public static string[] Screens(string output)
+    {
+        return output.Split(new[] { "> screen" }, StringSplitOptions.None);
+    }
 }

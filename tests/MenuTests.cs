@@ -16,14 +16,6 @@ public class MenuTests
     /// </summary>
     private const string cOpenOptions = "wait 3\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n";
 
-    /// <summary>
-    /// What each `screen` of the run listed, with what was printed after it, in order.
-    /// </summary>
-    private static string[] Screens(string output)
-    {
-        return output.Split(new[] { "> screen" }, StringSplitOptions.None);
-    }
-
     [Fact]
     public void BootSignsInAndLogsTheVersionThenTheMainMenuPlaysItsMusicOpensTheShowOptionsAndStart()
     {
@@ -31,7 +23,7 @@ public class MenuTests
         // takes taps while off).
         string output = HostRun.Run("wait 3\ntap 667 500\nwait 1\ntap 140 660\ntap 1254 670\nscreen\ntap 16 16\nwait 1\n" +
             "tap 200 205\nwait 1\nscreen\nquit\n");
-        string[] screens = Screens(output);
+        string[] screens = HostRun.Screens(output);
 
         Assert.Contains("Version: 1.0.0 (1) -- release BUILD_FINAL (1)", output);
         Assert.Contains("Social login succeeded!", output);
@@ -48,7 +40,7 @@ public class MenuTests
     {
         string output = HostRun.Run(cOpenOptions + "tap 667 577\ntap 667 489\ntap 667 401\nwait 1\nscreen\n" +
             "key Escape\nwait 1\nscreen\ntap 667 401\nwait 1\ntap 915 627\ntap 305 627\nwait 1\nscreen\nquit\n");
-        string[] screens = Screens(output);
+        string[] screens = HostRun.Screens(output);
 
         Assert.Contains("Social: show achievements", screens[0]);
         Assert.Contains("Social: show leaderboards", screens[0]);
@@ -65,7 +57,7 @@ public class MenuTests
     {
         string dataDir = HostRun.NewDataDir();
         string first = HostRun.Run(cOpenOptions + "tap 667 313\ntap 667 225\nscreen\npause\nresume\nquit\n", dataDir);
-        string[] second = Screens(HostRun.Run(cOpenOptions + "screen\ntap 667 313\ntap 667 225\nscreen\nquit\n", dataDir));
+        string[] second = HostRun.Screens(HostRun.Run(cOpenOptions + "screen\ntap 667 313\ntap 667 225\nscreen\nquit\n", dataDir));
         Directory.Delete(dataDir, true);
 
         Assert.Contains("\"Sound: off\"", first);

@@ -21,13 +21,6 @@ public class PlayTests
     private const string cFindTheGem = "tap 373 562\nwait 2\ntap 939 366\nwait 3\ntap 939 366\nwait 1\n" +
         "tap 560 469\nwait 2\ntap 748 562\nwait 12\n" + cLeaveHall + "tap 935 375\nwait 5\ntap 560 375\nwait 5\n";
 
-    /// <summary>
-    /// What each `screen` of the run listed, with what was printed after it, in order.
-    /// </summary>
-    private static string[] Screens(string output)
-    {
-        return output.Split(new[] { "> screen" }, StringSplitOptions.None);
-    }
 
     /// <summary>
     /// The saved player states (the SavedState element of the profile's player data), as XML text.
@@ -82,7 +75,7 @@ public class PlayTests
             "tap 1139 139\nwait 1\nscreen\ntap 1278 318\nwait 1\nscreen\n" +
             "tap 1278 206\nwait 1\ntap 803 483\nwait 0.5\ntap 803 483\nwait 1\ntap 1174 206\nwait 1\nscreen\n" +
             cLeaveHall + "quit\n", dataDir);
-        string[] screens = Screens(output);
+        string[] screens = HostRun.Screens(output);
 
         Assert.Contains("label \"Runner\"", screens[1]);
         Assert.Contains("ChangeCharButton \"\" (1230,158)-(1326,254) Button001.png Robin_Icon_Head.png", screens[2]);
@@ -103,7 +96,7 @@ public class PlayTests
             "tap 1178 422\nwait 1\ntap 147 133\nwait 0.5\nscreen\ntap 518 692\nwait 0.5\nscreen\ntap 816 692\nwait 0.5\nscreen\n" +
             "tap 1114 692\nwait 0.5\nscreen\ntap 1139 139\nwait 1\nscreen\n" +
             "tap 185 375\nwait 5\ntap 185 375\nwait 5\ntap 373 562\nwait 3\nscreen\ntap 939 366\nwait 6\n" + cLeaveHall + "quit\n", dataDir);
-        string[] screens = Screens(output);
+        string[] screens = HostRun.Screens(output);
 
         Assert.Contains("label \"100%\"", screens[1]);
         Assert.Contains("label \"100% complete\"", screens[1]);
@@ -126,7 +119,7 @@ public class PlayTests
         // In the Store, the map button; a drag on the map; Close (bottom right).
         string output = HostRun.Run(cStartNormalGame + cLeaveHall + "tap 1278 422\nwait 1\nscreen\n" +
             "press 600 400\nmove 650 420\nmove 700 440\nrelease 700 440\nwait 1\ntap 1206 64\nwait 1\nscreen\nquit\n");
-        string[] screens = Screens(output);
+        string[] screens = HostRun.Screens(output);
 
         Assert.Contains("button PageWorldMap.CloseButton \"Close\"", screens[1]);
         Assert.Contains("sprite Default,Room_0", screens[1]);
@@ -146,7 +139,7 @@ public class PlayTests
         string dataDir = HostRun.NewDataDir();
         string output = HostRun.Run(cStartNormalGame + "tap 560 281\nwait 2\nkey Escape\nwait 1\nscreen\ntap 300 600\nwait 1\nscreen\n" +
             "tap 1278 694\nwait 1\ntap 667 577\nwait 1\ntap 815 199\nwait 2\nscreen\n" + cStartNormalGame + cLeaveHall + "quit\n", dataDir);
-        string[] screens = Screens(output);
+        string[] screens = HostRun.Screens(output);
 
         Assert.Contains("label \"Paused\"", screens[1]);
         Assert.DoesNotContain("Paused", screens[2]);

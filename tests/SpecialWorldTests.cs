@@ -14,7 +14,7 @@ public class SpecialWorldTests
     private const string cTapDialogueDone = "tap 939 366\n";
 
     /// <summary>
-    /// Runs the script after the startup command, and gives the listings of its screen commands in order.
+    /// Runs the script after the startup command, and gives its output cut at each screen command (HostRun.Screens).
     /// </summary>
     private static string[] RunScreens(string startupCommand, string script, Action<string> prepare = null)
     {
@@ -27,7 +27,7 @@ public class SpecialWorldTests
                 prepare(dataDir);
             }
             string output = HostRun.Run(cCloseConsole + script + "quit\n", dataDir);
-            return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+            return HostRun.Screens(output);
         }
         finally
         {
@@ -43,9 +43,9 @@ public class SpecialWorldTests
         // van follows a second later, revving.
         string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\ntap 667 150\nwait 1.3\nscreen\n");
 
-        Assert.Contains("label \"The van\"", screens[0]);
-        Assert.DoesNotContain("sound Rev", screens[0]);
-        Assert.Contains("sound Rev", screens[1]);
+        Assert.Contains("label \"The van\"", screens[1]);
+        Assert.DoesNotContain("sound Rev", screens[1]);
+        Assert.Contains("sound Rev", screens[2]);
     }
 
     [Fact]
@@ -55,14 +55,14 @@ public class SpecialWorldTests
             "wait 1\nscreen\nwait 1.5\nscreen\nwait 4\nscreen\n" + cTapDialogueDone + "wait 2.5\nscreen\n");
 
         const string line = "label \"That van won't chase anyone again. Let's watch it once more.\"";
-        Assert.DoesNotContain(line, screens[0]);
-        Assert.Contains(line, screens[1]);
-        // Its Time (3 s) is over, but the dialogue is still open: no transition yet.
+        Assert.DoesNotContain(line, screens[1]);
         Assert.Contains(line, screens[2]);
-        Assert.DoesNotContain("PageTheaterWorld.CloseButton", screens[2]);
+        // Its Time (3 s) is over, but the dialogue is still open: no transition yet.
+        Assert.Contains(line, screens[3]);
+        Assert.DoesNotContain("PageTheaterWorld.CloseButton", screens[3]);
         // Closed: it leads to the theater.
-        Assert.DoesNotContain(line, screens[3]);
-        Assert.Contains("button PageTheaterWorld.CloseButton", screens[3]);
+        Assert.DoesNotContain(line, screens[4]);
+        Assert.Contains("button PageTheaterWorld.CloseButton", screens[4]);
     }
 
     [Fact]
@@ -75,9 +75,9 @@ public class SpecialWorldTests
         string[] screens = RunScreens("Load Cinematic",
             "wait 4\n" + cTapDialogueDone + "wait 2\nscreen\ntap 1238 654\nwait 0.3\nscreen\nwait 5\nscreen\n", saveInVanChase);
 
-        Assert.Contains("button PageTheaterWorld.CloseButton", screens[0]);
-        Assert.Contains("sound CinematicTheme volume 0" + Environment.NewLine, screens[0]);
-        Assert.Contains("sound CinematicTheme volume 0.2", screens[1]);
-        Assert.Contains("label \"The van\"", screens[2]);
+        Assert.Contains("button PageTheaterWorld.CloseButton", screens[1]);
+        Assert.Contains("sound CinematicTheme volume 0" + Environment.NewLine, screens[1]);
+        Assert.Contains("sound CinematicTheme volume 0.2", screens[2]);
+        Assert.Contains("label \"The van\"", screens[3]);
     }
 }
