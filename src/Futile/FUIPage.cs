@@ -6,7 +6,7 @@ using UnityEngine;
 /// transition of its style, tweened over time (GoKit); the out transition ends by taking the page off
 /// the HUD. Without DoTransition both are immediate. While on stage its HandleUpdate runs each frame.
 /// </summary>
-public partial class FUIPage : FNode
+public class FUIPage : FNode
 {
     public enum TransitionStyles
     {
@@ -201,13 +201,11 @@ public partial class FUIPage : FNode
     {
         TransitionOutInProgress = false;
         ShowDialog(mTransitionDialog);
-        RemoveFromHud();
+        if (FApp.HUD != null)
+        {
+            FApp.HUD.RemovePage(this);
+        }
     }
-
-    /// <summary>
-    /// Takes the page off the HUD's page stack (FUIPageHud.cs, built with the HUD).
-    /// </summary>
-    partial void RemoveFromHud();
 
     public virtual void StopAllTransitions()
     {
