@@ -85,7 +85,7 @@ public class CoreTests
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), read.GetChildValue("When", DateTime.MinValue, DateTimeKind.Utc));
             Assert.Equal(0, badHashes);
 
-            File.WriteAllText(path, loaded.DataAsUTF8String.Replace("0.5", "1"));
+            new FSaveFile(path, true, false, false, true, true).Save(loaded.DataAsUTF8String.Replace("0.5", "1"));
             loaded.Load();
             Assert.Equal(1, badHashes);
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Xml;
 using Xunit;
 
 // The debug, report and caller-facing jobs through the start (host/), each run in its own process with its
@@ -33,14 +34,18 @@ public class DebugTests
                 Assert.Contains("Legend.txt", names);
                 Assert.Contains(names, n => n.StartsWith("Screenshot ") && n.EndsWith(".jpg"));
                 Assert.Contains(names, n => n.StartsWith("PlayerData_export"));
+                // The export is plain XML; the saves themselves are compressed and encrypted.
+                XmlDocument export = new XmlDocument();
+                export.Load(archive.Entries.First(e => e.Name.StartsWith("PlayerData_export")).Open());
+                Assert.Equal("LegendSave", export.DocumentElement.Name);
             }
-            Assert.Contains("Active=\"Online\"", File.ReadAllText(Path.Combine(dataDir, "PlayerProfiles.xml")));
+            Assert.Throws<XmlException>(() => new XmlDocument().Load(Path.Combine(dataDir, "PlayerData_Online.xml")));
+            Assert.Contains("Active=\"Online\"", HostRun.ReadSave(dataDir, "PlayerProfiles.xml"));
 
             // The save edited outside the game: its hash no longer matches, and it is still read.
-            string savePath = Path.Combine(dataDir, "PlayerData_Online.xml");
-            string save = File.ReadAllText(savePath);
+            string save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
             Assert.Contains("<BugReportName>Ann</BugReportName>", save);
-            File.WriteAllText(savePath, save.Replace(">Ann<", ">Bob<"));
+            HostRun.WriteSave(dataDir, "PlayerData_Online.xml", save.Replace(">Ann<", ">Bob<"));
             foreach (string shot in Directory.GetFiles(dataDir, "Screenshot *"))
             {
                 File.Delete(shot);
@@ -100,7 +105,7 @@ public class DebugTests
             Assert.Contains("PageSaveSlots.SaveSlot_0", screens[2]);
             Assert.DoesNotContain("PanelConsole", screens[2]);
             Assert.DoesNotContain("PageSaveSlots", screens[3]);
-            Assert.Contains("<Command Name=\"ChangeCharacter Nobody\" />", File.ReadAllText(Path.Combine(dataDir, "PlayerData_Online.xml")));
+            Assert.Contains("<Command Name=\"ChangeCharacter Nobody\" />", HostRun.ReadSave(dataDir, "PlayerData_Online.xml"));
         }
         finally
         {
@@ -115,7 +120,7 @@ public class DebugTests
         string dataDir = HostRun.NewDataDir();
         try
         {
-            File.WriteAllText(Path.Combine(dataDir, "PlayerData_Online.xml"), "<LegendSave Version=\"18\"><SavedState>not a saved state</SavedState></LegendSave>");
+            HostRun.WriteSave(dataDir, "PlayerData_Online.xml", "<LegendSave Version=\"18\"><SavedState>not a saved state</SavedState></LegendSave>");
 
             string output = HostRun.Run("wait 3\nscreen\nquit\n", dataDir);
 
@@ -134,7 +139,7 @@ public class DebugTests
         string dataDir = HostRun.NewDataDir();
         try
         {
-            File.WriteAllText(Path.Combine(dataDir, "PlayerData_Online.xml"), "<LegendSave Version=\"18\"><SavedState>"
+            HostRun.WriteSave(dataDir, "PlayerData_Online.xml", "<LegendSave Version=\"18\"><SavedState>"
                 + "&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState&gt;&lt;SaveVersion&gt;5&lt;/SaveVersion&gt;&lt;/FPlayerState&gt;&lt;/ArrayOfFPlayerState&gt;"
                 + "</SavedState></LegendSave>");
 

@@ -58,4 +58,22 @@ public static class HostRun
     {
         return output.Split(new[] { "> screen" }, StringSplitOptions.None);
     }
+
+    /// <summary>
+    /// A save file of the data folder as the game reads it (compressed and encrypted), or null when missing.
+    /// </summary>
+    public static string ReadSave(string dataDir, string name)
+    {
+        FSaveFile save = new FSaveFile(Path.Combine(dataDir, name), true, false, false, true, true);
+        save.Load();
+        return save.DataAsUTF8String;
+    }
+
+    /// <summary>
+    /// Writes a save file into the data folder as the game writes it, leaving its hash file as it is.
+    /// </summary>
+    public static void WriteSave(string dataDir, string name, string text)
+    {
+        new FSaveFile(Path.Combine(dataDir, name), true, false, false, true, true).Save(text);
+    }
 }

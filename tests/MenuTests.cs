@@ -76,13 +76,13 @@ public class MenuTests
     public void ResetSaveKeepsTheSaveOnNoAndWipesItOnYes()
     {
         string dataDir = HostRun.NewDataDir();
-        string save = Path.Combine(dataDir, "PlayerData_Online.xml");
-        File.WriteAllText(save, "<LegendSave Version='18'><SavedState>&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState/&gt;&lt;/ArrayOfFPlayerState&gt;</SavedState></LegendSave>");
+        string save = "PlayerData_Online.xml";
+        HostRun.WriteSave(dataDir, save, "<LegendSave Version='18'><SavedState>&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState/&gt;&lt;/ArrayOfFPlayerState&gt;</SavedState></LegendSave>");
 
         HostRun.Run(cOpenOptions + "tap 667 137\nwait 1\nscreen\ntap 519 199\nwait 1\npause\nquit\n", dataDir);
-        string afterNo = File.ReadAllText(save);
+        string afterNo = HostRun.ReadSave(dataDir, save);
         string output = HostRun.Run(cOpenOptions + "tap 667 137\nwait 1\nscreen\ntap 815 199\nwait 1\npause\nquit\n", dataDir);
-        string afterYes = File.ReadAllText(save);
+        string afterYes = HostRun.ReadSave(dataDir, save);
         Directory.Delete(dataDir, true);
 
         Assert.Contains("label \"Delete this save and start again? This cannot be undone.\"", output);

@@ -27,7 +27,7 @@ public class PlayTests
     /// </summary>
     private static string SavedState(string dataDir)
     {
-        string save = File.ReadAllText(Path.Combine(dataDir, "PlayerData_Online.xml"));
+        string save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
         int start = save.IndexOf("<SavedState>") + "<SavedState>".Length;
         return WebUtility.HtmlDecode(save.Substring(start, save.IndexOf("</SavedState>") - start));
     }

@@ -69,7 +69,7 @@ public class SpecialWorldTests
     public void TheaterMutesTheMusicWhileTheClipPlaysAndItsCloseButtonGoesBackToTheSavedWorld()
     {
         // A save whose world is the van chase, as winning it leaves; the cinematic leads to the theater.
-        Action<string> saveInVanChase = dataDir => File.WriteAllText(Path.Combine(dataDir, "PlayerData_Online.xml"),
+        Action<string> saveInVanChase = dataDir => HostRun.WriteSave(dataDir, "PlayerData_Online.xml",
             "<LegendSave Version=\"18\"><SavedState>&lt;ArrayOfFPlayerState&gt;&lt;FPlayerState&gt;&lt;SaveVersion&gt;6&lt;/SaveVersion&gt;"
             + "&lt;CurrentWorld&gt;VanChase&lt;/CurrentWorld&gt;&lt;/FPlayerState&gt;&lt;/ArrayOfFPlayerState&gt;</SavedState></LegendSave>");
         string[] screens = RunScreens("Load Cinematic",

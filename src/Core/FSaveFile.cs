@@ -1,10 +1,13 @@
-// Save files: plain UTF-8 XML text at the given path, taken under the persistent data folder
-// unless it is rooted. With hash, a file name.sha1 beside it holds the SHA-1 of the text (40 hex
-// digits); with backup, the previous file is kept as name.bak; with atomic, the text is written to
-// name.tmp first and then moved over the file. The compress and encrypt flags are accepted and the
-// text is stored as it stands, so the files stay readable.
+// Save files: UTF-8 XML text at the given path, taken under the persistent data folder unless it
+// is rooted. With compress, the text is stored gzip-compressed; with encrypt, the stored bytes are
+// encrypted with AES (CBC) under the key kept here, the random IV written before them; without
+// either the file is the plain text. With hash, a file name.sha1 beside it holds the SHA-1 of the
+// text (40 hex digits); with backup, the previous file is kept as name.bak; with atomic, the file
+// is written to name.tmp first and then moved over the file.
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 
@@ -14,7 +17,11 @@ using System.Xml;
 /// </summary>
 public class FSaveFile
 {
+    protected static readonly byte[] sKey = Encoding.ASCII.GetBytes("FSaveFile-AES-256-key-of-core-01");
+
     protected string mPath;
+    protected bool mCompress;
+    protected bool mEncrypt;
     protected bool mHash;
     protected bool mBackup;
     protected bool mAtomic;
@@ -28,6 +35,8 @@ public class FSaveFile
     public FSaveFile(string filename, bool compress, bool hash, bool backup = false, bool encrypt = false, bool atomic = false)
     {
         mPath = Path.IsPathRooted(filename) ? filename : Path.Combine(FUtil.PersistentDataPath, filename);
+        mCompress = compress;
+        mEncrypt = encrypt;
         mHash = hash;
         mBackup = backup;
         mAtomic = atomic;
@@ -47,7 +56,8 @@ public class FSaveFile
     }
 
     /// <summary>
-    /// Reads the file; raises BadHashEvent when a hash is kept and the text does not match it.
+    /// Reads the file, decrypting and decompressing it as its flags say; raises BadHashEvent when a
+    /// hash is kept and the text does not match it.
     /// </summary>
     public void Load()
     {
@@ -56,7 +66,27 @@ public class FSaveFile
         {
             return;
         }
-        mData = File.ReadAllText(mPath, Encoding.UTF8);
+        byte[] bytes = File.ReadAllBytes(mPath);
+        if (mEncrypt)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = sKey;
+                bytes = aes.DecryptCbc(new ReadOnlySpan<byte>(bytes, 16, bytes.Length - 16), new ReadOnlySpan<byte>(bytes, 0, 16));
+            }
+        }
+        if (mCompress)
+        {
+            using (MemoryStream output = new MemoryStream())
+            {
+                using (GZipStream gzip = new GZipStream(new MemoryStream(bytes), CompressionMode.Decompress))
+                {
+                    gzip.CopyTo(output);
+                }
+                bytes = output.ToArray();
+            }
+        }
+        mData = Encoding.UTF8.GetString(bytes);
         if (mHash && File.Exists(HashPath) && File.ReadAllText(HashPath).Trim() != FCoreUtil.SHA1HashToString(mData))
         {
             FLog.Warning("Save file does not match its hash: " + mPath);
@@ -74,6 +104,26 @@ public class FSaveFile
 
     public void Save(string data)
     {
+        byte[] bytes = new UTF8Encoding(false).GetBytes(data);
+        if (mCompress)
+        {
+            using (MemoryStream output = new MemoryStream())
+            {
+                using (GZipStream gzip = new GZipStream(output, CompressionLevel.Optimal, true))
+                {
+                    gzip.Write(bytes, 0, bytes.Length);
+                }
+                bytes = output.ToArray();
+            }
+        }
+        if (mEncrypt)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = sKey;
+                bytes = FCoreUtil.Concat(aes.IV, aes.EncryptCbc(bytes, aes.IV));
+            }
+        }
         Directory.CreateDirectory(Path.GetDirectoryName(mPath));
         if (mBackup && File.Exists(mPath))
         {
@@ -82,7 +132,7 @@ public class FSaveFile
         if (mAtomic)
         {
             string tempPath = mPath + ".tmp";
-            File.WriteAllText(tempPath, data, new UTF8Encoding(false));
+            File.WriteAllBytes(tempPath, bytes);
             if (File.Exists(mPath))
             {
                 File.Delete(mPath);
@@ -91,7 +141,7 @@ public class FSaveFile
         }
         else
         {
-            File.WriteAllText(mPath, data, new UTF8Encoding(false));
+            File.WriteAllBytes(mPath, bytes);
         }
         if (mHash)
         {
