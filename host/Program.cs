@@ -18,8 +18,10 @@ using Object = UnityEngine.Object;
 ///                                                  rectangles and sprites, the world's sprites (room pictures, the
 ///                                                  world map), the sounds playing and their volumes
 ///   pause | resume                                 the program goes to the background, or comes back
+///   url URL                                        a link opens the game: HandleCustomURL to zPluginRelay, as the phone does
 ///   quit
 /// Blank lines and lines starting with '#' are skipped. The game's log goes to standard output.
+/// With the argument --item-grant it runs only the item grant stand-in (stubs/ItemGrant) until Enter.
 /// </summary>
 public static class Program
 {
@@ -37,6 +39,15 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "--item-grant")
+        {
+            using (ItemGrantServer server = new ItemGrantServer())
+            {
+                Console.WriteLine("Item grant stand-in: ItemGrantAddress=" + server.Address + " (Enter stops it)");
+                Console.ReadLine();
+            }
+            return 0;
+        }
         CreateScene();
 
         TextReader input = (args.Length > 0) ? File.OpenText(args[0]) : Console.In;
@@ -140,10 +151,22 @@ public static class Program
                 EngineHost.SetPaused(words[0] == "pause");
                 RunFrames(1);
                 break;
+            case "url":
+                GameObject relay = GameObject.Find("zPluginRelay");
+                if (relay == null)
+                {
+                    Console.WriteLine("SendMessage: object zPluginRelay not found");
+                }
+                else
+                {
+                    relay.SendMessage("HandleCustomURL", words[1]);
+                }
+                RunFrames(1);
+                break;
             case "quit":
                 return false;
             default:
-                Console.WriteLine("Unknown command: " + words[0] + " (tap, touch, press, move, release, key, text, wait, screen, pause, resume, quit)");
+                Console.WriteLine("Unknown command: " + words[0] + " (tap, touch, press, move, release, key, text, wait, screen, pause, resume, url, quit)");
                 break;
         }
         return true;

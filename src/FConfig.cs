@@ -49,6 +49,10 @@ public class FConfig : FConfigCore
     public static string BugReportEmail = "playtest@studio.example";
     public static string BugReportBCC = "bugtracker@mail.example";
     public static string HackyMetaAddress = "http://meta.example:8080/";
+    /// <summary>
+    /// The start of the item grant server's address; an item link adds "?id=...&app=...&r=..." to it.
+    /// </summary>
+    public static string ItemGrantAddress = "https://items.dordelin.com/grant/";
     public static int GameServerPort = 4895;
     public static bool Pregame3DTest = true;
     public static int CommandQueueLimit = -1;

@@ -129,7 +129,7 @@ where sig = SHA1( token salt + id_in_database + client supplied random + sequenc
 				FApp.TrackEvent("ItemsURL");
 
 				string random = FCoreUtil.SHA1HashToString(NonceInt().ToString() + FApp.PlayerData.PlayerGuid);
-				string itemurl = "https://items.dordelin.com/grant/?id=" + itemID + "&app=Legend&r=" + random;
+				string itemurl = FConfig.ItemGrantAddress + "?id=" + itemID + "&app=Legend&r=" + random;
 				FLog.UnityLog("item url: " + itemurl, null);
 				try {
 					HTTP.Request request = new HTTP.Request("GET", itemurl);
