@@ -1124,11 +1124,9 @@ public class FPlayerStats : IRequirementManager<FPlayerStats>
             return;
         }
         mSavedPlayerStates.RemoveAt(slot);
-        // After removal, the state at the current slot index is replaced with a fresh one, and
-        // play moves to slot 0.
+        // After removal the other slots are left as they were, and play moves to slot 0.
         if (mSavedPlayerStates.Count > 0)
         {
-            WipePlayerState();
             SwitchSaveSlot(0);
         }
         else
