@@ -639,6 +639,11 @@ public class FWorldVanChase : FWorld
 		{
 			return false;
 		}
+		// A press (not forced) starts a new drag; its release after a hold comes forced.
+		if (!force)
+		{
+			mSwitchedThisDrag = false;
+		}
 		if (mSwitchedThisDrag)
 		{
 			return false;
@@ -676,9 +681,6 @@ public class FWorldVanChase : FWorld
 			mVanContestant.LastLaneCheck = Gametime;
 			mTimeBetweenLaneChecks = 1f;
 		}
-		// SwitchLanes sets this flag for the player; it is cleared here so the next tap is not
-		// rejected.
-		mSwitchedThisDrag = false;
 		return false;
 	}
 

@@ -40,12 +40,14 @@ public class SpecialWorldTests
     {
         // The intro ends about 3 s in (the boss bar shows the van); the first obstacles come a second
         // later and reach no one before 3 s more. A tap below the player moves it one lane down; the
-        // van follows a second later, revving.
-        string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\ntap 667 150\nwait 1.3\nscreen\n");
+        // van follows a second later, revving. One tap moves one lane: a second tap below still finds a
+        // lane to move to, and the van revs again.
+        string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\ntap 667 150\nwait 1.3\nscreen\ntouch 667 150\nwait 1.3\nscreen\n");
 
         Assert.Contains("label \"The van\"", screens[1]);
         Assert.DoesNotContain("sound Rev", screens[1]);
         Assert.Contains("sound Rev", screens[2]);
+        Assert.Contains("sound Rev", screens[3]);
     }
 
     [Fact]
