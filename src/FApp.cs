@@ -1265,8 +1265,17 @@ public class FApp
 		}
 	}
 
+	/// <summary>
+	/// A crash report left by the last run is sent once, as a crash report, then taken away.
+	/// </summary>
 	public static void CheckForCrashReport()
 	{
+		string crashReportFileName = GetCrashReportFileName();
+		if (File.Exists(crashReportFileName))
+		{
+			SendAssertExceptionReport(File.ReadAllText(crashReportFileName), string.Empty, true);
+			File.Delete(crashReportFileName);
+		}
 	}
 
     /// <summary>
