@@ -184,4 +184,53 @@ public class DebugTests
             Directory.Delete(dataDir, true);
         }
     }
+
+    // Issue 14: the save slots' delete and the crash report at the next start.
+    [Fact]
+    public void DeletingOneOfTwoSaveSlotsKeepsTheOthersSavedProgress()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Load Default\n");
+
+            // Saves, New save, Classic; going to the background saves the play so far into it. Then New
+            // save, Normal, and the Normal slot's delete, Yes.
+            string[] screens = HostRun.Screens(HostRun.Run("wait 5\ntap 872 710\nwait 1\ntap 667 555\nwait 1\ntap 519 200\nwait 1\n"
+                + "pause\nresume\ntap 667 439\nwait 1\ntap 815 200\nwait 1\ntap 877 439\nwait 1\ntap 815 200\nwait 1\nscreen\nquit\n", dataDir));
+
+            Assert.Contains("SaveSlot_00 \"Classic", screens[1]);
+            Assert.DoesNotContain("0:00:00", screens[1]);
+            Assert.DoesNotContain("SaveSlot_1", screens[1]);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void ACrashReportIsZippedAtTheNextStartAndNotAgain()
+    {
+        // The theater loaded from the console crashes when its clip ends (README, Known limits).
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Load Theater\n");
+            HostRun.Run("wait 6\nquit\n", dataDir);
+            Assert.True(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
+            File.Delete(Path.Combine(dataDir, "UserCommands.txt"));
+
+            HostRun.Run("wait 3\nquit\n", dataDir);
+            Assert.Single(Directory.GetFiles(dataDir, "CrashReport-*.zip"));
+            Assert.False(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
+
+            HostRun.Run("wait 3\nquit\n", dataDir);
+            Assert.Single(Directory.GetFiles(dataDir, "CrashReport-*.zip"));
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
 }
