@@ -12,7 +12,7 @@ public class FUnitAISciencePool : FUnitAIBase
         // Always knocks back with force 1, but deals no damage at 1 HP, so the pool can never kill
         // the player.
         var damage = unit.HP > 1 ? 1 : 0;
-        unit.OnAttacked(this.mOwner, 1, normal, damage, true);
+        unit.OnAttacked(this.mOwner, damage, normal, 1, true);
     }
 
     protected Vector2 GetNormalInDirToPoint(Vector2 pos)
