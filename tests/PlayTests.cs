@@ -9,10 +9,10 @@ public class PlayTests
 {
     // From the main menu to the world: the tap skips the intro, then Start (it blinks, and takes taps while
     // off) and Normal.
-    private const string cStartNormalGame = "wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n";
+    internal const string cStartNormalGame = "wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n";
 
     // The door at (8,3): the player opens it and walks into the Store (Room_1), which autosaves.
-    private const string cLeaveHall = "tap 935 375\nwait 4\n";
+    internal const string cLeaveHall = "tap 935 375\nwait 4\n";
 
     // The keeper at (2,5) talks; Next, then Done at (939,366) after the second line, which grants the quest.
     // The crate at (4,4) is pushed east. The chest at (6,5) gives a key card and two coins, each shown off
