@@ -76,15 +76,15 @@ public class FUnitAIPlayer : FUnitAIBase
     }
 
     /// <summary>
-    /// The topmost living unit on the tile, other than the player, that carries a work tag; null
-    /// when there is none, so the tap goes to the ground.
+    /// The topmost living, interactable unit on the tile, other than the player, that carries a work
+    /// tag; null when there is none, so the tap goes to the ground (e.g. an opened bear trap).
     /// </summary>
     protected FUnit GetWorkTarget(FTile tile)
     {
         for (int i = tile.Units.Count - 1; i >= 0; i--)
         {
             FUnit unit = tile.Units[i];
-            if (unit == mOwner || !unit.AliveAndWell)
+            if (unit == mOwner || !unit.AliveAndWell || !unit.Interactable)
             {
                 continue;
             }

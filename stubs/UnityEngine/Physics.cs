@@ -489,7 +489,10 @@ namespace UnityEngine
                     hits.Add(hit);
                 }
             }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            // Colliders the circle already overlaps at the start all lie at distance 0: the deepest
+            // overlap comes first (a melee hit's target before the wall behind it).
+            hits.Sort((a, b) => a.distance != b.distance ? a.distance.CompareTo(b.distance)
+                : DistanceTo(a.collider, origin, radius).CompareTo(DistanceTo(b.collider, origin, radius)));
             return hits.ToArray();
         }
 
