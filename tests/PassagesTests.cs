@@ -47,7 +47,7 @@ public class PassagesTests
         string dataDir = HostRun.NewDataDir();
         string output = HostRun.Run("wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n" +
             "tap 935 375\nwait 4\ntap 278 187\nwait 3\nscreen\ntap 278 563\nwait 4\ntap 184 375\nwait 4\nquit\n", dataDir);
-        string save = File.ReadAllText(Path.Combine(dataDir, "PlayerData_Online.xml"));
+        string save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
         Directory.Delete(dataDir, true);
 
         Assert.Contains("label \"Gate\"", HostRun.Screens(output)[1]);
