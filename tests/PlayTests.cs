@@ -67,13 +67,13 @@ public class PlayTests
     [Fact]
     public void ThePickerTheCycleAndTheWeaponButtonSwitchCharacters()
     {
-        // The head button opens the picker: Robin (667,483), then Select. The cycle button swaps back to
-        // Hopper. In the picker again, Mike (803,483) pressed twice closes it; his weapon button puts him
+        // The head button opens the picker: Robin (599,483), then Select. The cycle button swaps back to
+        // Hopper. In the picker again, Mike (735,483) pressed twice closes it; his weapon button puts him
         // on his bike.
         string dataDir = HostRun.NewDataDir();
-        string output = HostRun.Run(cStartNormalGame + "tap 1278 206\nwait 1\ntap 667 483\nwait 0.5\nscreen\n" +
+        string output = HostRun.Run(cStartNormalGame + "tap 1278 206\nwait 1\ntap 599 483\nwait 0.5\nscreen\n" +
             "tap 1139 139\nwait 1\nscreen\ntap 1278 318\nwait 1\nscreen\n" +
-            "tap 1278 206\nwait 1\ntap 803 483\nwait 0.5\ntap 803 483\nwait 1\ntap 1174 206\nwait 1\nscreen\n" +
+            "tap 1278 206\nwait 1\ntap 735 483\nwait 0.5\ntap 735 483\nwait 1\ntap 1174 206\nwait 1\nscreen\n" +
             cLeaveHall + "quit\n", dataDir);
         string[] screens = HostRun.Screens(output);
 
