@@ -1559,7 +1559,9 @@ public class FWorld : MonoBehaviour
 
 	protected void CompleteBossEncounterWin()
 	{
-		PlayLevelMusic(0f);
+		// A boss fight begun in the meantime keeps its music.
+		if (!mBossEncounter)
+			PlayLevelMusic(0f);
 	}
 
 	protected FRoom GetRoomFromPoint(FPoint2 point, bool requirePassableTerrain = true)
