@@ -15,8 +15,9 @@ using Object = UnityEngine.Object;
 ///   text STRING                                    typed text
 ///   wait SECONDS                                   runs frames
 ///   screen                                         lists what is shown and heard: texts, labels, buttons with their
-///                                                  rectangles and sprites, the world's sprites (room pictures, the
-///                                                  world map), the sounds playing and their volumes
+///                                                  rectangles and sprites, the UI's other sprites with their
+///                                                  rectangles, the world's sprites (room pictures, the world map)
+///                                                  with their places, the sounds playing and their volumes
 ///   pause | resume                                 the program goes to the background, or comes back
 ///   quit
 /// Blank lines and lines starting with '#' are skipped. The game's log goes to standard output.
@@ -164,8 +165,9 @@ public static class Program
 
     /// <summary>
     /// Stands in for looking at the screen and listening: the scene's shown texts, then each stage's visible
-    /// labels and buttons, a button with its text, its rectangle in screen pixels and its sprites, then the
-    /// world's sprites that have art, then the sounds playing.
+    /// labels, buttons and sprites, a button with its text, its rectangle in screen pixels and its sprites, a
+    /// sprite with its rectangle and its atlas element, then the world's sprites that have art with their
+    /// centres on the screen (their art is blank), then the sounds playing.
     /// </summary>
     private static void PrintScreen()
     {
@@ -184,11 +186,14 @@ public static class Program
                 PrintNode(stage);
             }
         }
+        Camera camera = FApp.World != null ? FApp.World.Camera : null;
         foreach (SpriteRenderer renderer in Object.FindObjectsOfType<SpriteRenderer>())
         {
             if (renderer.enabled && renderer.gameObject.activeInHierarchy && renderer.sprite != null)
             {
-                Console.WriteLine("  sprite " + renderer.sprite.name);
+                Vector3 centre = camera != null ? camera.WorldToScreenPoint(renderer.bounds.center) : Vector3.zero;
+                Console.WriteLine("  sprite " + renderer.sprite.name + (camera == null ? string.Empty
+                    : string.Format(CultureInfo.InvariantCulture, " at ({0:0},{1:0})", centre.x, centre.y)));
             }
         }
         foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>())
@@ -208,23 +213,35 @@ public static class Program
         }
         FUIButton button = node as FUIButton;
         FLabel label = node as FLabel;
+        FSprite sprite = node as FSprite;
         if (button != null)
         {
-            Rect rect = button.ScreenRect;
-            Vector2 min = Futile.Screen.GlobalToScreen(rect.min);
-            Vector2 max = Futile.Screen.GlobalToScreen(rect.max);
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  button {0} \"{1}\" ({2:0},{3:0})-({4:0},{5:0}){6}",
-                button.Name, LabelTexts(button), min.x, min.y, max.x, max.y, SpriteNames(button)));
+            Console.WriteLine("  button " + button.Name + " \"" + LabelTexts(button) + "\" " + ScreenRectText(button) + SpriteNames(button));
             return;
         }
         if (label != null && label.Text.Length > 0)
         {
             Console.WriteLine("  label \"" + label.Text + "\"");
         }
+        if (sprite != null && !string.IsNullOrEmpty(sprite.ElementName))
+        {
+            Console.WriteLine("  sprite " + sprite.Name + " " + ScreenRectText(sprite) + (sprite.Name == sprite.ElementName ? string.Empty : " " + sprite.ElementName));
+        }
         for (int i = 0; i < node.GetChildCount(); i++)
         {
             PrintNode(node.GetChildAt(i));
         }
+    }
+
+    /// <summary>
+    /// The node's rectangle in screen pixels, "(left,bottom)-(right,top)".
+    /// </summary>
+    private static string ScreenRectText(FNode node)
+    {
+        Rect rect = node.ScreenRect;
+        Vector2 min = Futile.Screen.GlobalToScreen(rect.min);
+        Vector2 max = Futile.Screen.GlobalToScreen(rect.max);
+        return string.Format(CultureInfo.InvariantCulture, "({0:0},{1:0})-({2:0},{3:0})", min.x, min.y, max.x, max.y);
     }
 
     /// <summary>
