@@ -40,10 +40,13 @@ public class SpecialWorldTests
     {
         // The intro ends about 3 s in (the boss bar shows the van); the first obstacles come a second
         // later and reach no one before 3 s more. A tap below the player moves it one lane down; the
-        // van follows a second later, revving.
+        // van follows a second later, revving. The boss bar (512 x 64) is framed, and filled to the van's
+        // full health: all but 16 at each end.
         string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\ntap 667 150\nwait 1.3\nscreen\n");
 
         Assert.Contains("label \"The van\"", screens[1]);
+        Assert.Contains("sprite PageLegendWorld.BossHealth.RightFrameCap (752,678)-(816,742)", screens[1]);
+        Assert.Contains("sprite Healthbar_Middle.png (320,678)-(800,742)", screens[1]);
         Assert.DoesNotContain("sound Rev", screens[1]);
         Assert.Contains("sound Rev", screens[2]);
     }

@@ -500,11 +500,17 @@ public class FNode
     }
 
     /// <summary>
-    /// Resolves the constraints of this node and of all below it again, parents first.
+    /// Resolves the constraints of this node and of all below it again, parents first; a node
+    /// whose size stayed lays itself out again all the same (SelfResizeExtents).
     /// </summary>
     public void ResizeConstraintsInGraph()
     {
+        Vector2 oldSize = mSize;
         ResolveConstraint(true);
+        if (mSize == oldSize)
+        {
+            SelfResizeExtents();
+        }
         mDirty = false;
         for (int i = 0; i < mChildren.Count; i++)
         {
