@@ -7,7 +7,8 @@ using UnityEngine;
 /// visibility, a size, and a docking layout. Nothing is drawn; every node still has a true rectangle.
 /// Coordinates are Futile's: points, y up, a node's own space centred on its position. A Dock call
 /// sets the node's size and docked position from its target's rectangle and keeps the constraint,
-/// so the node follows when the target changes. Setting Position (x, y) overrides the docked
+/// so the node follows when the target changes (one moved by Position, at the next layout pass:
+/// FStage.Redraw resolves what is dirty). Setting Position (x, y) overrides the docked
 /// position until ClearUserPosition or the next Dock call; re-resolving a constraint keeps it.
 /// </summary>
 public class FNode
@@ -283,7 +284,14 @@ public class FNode
         {
             mUserPosition = value;
             mHasUserPosition = true;
-            ResolveDependents(false);
+            // What is docked to the node follows at the next layout pass (FStage.Redraw), not at once.
+            for (int i = 0; i < mDependents.Count; i++)
+            {
+                if (mDependents[i].mParent != this)
+                {
+                    mDependents[i].mDirty = true;
+                }
+            }
         }
     }
 
