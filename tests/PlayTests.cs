@@ -88,11 +88,11 @@ public class PlayTests
     [Fact]
     public void TheKeepersQuestTheHundredPercentPageItsShareAndTheInventory()
     {
-        // The 100% page: Share (its lower half is on screen), Continue. The inventory: the gem among the
+        // The 100% page: readouts in its left cover, Share beside Continue, Continue. The inventory: the gem among the
         // quest items (147,133), then the Hearts, Gnomes and Waffles tabs, Close. Back in the Hall (the west
         // edges at 185,375), the keeper takes the gem; the door leads out again, which saves.
         string dataDir = HostRun.NewDataDir();
-        string output = HostRun.Run(cStartNormalGame + cFindTheGem + "screen\ntap 619 32\nwait 2\ntap 539 112\nwait 3\n" +
+        string output = HostRun.Run(cStartNormalGame + cFindTheGem + "screen\ntap 715 112\nwait 2\ntap 539 112\nwait 3\n" +
             "tap 1178 422\nwait 1\ntap 147 133\nwait 0.5\nscreen\ntap 518 692\nwait 0.5\nscreen\ntap 816 692\nwait 0.5\nscreen\n" +
             "tap 1114 692\nwait 0.5\nscreen\ntap 1139 139\nwait 1\nscreen\n" +
             "tap 185 375\nwait 5\ntap 185 375\nwait 5\ntap 373 562\nwait 3\nscreen\ntap 939 366\nwait 6\n" + cLeaveHall + "quit\n", dataDir);
@@ -101,6 +101,8 @@ public class PlayTests
         Assert.Contains("label \"100%\"", screens[1]);
         Assert.Contains("label \"100% complete\"", screens[1]);
         Assert.Contains("button PageDungeonComplete.CloseButton \"Continue\"", screens[1]);
+        Assert.Contains("sprite PageDungeonComplete.HealthSprite (68,500)-(164,596)", screens[1]);
+        Assert.Contains("button PageDungeonComplete.FacebookButton \"\" (667,64)-(763,160)", screens[1]);
         Assert.Contains("NativeShare: " + Path.Combine(dataDir, "LatestScreenshot.jpg"), screens[1]);
         Assert.True(File.Exists(Path.Combine(dataDir, "LatestScreenshot.jpg")));
         Assert.Contains("label \"Find the keeper's gem in the vault.\"", screens[2]);

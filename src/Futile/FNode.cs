@@ -32,15 +32,18 @@ public class FNode
 
     /// <summary>
     /// Where a node sits outside its target: the side first, then how it lines up along that side.
+    /// Left (the node's left side on the target's right edge, tops lined up) and BottomRight (the
+    /// same, bottoms lined up) dock to the right: the 100% page lays out with Left what the HUD lays
+    /// out with RIGHT_TOP, with the same offsets, and its Share button with BottomRight beside Continue.
     /// </summary>
     public enum OuterDock
     {
-        TOP_CENTER, TopRight, BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, LEFT_TOP, LEFT_CENTER, LEFT_BOTTOM, RIGHT_TOP, Right,
+        TOP_CENTER, TopRight, BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, LEFT_TOP, LEFT_CENTER, LEFT_BOTTOM, RIGHT_TOP, Right, RIGHT_BOTTOM,
         Top = TOP_CENTER, UpLeft = TOP_CENTER,
         BOTTOM = BOTTOM_CENTER, Bottom = BOTTOM_CENTER, Below = BOTTOM_CENTER, BottomCenter = BOTTOM_CENTER,
         BottomLeft = BOTTOM_LEFT, RightDown = BOTTOM_LEFT,
-        BottomRight = BOTTOM_RIGHT,
-        Left = LEFT_CENTER
+        BottomRight = RIGHT_BOTTOM,
+        Left = RIGHT_TOP
     }
 
     public enum CenterDock
@@ -615,6 +618,7 @@ public class FNode
             case OuterDock.LEFT_BOTTOM: c.x = t.xMin - size.x / 2; c.y = t.yMin + size.y / 2; break;
             case OuterDock.RIGHT_TOP: c.x = t.xMax + size.x / 2; c.y = t.yMax - size.y / 2; break;
             case OuterDock.Right: c.x = t.xMax + size.x / 2; break;
+            case OuterDock.RIGHT_BOTTOM: c.x = t.xMax + size.x / 2; c.y = t.yMin + size.y / 2; break;
             }
             return RectAt(c + new Vector2(xOffset, yOffset), size);
         }, target);
