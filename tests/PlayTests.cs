@@ -116,6 +116,16 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheInventoryClosesFromTheTabItOpensOn()
+    {
+        // The Inventory tab's quest-items list reaches under Close (bottom right); Close takes the tap.
+        string[] screens = HostRun.Screens(HostRun.Run(cStartNormalGame + "tap 1178 422\nwait 1\nscreen\ntap 1139 139\nwait 1\nscreen\nquit\n"));
+
+        Assert.Contains("label \"Quest items\"", screens[1]);
+        Assert.DoesNotContain("PageInventory", screens[2]);
+    }
+
+    [Fact]
     public void TheWorldMapShowsTheRoomsVisitedAndClosesBackToTheWorld()
     {
         // In the Store, the map button; a drag on the map; Close (bottom right).

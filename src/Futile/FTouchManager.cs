@@ -6,7 +6,8 @@ using UnityEngine;
 /// Turns Input's touches (or, with none, the left mouse button) into FTouches each frame. A new touch
 /// is offered to the touchables in the order OnGetPriorityList gives, until one claims it; that one
 /// gets the touch's moves and its end. The touchables of stages drawn over all those that the list
-/// reaches (the debug stage over the HUD's pages) are offered it first, front-most first.
+/// reaches (the debug stage over the HUD's pages) are offered it first, front-most first; a button
+/// under a scroll list comes before the list.
 /// </summary>
 public class FTouchManager
 {
@@ -69,6 +70,7 @@ public class FTouchManager
             }
             OnGetPriorityList(mPriorityList);
             AddFrontStages(mPriorityList);
+            RaiseButtonsUnderLists(mPriorityList, touch);
             for (int i = 0; i < mPriorityList.Count; i++)
             {
                 if (mPriorityList[i].HandleSingleTouchBegan(touch))
@@ -119,6 +121,43 @@ public class FTouchManager
             AddTouchables(stages[i], front);
         }
         list.InsertRange(0, front);
+    }
+
+    /// <summary>
+    /// A scroll list's collider takes the touches its items leave, but a button of its page that
+    /// the touch is on comes before it, though drawn under the list: a button laid over a list
+    /// (the inventory's Close over its quest items) takes its taps.
+    /// </summary>
+    protected static void RaiseButtonsUnderLists(List<FSingleTouchableInterface> list, FTouch touch)
+    {
+        for (int i = 0; i < list.Count; i++)
+        {
+            FUICollider collider = list[i] as FUICollider;
+            FScrollNode scrollNode = collider != null ? collider.Parent as FScrollNode : null;
+            if (scrollNode == null || scrollNode.Collider != collider || !collider.ContainsPoint(touch.Position, null))
+            {
+                continue;
+            }
+            for (int j = i + 1; j < list.Count; j++)
+            {
+                FUICollider button = list[j] as FUICollider;
+                if (button != null && button.Parent is FUIButton && button.ContainsPoint(touch.Position, null) && PageOf(button) == PageOf(collider))
+                {
+                    list.RemoveAt(j);
+                    list.Insert(i, button);
+                    break;
+                }
+            }
+        }
+    }
+
+    protected static FNode PageOf(FNode node)
+    {
+        while (node != null && !(node is FUIPage))
+        {
+            node = node.Parent;
+        }
+        return node;
     }
 
     /// <summary>
