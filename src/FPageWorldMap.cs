@@ -3,18 +3,16 @@ using UnityEngine;
 /// <summary>
 /// The world map: while it is on stage the world is paused and shows its overview map
 /// (FWorld.ShowMap). A drag scrolls the map, which keeps gliding after release while TouchDown is
-/// false; the zoom buttons step its scale, and the close button or Escape go back to the world.
+/// false; the close button or Escape go back to the world. The map keeps the scale that fits it
+/// to the screen: FWorld's zoom limits (BuildMap) are both 1, so the page offers no zoom.
 /// </summary>
 public class FPageWorldMap : FUIPage
 {
     public static readonly Vector2 cCloseButtonSize = new Vector2(192f, 64f);
-    public static readonly Vector2 cZoomButtonSize = new Vector2(64f, 64f);
     public const float cMargin = 32f;
 
     protected FUICollider mMapCollider;
     protected FUIButton mCloseButton;
-    protected FUIButton mZoomInButton;
-    protected FUIButton mZoomOutButton;
     protected Vector2 mLastTouchPos = Vector2.zero;
 
     /// <summary>
@@ -41,18 +39,6 @@ public class FPageWorldMap : FUIPage
         mCloseButton.AddHandleRelease(HandleCloseButton);
         mCloseButton.SetParent(this);
 
-        mZoomInButton = new FUIButton(Name + ".ZoomInButton");
-        mZoomInButton.SetBackground("Button004.png");
-        mZoomInButton.SetText("+", "DefaultStyle", 32);
-        mZoomInButton.AddHandleRelease(HandleZoomInButton);
-        mZoomInButton.SetParent(this);
-
-        mZoomOutButton = new FUIButton(Name + ".ZoomOutButton");
-        mZoomOutButton.SetBackground("Button004.png");
-        mZoomOutButton.SetText("-", "DefaultStyle", 32);
-        mZoomOutButton.AddHandleRelease(HandleZoomOutButton);
-        mZoomOutButton.SetParent(this);
-
         Modal = true;
         TransitionStyle = TransitionStyles.Fade;
     }
@@ -63,8 +49,6 @@ public class FPageWorldMap : FUIPage
 
         mMapCollider.DockInside(this, InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
         mCloseButton.DockInside(this, InnerDock.BOTTOM_RIGHT, cCloseButtonSize, -cMargin, cMargin);
-        mZoomOutButton.DockInside(this, InnerDock.BOTTOM_LEFT, cZoomButtonSize, cMargin, cMargin);
-        mZoomInButton.DockInside(this, InnerDock.BOTTOM_LEFT, cZoomButtonSize, cMargin * 2f + cZoomButtonSize.x, cMargin);
 
         MarkDirtyRecursive();
     }
@@ -110,22 +94,6 @@ public class FPageWorldMap : FUIPage
     protected void HandleCloseButton(FUIButton button, FTouch touch)
     {
         ClosePage();
-    }
-
-    protected void HandleZoomInButton(FUIButton button, FTouch touch)
-    {
-        if (FApp.World != null)
-        {
-            FApp.World.WorldMapZoomIn();
-        }
-    }
-
-    protected void HandleZoomOutButton(FUIButton button, FTouch touch)
-    {
-        if (FApp.World != null)
-        {
-            FApp.World.WorldMapZoomOut();
-        }
     }
 
     /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Playing the Default world through the start (host/), as a player would. The world camera shows the Hall
@@ -128,19 +130,25 @@ public class PlayTests
     [Fact]
     public void TheWorldMapShowsTheRoomsVisitedAndClosesBackToTheWorld()
     {
-        // In the Store, the map button; a drag on the map; Close (bottom right).
+        // In the Store, the map button; taps at its bottom left; a drag on the map; Close (bottom right).
+        // The map keeps the scale that fits it to the screen, its zoom limits being both 1: the taps
+        // leave the rooms where they were.
         string output = HostRun.Run(cStartNormalGame + cLeaveHall + "tap 1278 422\nwait 1\nscreen\n" +
+            "tap 160 64\nwait 0.5\ntap 64 64\nwait 0.5\nscreen\n" +
             "press 600 400\nmove 650 420\nmove 700 440\nrelease 700 440\nwait 1\ntap 1206 64\nwait 1\nscreen\nquit\n");
         string[] screens = HostRun.Screens(output);
+        string[] places = Regex.Matches(screens[1], "sprite Default,Room_. at \\(\\d+,\\d+\\)").Cast<Match>().Select(m => m.Value).ToArray();
 
         Assert.Contains("button PageWorldMap.CloseButton \"Close\"", screens[1]);
         Assert.Contains("sprite Default,Room_0", screens[1]);
         Assert.Contains("sprite Default,Room_1", screens[1]);
         Assert.DoesNotContain("sprite Default,Room_2", screens[1]);
         Assert.Contains("sprite Hopper_Head", screens[1]);
-        Assert.DoesNotContain("PageWorldMap", screens[2]);
-        Assert.DoesNotContain("sprite Default,Room_0", screens[2]);
-        Assert.Contains("button PageLegendWorld.MapButton", screens[2]);
+        Assert.Equal(2, places.Length);
+        Assert.All(places, place => Assert.Contains(place, screens[2]));
+        Assert.DoesNotContain("PageWorldMap", screens[3]);
+        Assert.DoesNotContain("sprite Default,Room_0", screens[3]);
+        Assert.Contains("button PageLegendWorld.MapButton", screens[3]);
     }
 
     [Fact]
