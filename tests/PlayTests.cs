@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Playing the Default world through the start (host/), as a player would. The world camera shows the Hall
@@ -102,13 +104,13 @@ public class PlayTests
     [Fact]
     public void TheKeepersQuestItsReportsTheHundredPercentPageItsShareAndTheInventory()
     {
-        // The gem's collected line, Done; the 100% page: Share (its lower half is on screen), Continue. The
-        // inventory: the gem among the quest items (147,133), then the Hearts, Gnomes and Waffles tabs, Close.
-        // Back in the Hall (the west edges at 185,375), the keeper takes the gem, then only thanks; the door
+        // The gem's collected line, Done; the 100% page: readouts in its left cover, Share beside Continue,
+        // Continue. The inventory: the gem among the quest items (147,133), then the Hearts, Gnomes and
+        // Waffles tabs, Close. Back in the Hall (the west edges at 185,375), the keeper takes the gem, then only thanks; the door
         // leads out again, which saves.
         string dataDir = HostRun.NewDataDir();
         string output = HostRun.Run(cStartNormalGame + cFindTheGem + "screen\ntap 939 366\nwait 3\n" +
-            "screen\ntap 619 32\nwait 2\ntap 539 112\nwait 3\n" +
+            "screen\ntap 715 112\nwait 2\ntap 539 112\nwait 3\n" +
             "tap 1178 422\nwait 1\ntap 147 133\nwait 0.5\nscreen\ntap 518 692\nwait 0.5\nscreen\ntap 816 692\nwait 0.5\nscreen\n" +
             "tap 1114 692\nwait 0.5\nscreen\ntap 1139 139\nwait 1\nscreen\n" +
             "tap 185 375\nwait 5\ntap 185 375\nwait 5\ntap 373 562\nwait 3\nscreen\ntap 939 366\nwait 6\n" +
@@ -127,6 +129,8 @@ public class PlayTests
         Assert.Contains("label \"100% complete\"", screens[2]);
         Assert.Contains("button PageDungeonComplete.CloseButton \"Continue\"", screens[2]);
         Assert.Contains("NativeShare: " + Path.Combine(dataDir, "LatestScreenshot.jpg"), screens[2]);
+        Assert.Contains("sprite PageDungeonComplete.HealthSprite (68,500)-(164,596)", screens[2]);
+        Assert.Contains("button PageDungeonComplete.FacebookButton \"\" (667,64)-(763,160)", screens[2]);
         Assert.True(File.Exists(Path.Combine(dataDir, "LatestScreenshot.jpg")));
         Assert.Contains("label \"Find the keeper's gem in the vault.\"", screens[3]);
         Assert.Contains("label \"0 of 0 heart pieces found.", screens[4]);
@@ -159,21 +163,37 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheInventoryClosesFromTheTabItOpensOn()
+    {
+        // The Inventory tab's quest-items list reaches under Close (bottom right); Close takes the tap.
+        string[] screens = HostRun.Screens(HostRun.Run(cStartNormalGame + "tap 1178 422\nwait 1\nscreen\ntap 1139 139\nwait 1\nscreen\nquit\n"));
+
+        Assert.Contains("label \"Quest items\"", screens[1]);
+        Assert.DoesNotContain("PageInventory", screens[2]);
+    }
+
+    [Fact]
     public void TheWorldMapShowsTheRoomsVisitedAndClosesBackToTheWorld()
     {
-        // In the Store, the map button; a drag on the map; Close (bottom right).
+        // In the Store, the map button; taps at its bottom left; a drag on the map; Close (bottom right).
+        // The map keeps the scale that fits it to the screen, its zoom limits being both 1: the taps
+        // leave the rooms where they were.
         string output = HostRun.Run(cStartNormalGame + cLeaveHall + "tap 1278 422\nwait 1\nscreen\n" +
+            "tap 160 64\nwait 0.5\ntap 64 64\nwait 0.5\nscreen\n" +
             "press 600 400\nmove 650 420\nmove 700 440\nrelease 700 440\nwait 1\ntap 1206 64\nwait 1\nscreen\nquit\n");
         string[] screens = HostRun.Screens(output);
+        string[] places = Regex.Matches(screens[1], "sprite Default,Room_. at \\(\\d+,\\d+\\)").Cast<Match>().Select(m => m.Value).ToArray();
 
         Assert.Contains("button PageWorldMap.CloseButton \"Close\"", screens[1]);
         Assert.Contains("sprite Default,Room_0", screens[1]);
         Assert.Contains("sprite Default,Room_1", screens[1]);
         Assert.DoesNotContain("sprite Default,Room_2", screens[1]);
         Assert.Contains("sprite Hopper_Head", screens[1]);
-        Assert.DoesNotContain("PageWorldMap", screens[2]);
-        Assert.DoesNotContain("sprite Default,Room_0", screens[2]);
-        Assert.Contains("button PageLegendWorld.MapButton", screens[2]);
+        Assert.Equal(2, places.Length);
+        Assert.All(places, place => Assert.Contains(place, screens[2]));
+        Assert.DoesNotContain("PageWorldMap", screens[3]);
+        Assert.DoesNotContain("sprite Default,Room_0", screens[3]);
+        Assert.Contains("button PageLegendWorld.MapButton", screens[3]);
     }
 
     [Fact]

@@ -7,7 +7,8 @@ using UnityEngine;
 /// visibility, a size, and a docking layout. Nothing is drawn; every node still has a true rectangle.
 /// Coordinates are Futile's: points, y up, a node's own space centred on its position. A Dock call
 /// sets the node's size and docked position from its target's rectangle and keeps the constraint,
-/// so the node follows when the target changes. Setting Position (x, y) overrides the docked
+/// so the node follows when the target changes (one moved by Position, at the next layout pass:
+/// FStage.Redraw resolves what is dirty). Setting Position (x, y) overrides the docked
 /// position until ClearUserPosition or the next Dock call; re-resolving a constraint keeps it.
 /// </summary>
 public class FNode
@@ -31,15 +32,18 @@ public class FNode
 
     /// <summary>
     /// Where a node sits outside its target: the side first, then how it lines up along that side.
+    /// Left (the node's left side on the target's right edge, tops lined up) and BottomRight (the
+    /// same, bottoms lined up) dock to the right: the 100% page lays out with Left what the HUD lays
+    /// out with RIGHT_TOP, with the same offsets, and its Share button with BottomRight beside Continue.
     /// </summary>
     public enum OuterDock
     {
-        TOP_CENTER, TopRight, BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, LEFT_TOP, LEFT_CENTER, LEFT_BOTTOM, RIGHT_TOP, Right,
+        TOP_CENTER, TopRight, BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, LEFT_TOP, LEFT_CENTER, LEFT_BOTTOM, RIGHT_TOP, Right, RIGHT_BOTTOM,
         Top = TOP_CENTER, UpLeft = TOP_CENTER,
         BOTTOM = BOTTOM_CENTER, Bottom = BOTTOM_CENTER, Below = BOTTOM_CENTER, BottomCenter = BOTTOM_CENTER,
         BottomLeft = BOTTOM_LEFT, RightDown = BOTTOM_LEFT,
-        BottomRight = BOTTOM_RIGHT,
-        Left = LEFT_CENTER
+        BottomRight = RIGHT_BOTTOM,
+        Left = RIGHT_TOP
     }
 
     public enum CenterDock
@@ -283,7 +287,14 @@ public class FNode
         {
             mUserPosition = value;
             mHasUserPosition = true;
-            ResolveDependents(false);
+            // What is docked to the node follows at the next layout pass (FStage.Redraw), not at once.
+            for (int i = 0; i < mDependents.Count; i++)
+            {
+                if (mDependents[i].mParent != this)
+                {
+                    mDependents[i].mDirty = true;
+                }
+            }
         }
     }
 
@@ -500,11 +511,17 @@ public class FNode
     }
 
     /// <summary>
-    /// Resolves the constraints of this node and of all below it again, parents first.
+    /// Resolves the constraints of this node and of all below it again, parents first; a node
+    /// whose size stayed lays itself out again all the same (SelfResizeExtents).
     /// </summary>
     public void ResizeConstraintsInGraph()
     {
+        Vector2 oldSize = mSize;
         ResolveConstraint(true);
+        if (mSize == oldSize)
+        {
+            SelfResizeExtents();
+        }
         mDirty = false;
         for (int i = 0; i < mChildren.Count; i++)
         {
@@ -601,6 +618,7 @@ public class FNode
             case OuterDock.LEFT_BOTTOM: c.x = t.xMin - size.x / 2; c.y = t.yMin + size.y / 2; break;
             case OuterDock.RIGHT_TOP: c.x = t.xMax + size.x / 2; c.y = t.yMax - size.y / 2; break;
             case OuterDock.Right: c.x = t.xMax + size.x / 2; break;
+            case OuterDock.RIGHT_BOTTOM: c.x = t.xMax + size.x / 2; c.y = t.yMin + size.y / 2; break;
             }
             return RectAt(c + new Vector2(xOffset, yOffset), size);
         }, target);
