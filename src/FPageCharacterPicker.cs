@@ -88,7 +88,7 @@ public class FPageCharacterPicker : FPageLegend
 		Vector2 labelSize = new Vector2( mBackgroundSize.x - ( mBorderMargin * 4.0f ) - weaponSize.x - mCloseButtonSize.x, weaponSize.y );
 
 		// Layout the upgrade here
-		mCharUpgradeSprite.DockInside( mBackground, InnerDock.BottomRight, weaponSize, mBorderMargin, mBorderMargin );
+		mCharUpgradeSprite.DockInside( mBackground, InnerDock.BottomLeft, weaponSize, mBorderMargin, mBorderMargin );
 		mCharUpgradeLabel.DockOutside( mCharUpgradeSprite, OuterDock.Left, labelSize, mBorderMargin, 0.0f );
 
 		// Dock the weapon sprite above the upgrade
