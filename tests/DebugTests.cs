@@ -158,16 +158,15 @@ public class DebugTests
     [Fact]
     public void AFailedAssertWritesAnAssertReportZip()
     {
-        // In-process: no assert of the game can be reached from the start on purpose. FApp.Init makes
-        // the same subscription.
+        // In-process: no assert of the game can be reached from the start on purpose. The game's own init
+        // wires the report handler before its first yield.
         string dataDir = HostRun.NewDataDir();
         string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-        FAssert.SendReportEvent += FApp.SendAssertExceptionReport;
         try
         {
             File.WriteAllText(Path.Combine(dataDir, "UserConfig.txt"), "Music=false\n");
-            FAssertHandler.Init();
+            FApp.Init().MoveNext();
 
             FAssert.Fail("Test assert");
 

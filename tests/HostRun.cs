@@ -1,6 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
+using Xunit;
+
+// The in-process tests share the engine stand-in and the game's static state, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// Runs the start (host/) in its own process, as a player would, with a script of input commands and a
@@ -8,6 +13,11 @@ using System.IO;
 /// </summary>
 public static class HostRun
 {
+    /// <summary>
+    /// How long a run may take before it counts as hung: it is then ended and its test fails.
+    /// </summary>
+    private const int cTimeLimitMs = 120000;
+
     /// <summary>
     /// A new empty data folder; the caller may put files in it (UserCommands.txt, saves) before a run.
     /// </summary>
@@ -39,8 +49,14 @@ public static class HostRun
         string output;
         using (Process process = Process.Start(info))
         {
-            output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
+            Task<string> read = process.StandardOutput.ReadToEndAsync();
+            if (!process.WaitForExit(cTimeLimitMs))
+            {
+                process.Kill();
+                process.WaitForExit();
+                Assert.Fail("The start did not end within " + cTimeLimitMs / 1000 + " s: " + script.Replace("\n", "; "));
+            }
+            output = read.Result;
         }
         File.Delete(scriptPath);
         if (ownDataDir)

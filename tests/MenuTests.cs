@@ -1,13 +1,8 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Xml;
-using UnityEngine;
 using Xunit;
 
 // The main menu, its options and the services behind them: the start (host/) run in its own process with
-// a script, as a player drives it. What is reported when a collectible is added runs in-process, as no
-// menu reaches a collectible.
+// a script, as a player drives it.
 public class MenuTests
 {
     /// <summary>
@@ -88,56 +83,5 @@ public class MenuTests
         Assert.Contains("label \"Delete this save and start again? This cannot be undone.\"", output);
         Assert.Contains("&lt;FPlayerState&gt;", afterNo);
         Assert.DoesNotContain("FPlayerState&gt;", afterYes);
-    }
-}
-
-// Adding a collectible reports achievement progress, posts leaderboard scores and sends analytics events
-// for the requirements it newly meets (Data/Achievements, Leaderboards, Analytics), with the game's own
-// managers in this process.
-[Collection("Rules")]
-public class MenuReportingTests
-{
-    [Fact]
-    public void AddingCollectiblesReportsProgressScoresAndEventsOnlyWhenNewlyMet()
-    {
-        FPlayerStats oldStats = FApp.PlayerStats;
-        FProtoCollectibleManager oldProtos = FApp.ProtoCollectibleManager;
-        List<string> events = new List<string>();
-        Application.LogCallback log = (text, stack, type) => events.Add(text);
-        try
-        {
-            FApp.ProtoCollectibleManager = new FProtoCollectibleManager();
-            FApp.ProtoCollectibleManager.LoadXml(RulesAnimationTests.Xml("<ProtoCollectibles>" +
-                "<ProtoCollectible Name='Gnome1' Type='Gnome' DBID='0'/><ProtoCollectible Name='Heart1' Type='HeartPiece' DBID='100'/></ProtoCollectibles>"));
-            FPlayerStats stats = new FPlayerStats();
-            stats.Init();
-            FApp.PlayerStats = stats;
-            Social.localUser.Authenticate(null);
-            FAchievementManager.Init();
-            FLeaderboardManager.Init();
-            FAnalytics.Init();
-            stats.AddSaveSlot();
-            stats.SwitchSaveSlot(0);
-            stats.TotalGameTime = 95;
-            Application.logMessageReceived += log;
-
-            stats.AddCollectible(0);
-            Assert.Equal(100.0, Social.ReportedProgress["achievement_first_gnome"]);
-            Assert.Equal(0.0, Social.ReportedProgress["achievement_first_heart_piece"]);
-            Assert.Equal(new[] { "GameAnalytics progression event: Complete Collectibles:Gnome:First score 0" }, events.FindAll(e => e.StartsWith("GameAnalytics")));
-            Assert.False(Social.ReportedScores.ContainsKey("leaderboard_hundred_percent"));
-
-            events.Clear();
-            stats.AddCollectible(100);
-            Assert.Equal(100.0, Social.ReportedProgress["achievement_first_heart_piece"]);
-            Assert.Equal(95000, Social.ReportedScores["leaderboard_hundred_percent"]);
-            Assert.Equal(new[] { "GameAnalytics progression event: Complete Collectibles:All: score 100" }, events.FindAll(e => e.StartsWith("GameAnalytics")));
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-            FApp.PlayerStats = oldStats;
-            FApp.ProtoCollectibleManager = oldProtos;
-        }
     }
 }

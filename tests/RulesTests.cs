@@ -4,7 +4,9 @@ using System.Xml;
 using Xunit;
 using UnityEngine;
 
-// The game's own rules: animation tags, paths, requirements, loot and the saved player state.
+// The game's own rules and error paths that no run from the start reaches: a tag fired on the first loop
+// only and an unknown tag, a path into a closed room or in range at the start, a requirement without its
+// operator, loot rolled from a seed.
 [Collection("Rules")]
 public class RulesAnimationTests : IAnimTagResponder
 {
@@ -86,7 +88,7 @@ public class RulesGameTests
     }
 
     [Fact]
-    public void PathGoesAroundWallsAndNotIntoClosedRooms()
+    public void PathFailsIntoAClosedRoomAndIsInRangeAtStart()
     {
         FPather pather = new FPather(MakeWorld(
             "....#.",
@@ -94,11 +96,6 @@ public class RulesGameTests
             ".#..#."));
         FPath path = new FPath();
         FPoint2 min = FPoint2.zero, max = new FPoint2(5, 2);
-
-        Assert.Equal(FPather.PathResult.Complete, pather.FindPath(FPoint2.zero, new FPoint2(2, 0), null, null, path, 0, false, min, max, false, true));
-        Assert.Equal(7, path.NumberWaypoints);
-        Assert.Equal(new FPoint2(1, 2), path.GetWaypoint(3));
-        Assert.Equal(new FPoint2(2, 0), path.LastWaypoint);
 
         Assert.Equal(FPather.PathResult.Fail, pather.FindPath(FPoint2.zero, new FPoint2(5, 0), null, null, path, 0, false, min, max, false, true));
         Assert.Equal(FPather.PathResult.InRangeAtStart, pather.FindPath(FPoint2.zero, new FPoint2(0, 2), null, null, path, 2, false, min, max, true, true));
@@ -157,22 +154,5 @@ public class RulesGameTests
         List<FLootDesc> withQuest = new List<FLootDesc>();
         chest.Evaluate(stats, withQuest, a);
         Assert.Equal("Gem", withQuest[withQuest.Count - 1].Name);
-    }
-
-    [Fact]
-    public void PlayerStateSavesAndLoadsBack()
-    {
-        FPlayerStats stats = MakeStats();
-        stats.VisitedRooms.Add(new SavedRoomDesc { ID = "World|Room", EntranceUsed = 2 });
-        SavedUnitInfoDesc info = new SavedUnitInfoDesc { UnitIdentifier = "World|Room|Mirror|3,4" };
-        info.Set("MirrorTurns", "3");
-        stats.SavedUnitInfo.Add(info);
-
-        FPlayerStats loaded = new FPlayerStats();
-        loaded.Deserialize(stats.Serialize());
-        loaded.SwitchSaveSlot(0);
-        Assert.Equal(2, loaded.GetRoomDesc("World|Room").EntranceUsed);
-        Assert.Equal("3", loaded.SavedUnitInfo[0].GetValue("MirrorTurns"));
-        Assert.Equal("", loaded.SavedUnitInfo[0].GetValue("Unknown"));
     }
 }

@@ -1,7 +1,6 @@
 // Stands in for the Unity engine (UnityEngine), which is not rebuilt here: Social, the game-service API.
-// There is no service: a local user signs in at once; progress and scores are kept and printed.
+// There is no service: a local user signs in at once; progress and scores are printed.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -12,8 +11,6 @@ namespace UnityEngine
     public static class Social
     {
         private static ISocialPlatform sActive = new LocalSocialPlatform();
-        private static readonly Dictionary<string, double> sProgress = new Dictionary<string, double>();
-        private static readonly Dictionary<string, long> sScores = new Dictionary<string, long>();
 
         public static ISocialPlatform Active
         {
@@ -23,23 +20,8 @@ namespace UnityEngine
 
         public static ILocalUser localUser { get { return sActive.localUser; } }
 
-        /// <summary>
-        /// Achievement progress reported so far, by id (the highest reported).
-        /// </summary>
-        public static IDictionary<string, double> ReportedProgress { get { return sProgress; } }
-
-        /// <summary>
-        /// Best score reported so far, by board.
-        /// </summary>
-        public static IDictionary<string, long> ReportedScores { get { return sScores; } }
-
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            double old;
-            if (!sProgress.TryGetValue(achievementID, out old) || progress > old)
-            {
-                sProgress[achievementID] = progress;
-            }
             Console.WriteLine("Social: progress " + achievementID + " = " + progress);
             if (callback != null)
             {
@@ -49,11 +31,6 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            long old;
-            if (!sScores.TryGetValue(board, out old) || score > old)
-            {
-                sScores[board] = score;
-            }
             Console.WriteLine("Social: score " + score + " on " + board);
             if (callback != null)
             {
