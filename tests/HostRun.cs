@@ -54,7 +54,7 @@ public static class HostRun
             {
                 process.Kill();
                 process.WaitForExit();
-                Assert.Fail("The start did not end within " + cTimeLimitMs / 1000 + " s: " + script.Replace("\n", "; "));
+                Assert.Fail("The start did not end within " + cTimeLimitMs / 1000 + " s and was ended.");
             }
             output = read.Result;
         }

@@ -19,11 +19,6 @@ public class CircularBuffer<T> : IEnumerable<T>
         mAllowOverflow = allowOverflow;
     }
 
-    public int Count
-    {
-        get { return mCount; }
-    }
-
     public void Add(T item)
     {
         if (mCount == mItems.Length)

@@ -22,3 +22,6 @@ namespace InfiniteSpace { }
 namespace AssemblyCSharp { }
 namespace EveryplayDAO { }
 namespace HOG { }
+
+// Unity's scene namespace: the game imports it and uses nothing of it (the engine stand-in has no scenes to manage).
+namespace UnityEngine.SceneManagement { }

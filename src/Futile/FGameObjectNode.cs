@@ -34,11 +34,6 @@ public class FGameObjectNode : FNode
         }
     }
 
-    public GameObject GameObject
-    {
-        get { return mGameObject; }
-    }
-
     /// <summary>
     /// The animation the object plays: an FAnimRunner on the object runs it.
     /// </summary>

@@ -1,5 +1,5 @@
 // Stands in for the Decal component of Unity's deferred-decals sample, whose other half is
-// src/DeferredDecalSystem.cs: which buffers a decal draws into, and its material. Nothing is drawn.
+// src/DeferredDecalSystem.cs: which buffers a decal draws into. Nothing is drawn.
 using UnityEngine;
 
 /// <summary>
@@ -18,5 +18,4 @@ public class Decal : MonoBehaviour
     }
 
     public Kind m_Kind;
-    public Material m_Material;
 }

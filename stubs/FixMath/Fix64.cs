@@ -72,16 +72,6 @@ public struct Fix64 : IEquatable<Fix64>, IComparable<Fix64>
         return new Fix64((long)(((Int128)x.mRawValue << cFractionBits) / y.mRawValue));
     }
 
-    public static bool operator ==(Fix64 x, Fix64 y)
-    {
-        return x.mRawValue == y.mRawValue;
-    }
-
-    public static bool operator !=(Fix64 x, Fix64 y)
-    {
-        return x.mRawValue != y.mRawValue;
-    }
-
     public static bool operator >(Fix64 x, Fix64 y)
     {
         return x.mRawValue > y.mRawValue;

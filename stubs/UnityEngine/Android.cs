@@ -9,14 +9,8 @@ namespace UnityEngine
     /// </summary>
     public struct jvalue
     {
-        public bool z;
-        public sbyte b;
-        public char c;
-        public short s;
-        public int i;
         public long j;
         public float f;
-        public double d;
         public IntPtr l;
     }
 
@@ -42,24 +36,6 @@ namespace UnityEngine
                 return (FieldType)(object)new AndroidJavaObject(mClassName + "." + fieldName);
             }
             return default(FieldType);
-        }
-
-        public void Call(string methodName, params object[] args)
-        {
-        }
-
-        public ReturnType Call<ReturnType>(string methodName, params object[] args)
-        {
-            return default(ReturnType);
-        }
-
-        public void CallStatic(string methodName, params object[] args)
-        {
-        }
-
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
-        {
-            return default(ReturnType);
         }
 
         public IntPtr GetRawObject()

@@ -17,25 +17,13 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        Android,
+        LinuxPlayer
     }
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-        Landscape = 3
+        LandscapeRight
     }
 
     /// <summary>
@@ -82,24 +70,10 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string path = Path.Combine(persistentDataPath, "Cache");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
-        public static string version { get { return "1.0"; } }
-        public static string unityVersion { get { return "2018.4"; } }
 
         /// <summary>
         /// Nothing is opened here: the address is printed.
@@ -147,45 +121,14 @@ namespace UnityEngine
     /// </summary>
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Write(message, LogType.Log, null); }
-        public static void Log(object message, Object context) { Write(message, LogType.Log, null); }
         public static void LogWarning(object message) { Write(message, LogType.Warning, null); }
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning, null); }
         public static void LogError(object message) { Write(message, LogType.Error, null); }
-        public static void LogError(object message, Object context) { Write(message, LogType.Error, null); }
-        public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log, null); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Warning, null); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error, null); }
 
         public static void LogException(Exception exception)
         {
             Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? string.Empty);
         }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write("Assertion failed", LogType.Assert, null);
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Write(message, LogType.Assert, null);
-            }
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void Break() { }
 
         private static void Write(object message, LogType type, string stackTrace)
         {
@@ -208,18 +151,13 @@ namespace UnityEngine
         internal static float sTime;
         internal static float sUnscaledTime;
         internal static float sDeltaTime;
-        internal static float sUnscaledDeltaTime;
         internal static float sFixedTime;
         internal static bool sInFixedStep;
         private static int sFrameCount;
 
         public static float time { get { return sInFixedStep ? sFixedTime : sTime; } }
         public static float unscaledTime { get { return sUnscaledTime; } }
-        public static float timeSinceLevelLoad { get { return sTime; } }
-        public static float fixedTime { get { return sFixedTime; } }
         public static float deltaTime { get { return sInFixedStep ? fixedDeltaTime : sDeltaTime; } }
-        public static float unscaledDeltaTime { get { return sUnscaledDeltaTime; } }
-        public static float smoothDeltaTime { get { return sDeltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get; set; } = 1f;
@@ -235,7 +173,6 @@ namespace UnityEngine
         internal static void BeginFrame(float seconds)
         {
             sFrameCount++;
-            sUnscaledDeltaTime = seconds;
             sUnscaledTime += seconds;
             sDeltaTime = Math.Min(seconds, maximumDeltaTime) * timeScale;
             sTime += sDeltaTime;
@@ -270,12 +207,6 @@ namespace UnityEngine
         public static int height { get { return sHeight; } }
         public static float dpi { get { return 326f; } }
         public static bool fullScreen { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static int sleepTimeout { get; set; }
 
         public static Resolution currentResolution
         {
@@ -287,11 +218,6 @@ namespace UnityEngine
                 r.refreshRate = sRefreshRate;
                 return r;
             }
-        }
-
-        public static Resolution[] resolutions
-        {
-            get { return new Resolution[] { currentResolution }; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
@@ -321,7 +247,6 @@ namespace UnityEngine
     {
         public static string deviceModel { get { return "PC"; } }
         public static string deviceName { get { return Environment.MachineName; } }
-        public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
         public static GraphicsDeviceType graphicsDeviceType { get { return GraphicsDeviceType.Null; } }
         public static string graphicsDeviceVersion { get { return "None"; } }
         public static string graphicsDeviceName { get { return "None"; } }
@@ -357,7 +282,6 @@ namespace UnityEngine
 
         public static int antiAliasing { get; set; }
         public static int masterTextureLimit { get; set; }
-        public static int vSyncCount { get; set; }
 
         public static int GetQualityLevel()
         {
@@ -368,11 +292,6 @@ namespace UnityEngine
         {
             sLevel = Mathf.Clamp(index, 0, names.Length - 1);
         }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
-        {
-            SetQualityLevel(index);
-        }
     }
 
     /// <summary>
@@ -380,8 +299,6 @@ namespace UnityEngine
     /// </summary>
     public static class Gizmos
     {
-        public static Color color { get; set; }
-
         public static void DrawWireCube(Vector3 center, Vector3 size)
         {
         }
@@ -395,10 +312,6 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
         }
-
-        public static void Blit(Texture source, RenderTexture dest)
-        {
-        }
     }
 }
 
@@ -406,24 +319,13 @@ namespace UnityEngine.Rendering
 {
     public enum GraphicsDeviceType
     {
-        OpenGL2 = 0,
-        Direct3D9 = 1,
-        Direct3D11 = 2,
-        Null = 4,
-        OpenGLES2 = 8,
-        OpenGLES3 = 11,
-        Metal = 16,
-        OpenGLCore = 17,
-        Direct3D12 = 18,
-        Vulkan = 21
+        Null,
+        Metal
     }
 
     public enum ShadowCastingMode
     {
-        Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        Off
     }
 
     /// <summary>
@@ -431,28 +333,9 @@ namespace UnityEngine.Rendering
     /// </summary>
     public class CommandBuffer : IDisposable
     {
-        public string name { get; set; }
-
-        public void Clear()
-        {
-        }
-
-        public void Release()
-        {
-        }
-
         public void Dispose()
         {
         }
     }
 }
 
-namespace UnityEngine.SceneManagement
-{
-    /// <summary>
-    /// Scenes: there is one, built by the start, and it is never unloaded.
-    /// </summary>
-    public static class SceneManager
-    {
-    }
-}

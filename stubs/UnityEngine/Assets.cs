@@ -40,8 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return mBytes; } }
-
         public override string ToString()
         {
             return text;
@@ -50,25 +48,8 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
-        RGB565 = 7
-    }
-
-    public enum FilterMode
-    {
-        Point,
-        Bilinear,
-        Trilinear
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat,
-        Clamp
+        RGB24,
+        ARGB32
     }
 
     /// <summary>
@@ -78,8 +59,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     /// <summary>
@@ -96,18 +75,13 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
         {
-            this.width = width;
-            this.height = height;
-            this.format = format;
         }
 
         internal Texture2D() : this(1, 1)
         {
         }
-
-        public TextureFormat format { get; private set; }
 
         /// <summary>
         /// Takes PNG or JPEG bytes; false for anything else.
@@ -137,15 +111,6 @@ namespace UnityEngine
         {
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            return Color.clear;
-        }
-
         public void Apply()
         {
         }
@@ -158,11 +123,6 @@ namespace UnityEngine
         public byte[] EncodeToJPG(int quality)
         {
             return mData ?? BlankJpg(width, height);
-        }
-
-        public byte[] EncodeToJPG()
-        {
-            return EncodeToJPG(75);
         }
 
         /// <summary>
@@ -306,20 +266,6 @@ namespace UnityEngine
     /// </summary>
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return new RenderTexture(width, height, 0);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-        }
     }
 
     /// <summary>
@@ -329,15 +275,11 @@ namespace UnityEngine
     {
         internal Sprite()
         {
-            texture = new Texture2D(1, 1);
             rect = new Rect(0f, 0f, 1f, 1f);
-            pivot = new Vector2(0.5f, 0.5f);
             pixelsPerUnit = 100f;
         }
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         /// <summary>
@@ -351,17 +293,10 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             Sprite s = new Sprite();
-            s.texture = texture;
             s.rect = rect;
-            s.pivot = pivot;
             s.pixelsPerUnit = pixelsPerUnit;
             s.mName = texture != null ? texture.name : string.Empty;
             return s;
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f);
         }
     }
 
@@ -373,14 +308,10 @@ namespace UnityEngine
         internal float mLength = 1f;
 
         public float length { get { return mLength; } }
-        public int samples { get { return (int)(mLength * frequency); } }
-        public int frequency { get { return 44100; } }
-        public int channels { get { return 2; } }
     }
 
     public class AnimationClip : Object
     {
-        public float length { get; set; }
     }
 
     /// <summary>
@@ -403,11 +334,6 @@ namespace UnityEngine
                 sShaders[name] = s;
             }
             return s;
-        }
-
-        public static int PropertyToID(string name)
-        {
-            return name.GetHashCode();
         }
     }
 
@@ -440,26 +366,10 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; }
         public Texture mainTexture { get; set; }
-        public int renderQueue { get; set; }
 
         public void SetInt(string name, int value) { mValues[name] = value; }
-        public void SetFloat(string name, float value) { mValues[name] = value; }
         public void SetColor(string name, Color value) { mValues[name] = value; }
-        public void SetTexture(string name, Texture value) { mValues[name] = value; }
-        public void SetVector(string name, Vector4 value) { mValues[name] = value; }
         public void SetTextureOffset(string name, Vector2 value) { mValues[name + "_ST_Offset"] = value; }
-
-        public int GetInt(string name) { return Get(name, 0); }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public Color GetColor(string name) { return Get(name, Color.white); }
-        public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_Offset", Vector2.zero); }
-        public bool HasProperty(string name) { return mValues.ContainsKey(name); }
-
-        private T Get<T>(string name, T fallback)
-        {
-            object v;
-            return mValues.TryGetValue(name, out v) && v is T ? (T)v : fallback;
-        }
     }
 
     /// <summary>
@@ -467,23 +377,11 @@ namespace UnityEngine
     /// </summary>
     public class Font : Object
     {
-        public Font()
-        {
-        }
-
-        public Font(string name)
-        {
-            mName = name;
-        }
     }
 
     public enum MeshTopology
     {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
+        Lines
     }
 
     /// <summary>
@@ -495,9 +393,6 @@ namespace UnityEngine
 
         public Vector3[] vertices { get; set; }
         public Color[] colors { get; set; }
-        public Vector2[] uv { get; set; }
-        public int[] triangles { get; set; }
-        public int subMeshCount { get; set; }
 
         public Bounds bounds
         {
@@ -520,8 +415,6 @@ namespace UnityEngine
         {
             vertices = new Vector3[0];
             colors = new Color[0];
-            uv = new Vector2[0];
-            triangles = new int[0];
             mIndices = new int[1][];
         }
 
@@ -532,15 +425,6 @@ namespace UnityEngine
                 Array.Resize(ref mIndices, submesh + 1);
             }
             mIndices[submesh] = indices;
-        }
-
-        public int[] GetIndices(int submesh)
-        {
-            return submesh < mIndices.Length && mIndices[submesh] != null ? mIndices[submesh] : new int[0];
-        }
-
-        public void RecalculateBounds()
-        {
         }
     }
 }

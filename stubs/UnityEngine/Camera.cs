@@ -2,17 +2,13 @@
 // and world conversions computed for real (orthographic and perspective). Nothing is drawn.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
     public enum CameraClearFlags
     {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        Skybox,
+        SolidColor
     }
 
     /// <summary>
@@ -22,39 +18,16 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         private float mAspect = -1f;
-        private readonly List<CommandBuffer> mCommandBuffers = new List<CommandBuffer>();
 
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; }
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public Color backgroundColor { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public RenderTexture targetTexture { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-
-        /// <summary>
-        /// The first enabled camera tagged "MainCamera".
-        /// </summary>
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera c in allCameras)
-                {
-                    if (c.gameObject.CompareTag("MainCamera"))
-                    {
-                        return c;
-                    }
-                }
-                return null;
-            }
-        }
 
         /// <summary>
         /// The enabled cameras of active objects, by depth.
@@ -84,8 +57,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         public Rect pixelRect
         {
             get
@@ -98,9 +69,6 @@ namespace UnityEngine
                 rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
             }
         }
-
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
 
         /// <summary>
         /// Width over height of the view, from its pixel rectangle unless set.
@@ -120,11 +88,6 @@ namespace UnityEngine
             {
                 mAspect = value;
             }
-        }
-
-        public void ResetAspect()
-        {
-            mAspect = -1f;
         }
 
         private float HalfHeightAt(float distance)
@@ -196,41 +159,5 @@ namespace UnityEngine
         {
             return ViewportPointToRay(ScreenToViewportPoint(pos));
         }
-
-        public void Render()
-        {
-        }
-
-        public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
-        {
-            mCommandBuffers.Add(buffer);
-        }
-
-        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
-        {
-            mCommandBuffers.Remove(buffer);
-        }
-
-        public void RemoveAllCommandBuffers()
-        {
-            mCommandBuffers.Clear();
-        }
-    }
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum CameraEvent
-    {
-        BeforeDepthTexture,
-        AfterDepthTexture,
-        BeforeGBuffer = 6,
-        AfterGBuffer = 7,
-        BeforeLighting = 8,
-        AfterLighting = 9,
-        BeforeForwardOpaque = 12,
-        AfterForwardOpaque = 13,
-        BeforeImageEffects = 18,
-        AfterEverything = 19
     }
 }

@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     /// <summary>
-    /// Copies objects for Instantiate. A game script's public fields (and [SerializeField] ones) are copied,
+    /// Copies objects for Instantiate. A game script's public fields are copied,
     /// with references into the copied tree pointed at the copies; a built-in component's whole state is
     /// copied. Private state of game scripts starts fresh, as in Unity.
     /// </summary>
@@ -145,26 +145,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A game script's field that Unity would save: public or [SerializeField], not [NonSerialized].
+        /// A game script's field that Unity would save: public, not static, readonly or [NonSerialized].
         /// </summary>
         internal static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized)
-            {
-                return false;
-            }
-            if (f.IsPublic)
-            {
-                return true;
-            }
-            foreach (object a in f.GetCustomAttributes(false))
-            {
-                if (a.GetType().Name == "SerializeField")
-                {
-                    return true;
-                }
-            }
-            return false;
+            return f.IsPublic && !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized;
         }
 
         private static bool TryCloneValue(object value, Type type, Dictionary<Object, Object> map, int depth, bool builtIn, out object result)

@@ -20,7 +20,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public ShadowCastingMode shadowCastingMode { get; set; }
         public bool receiveShadows { get; set; }
 
@@ -124,11 +123,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
-    }
-
-    public class LineRenderer : Renderer
-    {
     }
 
     /// <summary>
@@ -137,12 +131,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-
-        public Mesh mesh
-        {
-            get { return sharedMesh ?? (sharedMesh = new Mesh()); }
-            set { sharedMesh = value; }
-        }
     }
 
     /// <summary>
@@ -150,8 +138,6 @@ namespace UnityEngine
     /// </summary>
     public struct AnimatorStateInfo
     {
-        public int fullPathHash { get; set; }
-        public float normalizedTime { get; set; }
         public float length { get; set; }
 
         public bool IsName(string name)
@@ -171,13 +157,9 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public void SetTrigger(string name) { mTriggers.Add(name); }
-        public void ResetTrigger(string name) { mTriggers.Remove(name); }
         public void SetBool(string name, bool value) { mParameters[name] = value; }
         public void SetFloat(string name, float value) { mParameters[name] = value; }
         public void SetInteger(string name, int value) { mParameters[name] = value; }
-        public bool GetBool(string name) { return Get(name, false); }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public int GetInteger(string name) { return Get(name, 0); }
 
         public void Play(string stateName)
         {
@@ -187,12 +169,6 @@ namespace UnityEngine
         {
             return new AnimatorStateInfo();
         }
-
-        private T Get<T>(string name, T fallback)
-        {
-            object v;
-            return mParameters.TryGetValue(name, out v) && v is T ? (T)v : fallback;
-        }
     }
 
     /// <summary>
@@ -200,10 +176,6 @@ namespace UnityEngine
     /// </summary>
     public class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
@@ -214,18 +186,7 @@ namespace UnityEngine
     /// </summary>
     public class Animation : Behaviour, IEnumerable
     {
-        public bool isPlaying { get { return false; } }
-
         public void Sample()
-        {
-        }
-
-        public bool Play()
-        {
-            return false;
-        }
-
-        public void Stop()
         {
         }
 
@@ -248,11 +209,8 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float panStereo { get; set; }
-        public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
 
         public bool isPlaying
         {
@@ -292,32 +250,9 @@ namespace UnityEngine
             mStartTime = Time.unscaledTime;
         }
 
-        public void Play(ulong delay)
-        {
-            Play();
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Stop()
         {
             mPlaying = false;
-        }
-
-        public void Pause()
-        {
-            mPlaying = false;
-        }
-
-        public void UnPause()
-        {
-            mPlaying = true;
         }
     }
 
@@ -326,15 +261,6 @@ namespace UnityEngine
     /// </summary>
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
     }
 
     /// <summary>
@@ -342,29 +268,16 @@ namespace UnityEngine
     /// </summary>
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
-        public Camera worldCamera { get; set; }
     }
 
     /// <summary>
-    /// A particle effect (no particles here): it only knows whether it plays.
+    /// A particle effect: there are no particles here, so playing, stopping and clearing change nothing.
     /// </summary>
     public class ParticleSystem : Component
     {
-        private bool mPlaying;
-
-        public bool isPlaying { get { return mPlaying; } }
-        public bool isStopped { get { return !mPlaying; } }
-
-        public void Play() { mPlaying = true; }
-        public void Play(bool withChildren) { mPlaying = true; }
-        public void Stop() { mPlaying = false; }
-        public void Stop(bool withChildren) { mPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void Clear() { }
-        public void Clear(bool withChildren) { }
-        public void Pause() { mPlaying = false; }
-        public void Emit(int count) { }
     }
 
     /// <summary>
@@ -378,10 +291,9 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        Force,
+        Impulse,
+        Acceleration
     }
 
     /// <summary>
@@ -389,36 +301,18 @@ namespace UnityEngine
     /// </summary>
     public class Rigidbody : Component
     {
-        private bool mSleeping;
-
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public float maxAngularVelocity { get; set; } = 7f;
-        public bool detectCollisions { get; set; } = true;
 
         public Vector3 worldCenterOfMass { get { return transform.position; } }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-
-        public bool IsSleeping()
-        {
-            return mSleeping;
-        }
 
         public void Sleep()
         {
-            mSleeping = true;
             velocity = Vector3.zero;
             angularVelocity = Vector3.zero;
-        }
-
-        public void WakeUp()
-        {
-            mSleeping = false;
         }
 
         private Vector3 Change(Vector3 force, ForceMode mode)
@@ -436,18 +330,12 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(Vector3 force)
-        {
-            AddForce(force, ForceMode.Force);
-        }
-
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic)
             {
                 return;
             }
-            mSleeping = false;
             velocity += Change(force, mode);
         }
 
@@ -487,11 +375,6 @@ namespace UnityEngine
             float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
             AddForce((distance > 0f ? d / distance : Vector3.up) * explosionForce * falloff, ForceMode.Force);
         }
-
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
-        {
-            AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f);
-        }
     }
 
     /// <summary>
@@ -500,8 +383,6 @@ namespace UnityEngine
     public class Joint : Component
     {
         public Rigidbody connectedBody { get; set; }
-        public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
     }
 
     public class FixedJoint : Joint

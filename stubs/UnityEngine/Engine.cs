@@ -18,18 +18,9 @@ namespace UnityEngine
             public float Time;
         }
 
-        private class InvokeEntry
-        {
-            public MonoBehaviour Target;
-            public string Method;
-            public float Time;
-            public float Repeat;
-        }
-
         private static readonly List<GameObject> sObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
         private static readonly List<DestroyEntry> sDestroyQueue = new List<DestroyEntry>();
-        private static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
         private static bool sQuitHandled;
 
         internal static bool sQuitRequested;
@@ -218,33 +209,12 @@ namespace UnityEngine
                     mb.CallDisable();
                 }
                 Coroutines.StopAll(mb);
-                CancelInvoke(mb, null);
                 if (mb.mAwoken)
                 {
                     Messages.Call(mb, "OnDestroy", null);
                 }
             }
             c.mDestroyed = true;
-        }
-
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
-        {
-            InvokeEntry e = new InvokeEntry();
-            e.Target = target;
-            e.Method = method;
-            e.Time = UnityEngine.Time.time + delay;
-            e.Repeat = repeat;
-            sInvokes.Add(e);
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            sInvokes.RemoveAll(e => ReferenceEquals(e.Target, target) && (method == null || e.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return sInvokes.Exists(e => ReferenceEquals(e.Target, target) && e.Method == method);
         }
 
         private static bool Runs(MonoBehaviour mb)
@@ -275,34 +245,6 @@ namespace UnityEngine
                 if (a != null)
                 {
                     a();
-                }
-            }
-        }
-
-        private static void InvokePass()
-        {
-            foreach (InvokeEntry e in sInvokes.ToArray())
-            {
-                if (e.Time > UnityEngine.Time.time || !sInvokes.Contains(e))
-                {
-                    continue;
-                }
-                if (e.Repeat > 0f)
-                {
-                    e.Time += e.Repeat;
-                }
-                else
-                {
-                    sInvokes.Remove(e);
-                }
-                if (e.Target.mDestroyed)
-                {
-                    sInvokes.Remove(e);
-                    continue;
-                }
-                if (!Messages.Call(e.Target, e.Method, null))
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.Target.GetType().Name + "." + e.Method + " couldn't be called.");
                 }
             }
         }
@@ -355,7 +297,6 @@ namespace UnityEngine
             }
             StartPass();
             UpdatePass(1);
-            InvokePass();
             Coroutines.FramePass();
             StartPass();
             UpdatePass(2);
@@ -382,7 +323,6 @@ namespace UnityEngine
         {
             Coroutine c = new Coroutine();
             c.mOwner = owner;
-            c.mRoutine = routine;
             c.mStack.Push(routine);
             sRunning.Add(c);
             Step(c);
@@ -545,29 +485,6 @@ namespace UnityEngine
             if (!c.mDone)
             {
                 Finish(c, false);
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in sRunning.ToArray())
-            {
-                if (ReferenceEquals(c.mOwner, owner) && c.mRoutine == routine)
-                {
-                    Finish(c, false);
-                }
-            }
-        }
-
-        internal static void StopByName(MonoBehaviour owner, string methodName)
-        {
-            string generated = "<" + methodName + ">";
-            foreach (Coroutine c in sRunning.ToArray())
-            {
-                if (ReferenceEquals(c.mOwner, owner) && c.mRoutine.GetType().Name.StartsWith(generated))
-                {
-                    Finish(c, false);
-                }
             }
         }
 

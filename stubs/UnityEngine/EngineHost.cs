@@ -1,15 +1,15 @@
-// NOT Unity API. The door into the engine stand-in (stubs/UnityEngine) for the start (host/) and the tests:
+// NOT Unity API. The door into the engine stand-in (stubs/UnityEngine) for the start (host/):
 // it runs frames, feeds input, and tells whether Application.Quit was called. In Unity the engine itself
 // does this; here the start calls it.
 namespace UnityEngine
 {
     /// <summary>
-    /// Runs the engine stand-in: frames, input, screen size, pause, quit.
+    /// Runs the engine stand-in: frames, input, pause, quit.
     /// </summary>
     public static class EngineHost
     {
         /// <summary>
-        /// Runs one frame of the given length: Start where due, FixedUpdate steps, Update, Invoke,
+        /// Runs one frame of the given length: Start where due, FixedUpdate steps, Update,
         /// coroutines, LateUpdate, end-of-frame coroutines, then the destroys of the frame.
         /// </summary>
         public static void RunFrame(float seconds)
@@ -30,12 +30,12 @@ namespace UnityEngine
         /// </summary>
         public static void KeyDown(KeyCode key)
         {
-            Input.Feed(Input.KeyDownEvent, (int)key, Vector2.zero, null);
+            Input.Feed(Input.EventKind.KeyDown, (int)key, Vector2.zero, null);
         }
 
         public static void KeyUp(KeyCode key)
         {
-            Input.Feed(Input.KeyUpEvent, (int)key, Vector2.zero, null);
+            Input.Feed(Input.EventKind.KeyUp, (int)key, Vector2.zero, null);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace UnityEngine
         /// </summary>
         public static void MouseMove(float x, float y)
         {
-            Input.Feed(Input.MouseMoveEvent, 0, new Vector2(x, y), null);
+            Input.Feed(Input.EventKind.MouseMove, 0, new Vector2(x, y), null);
         }
 
         /// <summary>
@@ -51,20 +51,12 @@ namespace UnityEngine
         /// </summary>
         public static void MouseButtonDown(int button)
         {
-            Input.Feed(Input.KeyDownEvent, (int)KeyCode.Mouse0 + button, Vector2.zero, null);
+            Input.Feed(Input.EventKind.KeyDown, (int)KeyCode.Mouse0 + button, Vector2.zero, null);
         }
 
         public static void MouseButtonUp(int button)
         {
-            Input.Feed(Input.KeyUpEvent, (int)KeyCode.Mouse0 + button, Vector2.zero, null);
-        }
-
-        /// <summary>
-        /// The mouse wheel turns (positive: away from the player).
-        /// </summary>
-        public static void MouseScroll(float amount)
-        {
-            Input.Feed(Input.ScrollEvent, 0, new Vector2(0f, amount), null);
+            Input.Feed(Input.EventKind.KeyUp, (int)KeyCode.Mouse0 + button, Vector2.zero, null);
         }
 
         /// <summary>
@@ -72,17 +64,12 @@ namespace UnityEngine
         /// </summary>
         public static void TouchBegin(int fingerId, float x, float y)
         {
-            Input.Feed(Input.TouchBeginEvent, fingerId, new Vector2(x, y), null);
-        }
-
-        public static void TouchMove(int fingerId, float x, float y)
-        {
-            Input.Feed(Input.TouchMoveEvent, fingerId, new Vector2(x, y), null);
+            Input.Feed(Input.EventKind.TouchBegin, fingerId, new Vector2(x, y), null);
         }
 
         public static void TouchEnd(int fingerId, float x, float y)
         {
-            Input.Feed(Input.TouchEndEvent, fingerId, new Vector2(x, y), null);
+            Input.Feed(Input.EventKind.TouchEnd, fingerId, new Vector2(x, y), null);
         }
 
         /// <summary>
@@ -90,16 +77,7 @@ namespace UnityEngine
         /// </summary>
         public static void TypeText(string text)
         {
-            Input.Feed(Input.TextEvent, 0, Vector2.zero, text);
-        }
-
-        /// <summary>
-        /// Sets the screen size in pixels (Screen.width, Screen.height).
-        /// </summary>
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.sWidth = width;
-            Screen.sHeight = height;
+            Input.Feed(Input.EventKind.Text, 0, Vector2.zero, text);
         }
 
         /// <summary>

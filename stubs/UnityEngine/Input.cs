@@ -6,151 +6,28 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Keys, with Unity's numbers.
+    /// The keys the game and the start name; the mouse buttons come last, from Mouse0 on.
     /// </summary>
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Clear = 12,
-        Return = 13,
-        Pause = 19,
-        Escape = 27,
-        Space = 32,
-        Exclaim = 33,
-        DoubleQuote = 34,
-        Hash = 35,
-        Dollar = 36,
-        Ampersand = 38,
-        Quote = 39,
-        LeftParen = 40,
-        RightParen = 41,
-        Asterisk = 42,
-        Plus = 43,
-        Comma = 44,
-        Minus = 45,
-        Period = 46,
-        Slash = 47,
-        Alpha0 = 48,
-        Alpha1 = 49,
-        Alpha2 = 50,
-        Alpha3 = 51,
-        Alpha4 = 52,
-        Alpha5 = 53,
-        Alpha6 = 54,
-        Alpha7 = 55,
-        Alpha8 = 56,
-        Alpha9 = 57,
-        Colon = 58,
-        Semicolon = 59,
-        Less = 60,
-        Equals = 61,
-        Greater = 62,
-        Question = 63,
-        At = 64,
-        LeftBracket = 91,
-        Backslash = 92,
-        RightBracket = 93,
-        Caret = 94,
-        Underscore = 95,
-        BackQuote = 96,
-        A = 97,
-        B = 98,
-        C = 99,
-        D = 100,
-        E = 101,
-        F = 102,
-        G = 103,
-        H = 104,
-        I = 105,
-        J = 106,
-        K = 107,
-        L = 108,
-        M = 109,
-        N = 110,
-        O = 111,
-        P = 112,
-        Q = 113,
-        R = 114,
-        S = 115,
-        T = 116,
-        U = 117,
-        V = 118,
-        W = 119,
-        X = 120,
-        Y = 121,
-        Z = 122,
-        Delete = 127,
-        Keypad0 = 256,
-        Keypad1 = 257,
-        Keypad2 = 258,
-        Keypad3 = 259,
-        Keypad4 = 260,
-        Keypad5 = 261,
-        Keypad6 = 262,
-        Keypad7 = 263,
-        Keypad8 = 264,
-        Keypad9 = 265,
-        KeypadPeriod = 266,
-        KeypadDivide = 267,
-        KeypadMultiply = 268,
-        KeypadMinus = 269,
-        KeypadPlus = 270,
-        KeypadEnter = 271,
-        KeypadEquals = 272,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        Insert = 277,
-        Home = 278,
-        End = 279,
-        PageUp = 280,
-        PageDown = 281,
-        F1 = 282,
-        F2 = 283,
-        F3 = 284,
-        F4 = 285,
-        F5 = 286,
-        F6 = 287,
-        F7 = 288,
-        F8 = 289,
-        F9 = 290,
-        F10 = 291,
-        F11 = 292,
-        F12 = 293,
-        F13 = 294,
-        F14 = 295,
-        F15 = 296,
-        Numlock = 300,
-        CapsLock = 301,
-        ScrollLock = 302,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        RightAlt = 307,
-        LeftAlt = 308,
-        RightCommand = 309,
-        RightApple = 309,
-        LeftCommand = 310,
-        LeftApple = 310,
-        LeftWindows = 311,
-        RightWindows = 312,
-        AltGr = 313,
-        Help = 315,
-        Print = 316,
-        SysReq = 317,
-        Break = 318,
-        Menu = 319,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325,
-        Mouse3 = 326,
-        Mouse4 = 327,
-        Mouse5 = 328,
-        Mouse6 = 329
+        None,
+        Backspace,
+        Tab,
+        Return,
+        Escape,
+        KeypadPeriod,
+        KeypadEnter,
+        F10,
+        F11,
+        RightShift,
+        LeftShift,
+        RightControl,
+        LeftControl,
+        RightAlt,
+        LeftAlt,
+        RightCommand,
+        LeftCommand,
+        Mouse0
     }
 
     public enum TouchPhase
@@ -169,10 +46,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -182,16 +55,14 @@ namespace UnityEngine
     /// </summary>
     public static class Input
     {
-        private enum EventKind
+        internal enum EventKind
         {
             KeyDown,
             KeyUp,
             MouseMove,
             TouchBegin,
-            TouchMove,
             TouchEnd,
-            Text,
-            Scroll
+            Text
         }
 
         private struct InputEvent
@@ -208,25 +79,13 @@ namespace UnityEngine
         private static readonly HashSet<int> sUp = new HashSet<int>();
         private static readonly List<Touch> sTouches = new List<Touch>();
         private static Vector3 sMousePosition;
-        private static Vector2 sScroll;
         private static string sInputString = string.Empty;
 
         public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; }
-        public static bool simulateMouseWithTouches { get; set; }
         public static Vector3 mousePosition { get { return sMousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return sScroll; } }
         public static string inputString { get { return sInputString; } }
-        public static bool anyKey { get { return sHeld.Count > 0; } }
-        public static bool anyKeyDown { get { return sDown.Count > 0; } }
         public static int touchCount { get { return sTouches.Count; } }
         public static Touch[] touches { get { return sTouches.ToArray(); } }
-
-        public static Touch GetTouch(int index)
-        {
-            return sTouches[index];
-        }
 
         public static bool GetKey(KeyCode key) { return sHeld.Contains((int)key); }
         public static bool GetKeyDown(KeyCode key) { return sDown.Contains((int)key); }
@@ -236,47 +95,22 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         /// <summary>
-        /// "Mouse ScrollWheel" is the wheel fed in; "Horizontal" and "Vertical" come from the arrow and
-        /// WASD keys; any other axis is 0.
+        /// The start feeds in no wheel or stick, so every axis (the game asks for "Mouse ScrollWheel") is 0.
         /// </summary>
         public static float GetAxis(string axisName)
         {
-            switch (axisName)
-            {
-                case "Mouse ScrollWheel":
-                    return sScroll.y;
-                case "Horizontal":
-                    return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
-                case "Vertical":
-                    return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
-                default:
-                    return 0f;
-            }
+            return 0f;
         }
 
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
-        internal static void Feed(int kind, int code, Vector2 position, string text)
+        internal static void Feed(EventKind kind, int code, Vector2 position, string text)
         {
             InputEvent e;
-            e.Kind = (EventKind)kind;
+            e.Kind = kind;
             e.Code = code;
             e.Position = position;
             e.Text = text;
             sQueue.Add(e);
         }
-
-        internal const int KeyDownEvent = 0;
-        internal const int KeyUpEvent = 1;
-        internal const int MouseMoveEvent = 2;
-        internal const int TouchBeginEvent = 3;
-        internal const int TouchMoveEvent = 4;
-        internal const int TouchEndEvent = 5;
-        internal const int TextEvent = 6;
-        internal const int ScrollEvent = 7;
 
         /// <summary>
         /// Applies the events fed since the last frame, up to the first that changes again something this
@@ -317,7 +151,6 @@ namespace UnityEngine
                 case EventKind.KeyUp:
                     return 1000000L + e.Code;
                 case EventKind.TouchBegin:
-                case EventKind.TouchMove:
                 case EventKind.TouchEnd:
                     return 2000000L + e.Code;
                 default:
@@ -355,20 +188,14 @@ namespace UnityEngine
                 case EventKind.Text:
                     sInputString += e.Text;
                     break;
-                case EventKind.Scroll:
-                    sScroll += e.Position;
-                    break;
                 case EventKind.TouchBegin:
                     Touch began = new Touch();
                     began.fingerId = e.Code;
                     began.position = e.Position;
-                    began.rawPosition = e.Position;
-                    began.tapCount = 1;
                     began.phase = TouchPhase.Began;
                     sTouches.RemoveAll(t => t.fingerId == e.Code);
                     sTouches.Add(began);
                     break;
-                case EventKind.TouchMove:
                 case EventKind.TouchEnd:
                     for (int i = 0; i < sTouches.Count; i++)
                     {
@@ -377,10 +204,8 @@ namespace UnityEngine
                         {
                             continue;
                         }
-                        t.deltaPosition = e.Position - t.position;
                         t.position = e.Position;
-                        t.deltaTime = Time.unscaledDeltaTime;
-                        t.phase = e.Kind == EventKind.TouchEnd ? TouchPhase.Ended : TouchPhase.Moved;
+                        t.phase = TouchPhase.Ended;
                         sTouches[i] = t;
                     }
                     break;
@@ -395,28 +220,21 @@ namespace UnityEngine
             sDown.Clear();
             sUp.Clear();
             sInputString = string.Empty;
-            sScroll = Vector2.zero;
             sTouches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < sTouches.Count; i++)
             {
                 Touch t = sTouches[i];
                 t.phase = TouchPhase.Stationary;
-                t.deltaPosition = Vector2.zero;
                 sTouches[i] = t;
             }
         }
     }
 
+    /// <summary>
+    /// The kind of on-screen keyboard; the game names none.
+    /// </summary>
     public enum TouchScreenKeyboardType
     {
-        Default,
-        ASCIICapable,
-        NumbersAndPunctuation,
-        URL,
-        NumberPad,
-        PhonePad,
-        NamePhonePad,
-        EmailAddress
     }
 
     /// <summary>
@@ -440,11 +258,6 @@ namespace UnityEngine
             k.active = true;
             sOpen.Add(k);
             return k;
-        }
-
-        public static TouchScreenKeyboard Open(string text)
-        {
-            return Open(text, TouchScreenKeyboardType.Default, true, false, false, false, string.Empty);
         }
 
         public string text { get; set; }

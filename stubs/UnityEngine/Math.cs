@@ -10,9 +10,8 @@ namespace UnityEngine
     /// </summary>
     public static class Mathf
     {
-        public const float PI = 3.14159274f;
+        public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -21,18 +20,9 @@ namespace UnityEngine
         public static int Abs(int value) { return Math.Abs(value); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Asin(float f) { return (float)Math.Asin(f); }
-        public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
-        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Exp(float power) { return (float)Math.Exp(power); }
-        public static float Log(float f) { return (float)Math.Log(f); }
-        public static float Log10(float f) { return (float)Math.Log10(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 
         /// <summary>
         /// Rounds half to even, as Unity (Math.Round) does.
@@ -47,26 +37,6 @@ namespace UnityEngine
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
 
-        public static float Min(params float[] values)
-        {
-            float m = values.Length > 0 ? values[0] : 0f;
-            foreach (float v in values)
-            {
-                m = v < m ? v : m;
-            }
-            return m;
-        }
-
-        public static float Max(params float[] values)
-        {
-            float m = values.Length > 0 ? values[0] : 0f;
-            foreach (float v in values)
-            {
-                m = v > m ? v : m;
-            }
-            return m;
-        }
-
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
         public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
@@ -78,40 +48,13 @@ namespace UnityEngine
             return a != b ? Clamp01((value - a) / (b - a)) : 0f;
         }
 
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-        }
-
-        public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
-        public static float DeltaAngle(float current, float target)
-        {
-            float d = Repeat(target - current, 360f);
-            return d > 180f ? d - 360f : d;
-        }
-
-        public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
-
+        /// <summary>
+        /// True when the two differ by less than 1e-5.
+        /// </summary>
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+            return Math.Abs(a - b) < 1e-5f;
         }
-
-        public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
 
         /// <summary>
         /// Smooth gradient noise in [0, 1] (Perlin's improved noise on a fixed permutation).
@@ -196,9 +139,8 @@ namespace UnityEngine
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 1f, 0f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
@@ -210,25 +152,21 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
-        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
 
         /// <summary>
-        /// Equal when every channel is within 1e-5, as in Unity.
+        /// Equal when each pair of channels is (Mathf.Approximately).
         /// </summary>
         public static bool operator ==(Color lhs, Color rhs)
         {
-            float dr = lhs.r - rhs.r, dg = lhs.g - rhs.g, db = lhs.b - rhs.b, da = lhs.a - rhs.a;
-            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+            return Mathf.Approximately(lhs.r, rhs.r) && Mathf.Approximately(lhs.g, rhs.g) && Mathf.Approximately(lhs.b, rhs.b) && Mathf.Approximately(lhs.a, rhs.a);
         }
 
         public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
         public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
         public override bool Equals(object other) { return other is Color && Equals((Color)other); }
-        public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+        public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
+        public override string ToString() { return "[" + r + " " + g + " " + b + " " + a + "]"; }
     }
 
     /// <summary>
@@ -257,8 +195,6 @@ namespace UnityEngine
         {
         }
 
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
         {
             return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
@@ -268,12 +204,6 @@ namespace UnityEngine
         public float y { get { return mY; } set { mY = value; } }
         public float width { get { return mWidth; } set { mWidth = value; } }
         public float height { get { return mHeight; } set { mHeight = value; } }
-
-        public Vector2 position
-        {
-            get { return new Vector2(mX, mY); }
-            set { mX = value.x; mY = value.y; }
-        }
 
         public Vector2 size
         {
@@ -327,11 +257,6 @@ namespace UnityEngine
             return Contains(new Vector2(point.x, point.y));
         }
 
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
         public static bool operator ==(Rect lhs, Rect rhs)
         {
             return lhs.mX == rhs.mX && lhs.mY == rhs.mY && lhs.mWidth == rhs.mWidth && lhs.mHeight == rhs.mHeight;
@@ -341,8 +266,8 @@ namespace UnityEngine
 
         public bool Equals(Rect other) { return this == other; }
         public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
-        public override int GetHashCode() { return mX.GetHashCode() ^ (mWidth.GetHashCode() << 2) ^ (mY.GetHashCode() >> 2) ^ (mHeight.GetHashCode() >> 1); }
-        public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", mX, mY, mWidth, mHeight); }
+        public override int GetHashCode() { return HashCode.Combine(mX, mY, mWidth, mHeight); }
+        public override string ToString() { return "[" + mX + " " + mY + " " + mWidth + " " + mHeight + "]"; }
     }
 
     /// <summary>
@@ -360,7 +285,6 @@ namespace UnityEngine
         }
 
         public Vector3 center { get { return mCenter; } set { mCenter = value; } }
-        public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
         public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
 
         public Vector3 min
@@ -379,18 +303,6 @@ namespace UnityEngine
         {
             mExtents = (max - min) * 0.5f;
             mCenter = min + mExtents;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 a0 = min, a1 = max, b0 = other.min, b1 = other.max;
-            return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
 
         public Vector3 ClosestPoint(Vector3 point)
@@ -430,8 +342,6 @@ namespace UnityEngine
             distance = Math.Max(tMin, 0f);
             return tMax >= tMin && tMax >= 0f;
         }
-
-        public override string ToString() { return string.Format("Center: {0}, Extents: {1}", mCenter, mExtents); }
     }
 
     /// <summary>
@@ -448,29 +358,12 @@ namespace UnityEngine
             mDistance = -Vector3.Dot(mNormal, inPoint);
         }
 
-        public Vector3 normal { get { return mNormal; } set { mNormal = value; } }
-        public float distance { get { return mDistance; } set { mDistance = value; } }
-
         public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(mNormal, point) + mDistance; }
-        public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
 
         public bool SameSide(Vector3 inPt0, Vector3 inPt1)
         {
             float d0 = GetDistanceToPoint(inPt0), d1 = GetDistanceToPoint(inPt1);
             return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
-        }
-
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vdot = Vector3.Dot(ray.direction, mNormal);
-            float ndot = -Vector3.Dot(ray.origin, mNormal) - mDistance;
-            if (Math.Abs(vdot) < 1e-8f)
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = ndot / vdot;
-            return enter > 0f;
         }
     }
 
@@ -492,8 +385,6 @@ namespace UnityEngine
         public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
 
         public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
-
-        public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", mOrigin, mDirection); }
     }
 
     /// <summary>
@@ -505,17 +396,10 @@ namespace UnityEngine
 
         public static void InitState(int seed) { sRandom = new System.Random(seed); }
 
-        public static float value { get { return (float)sRandom.NextDouble(); } }
-
         /// <summary>
         /// A float in [min, max].
         /// </summary>
         public static float Range(float min, float max) { return min + (float)sRandom.NextDouble() * (max - min); }
-
-        /// <summary>
-        /// An int in [min, max), or min when max is not above it.
-        /// </summary>
-        public static int Range(int min, int max) { return max > min ? sRandom.Next(min, max) : min; }
 
         public static Vector2 insideUnitCircle
         {
@@ -524,25 +408,6 @@ namespace UnityEngine
                 double angle = sRandom.NextDouble() * Math.PI * 2;
                 double radius = Math.Sqrt(sRandom.NextDouble());
                 return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                return onUnitSphere * (float)Math.Pow(sRandom.NextDouble(), 1.0 / 3.0);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = sRandom.NextDouble() * 2 - 1;
-                double angle = sRandom.NextDouble() * Math.PI * 2;
-                double r = Math.Sqrt(1 - z * z);
-                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
             }
         }
     }
@@ -556,14 +421,6 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-            inTangent = 0f;
-            outTangent = 0f;
-        }
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
@@ -587,8 +444,6 @@ namespace UnityEngine
             mKeys.AddRange(keys);
             mKeys.Sort((a, b) => a.time.CompareTo(b.time));
         }
-
-        public Keyframe[] keys { get { return mKeys.ToArray(); } set { mKeys = new List<Keyframe>(value); } }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (UnityEngine), which is not rebuilt here: MonoBehaviour with its life calls
-// found by reflection, coroutines, Invoke, and the yield instructions.
+// found by reflection, coroutines and the yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,8 +21,6 @@ namespace UnityEngine
         internal Action mLateUpdate;
         internal Action mFixedUpdate;
         internal bool mCallbacksBound;
-
-        public bool useGUILayout { get; set; }
 
         internal void BindCallbacks()
         {
@@ -107,23 +105,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Messages.Find(GetType(), methodName, value == null ? 0 : 1) ?? Messages.Find(GetType(), methodName, 1);
-            if (m == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            object[] args = m.GetParameters().Length == 1 ? new object[] { value } : null;
-            return StartCoroutine(Messages.Invoke(this, m, args) as IEnumerator);
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null)
@@ -132,52 +113,9 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Coroutines.Stop(this, routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            Coroutines.StopByName(this, methodName);
-        }
-
         public void StopAllCoroutines()
         {
             Coroutines.StopAll(this);
-        }
-
-        /// <summary>
-        /// Calls the named method of this script after time seconds of game time.
-        /// </summary>
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -194,12 +132,10 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour mOwner;
-        internal IEnumerator mRoutine;
         internal Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         internal bool mDone;
         internal int mWaitFrame;
         internal float mWaitUntil = -1f;
-        internal bool mWaitRealtime;
         internal bool mWaitEndOfFrame;
         internal Coroutine mWaitCoroutine;
         internal AsyncOperation mWaitOperation;
@@ -223,31 +159,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Waits the given seconds of unscaled time.
-    /// </summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float mWaitUntil;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            mWaitUntil = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < mWaitUntil; } }
-    }
-
-    /// <summary>
     /// Waits until the end of the current frame, after LateUpdate.
     /// </summary>
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    /// <summary>
-    /// Waits until the next fixed step (here: the next frame).
-    /// </summary>
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -270,30 +184,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private Func<bool> mPredicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            mPredicate = predicate;
-        }
-
-        public override bool keepWaiting { get { return !mPredicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private Func<bool> mPredicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            mPredicate = predicate;
-        }
-
-        public override bool keepWaiting { get { return mPredicate(); } }
-    }
-
     /// <summary>
     /// Work that finishes later; yielding it waits until isDone. The engine's own ones are done at once.
     /// </summary>
@@ -302,20 +192,6 @@ namespace UnityEngine
         internal bool mIsDone = true;
 
         public bool isDone { get { return mIsDone; } }
-        public float progress { get { return mIsDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; }
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed;
-
-        internal void Complete()
-        {
-            mIsDone = true;
-            if (completed != null)
-            {
-                completed(this);
-            }
-        }
     }
 
     /// <summary>

@@ -16,19 +16,6 @@ namespace UnityEngine
             "Default", "TransparentFX", "Ignore Raycast", string.Empty, "Water", "UI", string.Empty, string.Empty
         };
 
-        private int mMask;
-
-        public int value { get { return mMask; } set { mMask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.mMask; }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask m;
-            m.mMask = intVal;
-            return m;
-        }
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName))
@@ -43,25 +30,6 @@ namespace UnityEngine
             }
             return index;
         }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < sNames.Count ? sNames[layer] : string.Empty;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
     }
 
     /// <summary>
@@ -71,8 +39,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         public virtual Bounds bounds
         {
@@ -96,26 +62,9 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-                return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * r));
-            }
-        }
-    }
-
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
 
         public override Bounds bounds
         {
@@ -141,8 +90,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 relativeVelocity { get; internal set; }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     /// <summary>
@@ -152,10 +99,7 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     /// <summary>
@@ -163,29 +107,14 @@ namespace UnityEngine
     /// </summary>
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
 
-        private static readonly HashSet<int> sIgnored = new HashSet<int>();
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-            if (ignore)
-            {
-                sIgnored.Add(key);
-            }
-            else
-            {
-                sIgnored.Remove(key);
-            }
-        }
-
+        /// <summary>
+        /// Nothing sets layers to ignore each other here, so no two do.
+        /// </summary>
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
-            return sIgnored.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
+            return false;
         }
 
         private static List<Collider> Colliders(int layerMask)
@@ -232,34 +161,11 @@ namespace UnityEngine
                     hit.collider = c;
                     hit.distance = d;
                     hit.point = ray.GetPoint(d);
-                    hit.normal = -ray.direction;
                     hits.Add(hit);
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
-        {
-            return RaycastAll(ray, maxDistance, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray)
-        {
-            return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
-            hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
-            return hits.Length > 0;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
     }
 
@@ -294,11 +200,6 @@ namespace UnityEngine
                 Vector2 e = WorldExtents;
                 return new Bounds(new Vector3(WorldCenter.x, WorldCenter.y, transform.position.z), new Vector3(e.x * 2f, e.y * 2f, 0f));
             }
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            return Physics2D.DistanceTo(this, point, 0f) <= 0f;
         }
     }
 
@@ -341,27 +242,8 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public Vector2 centroid { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.GetComponentInParent<Rigidbody2D>() : null; } }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
-        }
-    }
-
-    /// <summary>
-    /// A 2D body (nothing is simulated here).
-    /// </summary>
-    public class Rigidbody2D : Component
-    {
-        public Vector2 velocity { get; set; }
-        public bool isKinematic { get; set; }
-        public float gravityScale { get; set; } = 1f;
     }
 
     /// <summary>
@@ -370,7 +252,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
 
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
@@ -470,9 +351,6 @@ namespace UnityEngine
             Vector2 normal = (at - center).normalized;
             hit.collider = c;
             hit.distance = t;
-            hit.fraction = distance > 0f && !float.IsInfinity(distance) ? t / distance : 0f;
-            hit.centroid = at;
-            hit.normal = normal;
             hit.point = t == 0f ? origin : at - normal * radius;
             return true;
         }
@@ -498,29 +376,12 @@ namespace UnityEngine
             return CircleCastAll(origin, 0f, direction, distance, layerMask);
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
-            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
-        }
-
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit2D[] hits = CircleCastAll(origin, radius, direction, distance, layerMask);
-            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
-        }
-
         public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             RaycastHit2D[] hits = CircleCastAll(origin, radius, direction, distance, layerMask);
             int n = Math.Min(hits.Length, results.Length);
             Array.Copy(hits, results, n);
             return n;
-        }
-
-        public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return CircleCastNonAlloc(origin, 0f, direction, results, distance, layerMask);
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
@@ -542,12 +403,6 @@ namespace UnityEngine
             int n = Math.Min(all.Length, results.Length);
             Array.Copy(all, results, n);
             return n;
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            Collider2D[] all = OverlapCircleAll(point, 0f, layerMask);
-            return all.Length > 0 ? all[0] : null;
         }
     }
 }

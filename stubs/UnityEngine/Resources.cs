@@ -254,10 +254,6 @@ namespace UnityEngine
         {
             return new AsyncOperation();
         }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
     }
 
     /// <summary>

@@ -15,14 +15,6 @@ namespace UnityEngine.EventSystems
     /// </summary>
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
-
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            currentSelectedGameObject = selected;
-        }
     }
 }
 
@@ -40,8 +32,6 @@ namespace UnityEngine.UI
             get { return mColor; }
             set { mColor = value; }
         }
-
-        public RectTransform rectTransform { get { return gameObject.UseRectTransform(); } }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -62,6 +52,5 @@ namespace UnityEngine.UI
         }
 
         public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
     }
 }

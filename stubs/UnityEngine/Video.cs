@@ -6,19 +6,12 @@ namespace UnityEngine.Video
 {
     public enum VideoRenderMode
     {
-        CameraFarPlane,
-        CameraNearPlane,
-        RenderTexture,
-        MaterialOverride,
-        APIOnly
+        CameraFarPlane
     }
 
     public enum VideoAudioOutputMode
     {
-        None,
-        AudioSource,
-        Direct,
-        APIOnly
+        AudioSource
     }
 
     /// <summary>
@@ -28,7 +21,6 @@ namespace UnityEngine.Video
     {
         public double length { get { return 3.0; } }
         public double frameRate { get { return 30.0; } }
-        public ulong frameCount { get { return (ulong)(length * frameRate); } }
     }
 
     /// <summary>
@@ -55,8 +47,6 @@ namespace UnityEngine.Video
         public Camera targetCamera { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isLooping { get; set; }
-        public bool isPlaying { get { return mPlaying; } }
-        public bool isPrepared { get { return mPrepared; } }
 
         /// <summary>
         /// The frame shown; setting it seeks.
@@ -109,18 +99,6 @@ namespace UnityEngine.Video
                 mClock = gameObject.AddComponent<VideoPlayerClock>();
                 mClock.Player = this;
             }
-        }
-
-        public void Pause()
-        {
-            mPlaying = false;
-        }
-
-        public void Stop()
-        {
-            mPlaying = false;
-            mPrepared = false;
-            mPreparing = false;
         }
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)

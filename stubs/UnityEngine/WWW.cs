@@ -19,17 +19,8 @@ namespace UnityEngine
         private readonly Task mTask;
         private byte[] mBytes = new byte[0];
         private string mError;
-        private Dictionary<string, string> mResponseHeaders = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null)
-        {
-        }
-
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-        {
-        }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null)
         {
         }
 
@@ -81,18 +72,7 @@ namespace UnityEngine
                 }
                 using (HttpResponseMessage response = await sClient.SendAsync(request).ConfigureAwait(false))
                 {
-                    byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                    {
-                        responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    }
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-                    {
-                        responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    }
-                    mResponseHeaders = responseHeaders;
-                    mBytes = body;
+                    mBytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!response.IsSuccessStatusCode)
                     {
                         mError = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -107,7 +87,6 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return mTask.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public override bool keepWaiting { get { return !isDone; } }
 
         /// <summary>
@@ -117,7 +96,6 @@ namespace UnityEngine
 
         public byte[] bytes { get { return isDone ? mBytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public Dictionary<string, string> responseHeaders { get { return mResponseHeaders; } }
 
         public Texture2D texture
         {
@@ -148,11 +126,6 @@ namespace UnityEngine
         {
             mParts.Add(Encoding.UTF8.GetBytes("--" + mBoundary + "\r\nContent-Disposition: form-data; name=\"" + fieldName
                 + "\"\r\nContent-Type: text/plain; charset=utf-8\r\n\r\n" + value + "\r\n"));
-        }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
         }
 
         public void AddBinaryData(string fieldName, byte[] contents)

@@ -14,8 +14,7 @@ public class ZipStorer : IDisposable
     /// </summary>
     public enum Compression : ushort
     {
-        Store = 0,
-        Deflate = 8
+        Store = 0
     }
 
     protected ZipArchive mArchive;
