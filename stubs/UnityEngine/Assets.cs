@@ -301,13 +301,49 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A sound: nothing is played, so it is silent; its length is 1 second unless set.
+    /// A sound: nothing is played, but its length comes from its file, a PCM WAV whose header gives the
+    /// rate, the channels and the bits of a sample, and whose data chunk holds the samples. Without a
+    /// readable WAV it has no samples, so its length is 0.
     /// </summary>
     public class AudioClip : Object
     {
-        internal float mLength = 1f;
+        private float mLength;
 
         public float length { get { return mLength; } }
+
+        /// <summary>
+        /// Walks the RIFF chunks after "WAVE" (each an id, a little-endian size and its bytes, padded to
+        /// an even size; a size past the end of the file stops at the end): "fmt " gives channels (at 2),
+        /// rate (at 4) and bits a sample (at 14); "data" its size in bytes. The length is the sample frames
+        /// (size / (channels x bytes a sample)) over the rate.
+        /// </summary>
+        internal void ReadWav(byte[] wav)
+        {
+            int channels = 0, rate = 0, bits = 0;
+            for (int at = 12; at + 8 <= wav.Length; )
+            {
+                string id = Encoding.ASCII.GetString(wav, at, 4);
+                int body = at + 8;
+                int size = BitConverter.ToInt32(wav, at + 4);
+                if (size < 0 || size > wav.Length - body)
+                {
+                    size = wav.Length - body;
+                }
+                if (id == "fmt " && size >= 16 && body + 16 <= wav.Length)
+                {
+                    channels = BitConverter.ToInt16(wav, body + 2);
+                    rate = BitConverter.ToInt32(wav, body + 4);
+                    bits = BitConverter.ToInt16(wav, body + 14);
+                }
+                else if (id == "data" && channels > 0 && rate > 0 && bits > 0)
+                {
+                    int frames = size / (channels * ((bits + 7) / 8));
+                    mLength = (float)frames / rate;
+                    return;
+                }
+                at = body + size + (size & 1);
+            }
+        }
     }
 
     public class AnimationClip : Object

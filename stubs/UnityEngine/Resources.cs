@@ -172,7 +172,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A blank asset of the type with the asked name; a texture takes its size from a PNG file there.
+        /// A blank asset of the type with the asked name; a texture takes its size from a PNG file there, a
+        /// sound its length from a WAV file.
         /// </summary>
         private static Object Placeholder(Type type, string name, string file)
         {
@@ -186,6 +187,11 @@ namespace UnityEngine
             if (tex != null && file != null && file.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             {
                 tex.LoadImage(File.ReadAllBytes(file));
+            }
+            AudioClip clip = o as AudioClip;
+            if (clip != null && file != null && file.EndsWith(".wav", StringComparison.OrdinalIgnoreCase))
+            {
+                clip.ReadWav(File.ReadAllBytes(file));
             }
             return o;
         }
