@@ -195,7 +195,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The window: 1334 x 750 unless the start or SetResolution says otherwise.
+    /// The window: 1334 x 750 unless SetResolution says otherwise.
     /// </summary>
     public static class Screen
     {
