@@ -11,17 +11,17 @@ public class WildsTests
     private const string cToWilds = "wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n" +
         "tap 935 375\nwait 4\ntap 278 563\nwait 3\n";
 
-    // Room_1, entered at (10,8): the shield guard at (10,11), the owl at (14,9).
+    // Room_1, entered at (10,8): the shield guard at (11,11), the owl at (14,9).
     private const string cToRoost = cToWilds + "tap 936 187\nwait 3\n";
 
     [Fact]
     public void TheShieldGuardBlocksHoppersHitsAndLosesItsShieldToNancy()
     {
-        // Hopper hits the guard twice; in the picker Nancy (871,483) pressed twice; she hits it twice; then
-        // out of the room by its west edge, which saves.
-        const string hit = "tap 278 469\nwait 0.3\nscreen\nwait 1\n";
+        // Hopper walks to (11,10), below the guard, and hits it twice; in the picker Nancy (871,483) pressed
+        // twice; she hits it twice; then out of the room by its west edge, which saves.
+        const string hit = "tap 372 469\nwait 0.3\nscreen\nwait 1\n";
         string dataDir = HostRun.NewDataDir();
-        string output = HostRun.Run(cToRoost + hit + hit + "tap 1278 206\nwait 1\ntap 871 483\nwait 0.5\ntap 871 483\nwait 1\n" +
+        string output = HostRun.Run(cToRoost + "tap 372 375\nwait 2\n" + hit + hit + "tap 1278 206\nwait 1\ntap 871 483\nwait 0.5\ntap 871 483\nwait 1\n" +
             hit + hit + "tap 184 187\nwait 3\nquit\n", dataDir);
         string[] screens = HostRun.Screens(output);
 
@@ -30,7 +30,7 @@ public class WildsTests
         // Still standing after Hopper's hits: Nancy's first hit takes the shield, her second the guard.
         Assert.Contains("label \"Blocked\"", screens[3]);
         Assert.DoesNotContain("label \"Blocked\"", screens[4]);
-        Assert.Contains("Wilds|Room_1|ShieldGuard|10,11", HostRun.ReadSave(dataDir, "PlayerData_Online.xml"));
+        Assert.Contains("Wilds|Room_1|ShieldGuard|11,11", HostRun.ReadSave(dataDir, "PlayerData_Online.xml"));
         Directory.Delete(dataDir, true);
     }
 
