@@ -42,12 +42,8 @@ public static class HostRun
         string scriptPath = Path.Combine(dataDir, "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(scriptPath, script);
 
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" \"" + scriptPath + "\"");
-        info.UseShellExecute = false;
-        info.RedirectStandardOutput = true;
-        info.Environment["GAME_DATA_DIR"] = dataDir;
         string output;
-        using (Process process = Process.Start(info))
+        using (Process process = Process.Start(StartInfo(dataDir, "\"" + scriptPath + "\"")))
         {
             Task<string> read = process.StandardOutput.ReadToEndAsync();
             if (!process.WaitForExit(cTimeLimitMs))
@@ -67,6 +63,19 @@ public static class HostRun
     }
 
     /// <summary>
+    /// The start with its arguments (a script, or none to read standard input) on the data folder, its
+    /// output read by the caller.
+    /// </summary>
+    public static ProcessStartInfo StartInfo(string dataDir, string arguments)
+    {
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" " + arguments);
+        info.UseShellExecute = false;
+        info.RedirectStandardOutput = true;
+        info.Environment["GAME_DATA_DIR"] = dataDir;
+        return info;
+    }
+
+    /// <summary>
     /// The output cut at each `screen` command: [0] is what was printed before the first listing,
     /// [i] the i-th listing with what was printed after it.
     /// </summary>
@@ -80,7 +89,7 @@ public static class HostRun
     /// </summary>
     public static string ReadSave(string dataDir, string name)
     {
-        FSaveFile save = new FSaveFile(Path.Combine(dataDir, name), true, false, false, true, true);
+        FSaveFile save = GameSave(dataDir, name);
         save.Load();
         return save.DataAsUTF8String;
     }
@@ -90,6 +99,14 @@ public static class HostRun
     /// </summary>
     public static void WriteSave(string dataDir, string name, string text)
     {
-        new FSaveFile(Path.Combine(dataDir, name), true, false, false, true, true).Save(text);
+        GameSave(dataDir, name).Save(text);
+    }
+
+    /// <summary>
+    /// A save file of the data folder with the game's flags: compressed, encrypted, atomic; no hash kept.
+    /// </summary>
+    private static FSaveFile GameSave(string dataDir, string name)
+    {
+        return new FSaveFile(Path.Combine(dataDir, name), true, false, false, true, true);
     }
 }

@@ -18,11 +18,8 @@ public class LinkTests
         using (ItemGrantServer server = new ItemGrantServer())
         {
             File.WriteAllText(Path.Combine(dataDir, "UserConfig.txt"), "ItemGrantAddress=" + server.Address + "\n");
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\"");
-            info.UseShellExecute = false;
+            ProcessStartInfo info = HostRun.StartInfo(dataDir, string.Empty);
             info.RedirectStandardInput = true;
-            info.RedirectStandardOutput = true;
-            info.Environment["GAME_DATA_DIR"] = dataDir;
             using (Process process = Process.Start(info))
             {
                 StringBuilder output = new StringBuilder();

@@ -45,8 +45,8 @@ public class PassagesTests
         // The pipe (1,5) leads to the Store's FromPackages (13,5); from there the player walks into the Hall
         // through the Store's west opening (9,3), which saves.
         string dataDir = HostRun.NewDataDir();
-        string output = HostRun.Run("wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n" +
-            "tap 935 375\nwait 4\ntap 278 187\nwait 3\nscreen\ntap 278 563\nwait 4\ntap 184 375\nwait 4\nquit\n", dataDir);
+        string output = HostRun.Run(PlayTests.cStartNormalGame + PlayTests.cLeaveHall +
+            "tap 278 187\nwait 3\nscreen\ntap 278 563\nwait 4\ntap 184 375\nwait 4\nquit\n", dataDir);
         string save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
         Directory.Delete(dataDir, true);
 

@@ -8,8 +8,7 @@ using Xunit;
 public class WildsTests
 {
     // The Store's entry ToWilds at (10,5) leads to Wilds.Arrival.
-    private const string cToWilds = "wait 3\ntap 667 500\nwait 0.5\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n" +
-        "tap 935 375\nwait 4\ntap 278 563\nwait 3\n";
+    private const string cToWilds = PlayTests.cStartNormalGame + PlayTests.cLeaveHall + "tap 278 563\nwait 3\n";
 
     // Room_1, entered at (10,8): the shield guard at (11,11), the owl at (14,9).
     private const string cToRoost = cToWilds + "tap 936 187\nwait 3\n";
