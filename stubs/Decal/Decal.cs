@@ -8,13 +8,11 @@ using UnityEngine;
 public class Decal : MonoBehaviour
 {
     /// <summary>
-    /// The buffers the decal writes: diffuse, normals or both.
+    /// Which buffers the decal writes. Nothing is drawn here, so there is one kind, every decal's.
     /// </summary>
     public enum Kind
     {
-        DiffuseOnly,
-        NormalsOnly,
-        Both
+        Default
     }
 
     public Kind m_Kind;

@@ -430,6 +430,9 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; }
         public Color[] colors { get; set; }
 
+        /// <summary>
+        /// The smallest box around the vertices, from their least and greatest coordinates.
+        /// </summary>
         public Bounds bounds
         {
             get
@@ -438,12 +441,13 @@ namespace UnityEngine
                 {
                     return new Bounds(Vector3.zero, Vector3.zero);
                 }
-                Bounds b = new Bounds(vertices[0], Vector3.zero);
+                Vector3 lo = vertices[0], hi = vertices[0];
                 foreach (Vector3 v in vertices)
                 {
-                    b.Encapsulate(v);
+                    lo = Vector3.Min(lo, v);
+                    hi = Vector3.Max(hi, v);
                 }
-                return b;
+                return new Bounds((lo + hi) * 0.5f, hi - lo);
             }
         }
 

@@ -76,9 +76,6 @@ namespace UnityEngine
             {
                 RectTransform crt = copy.UseRectTransform();
                 crt.sizeDelta = srt.sizeDelta;
-                crt.pivot = srt.pivot;
-                crt.anchorMin = srt.anchorMin;
-                crt.anchorMax = srt.anchorMax;
                 ct = crt;
             }
             map[st] = ct;

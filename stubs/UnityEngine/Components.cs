@@ -292,8 +292,7 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force,
-        Impulse,
-        Acceleration
+        Impulse
     }
 
     /// <summary>
@@ -321,8 +320,6 @@ namespace UnityEngine
             {
                 case ForceMode.Force:
                     return force * (Time.fixedDeltaTime / mass);
-                case ForceMode.Acceleration:
-                    return force * Time.fixedDeltaTime;
                 case ForceMode.Impulse:
                     return force / mass;
                 default:

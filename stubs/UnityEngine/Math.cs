@@ -1,7 +1,6 @@
 // Stands in for the Unity engine (UnityEngine), which is not rebuilt here: Mathf, Color, Rect, Bounds,
 // Plane, Ray, Random and AnimationCurve, computed for real.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -287,33 +286,13 @@ namespace UnityEngine
         public Vector3 center { get { return mCenter; } set { mCenter = value; } }
         public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
 
-        public Vector3 min
-        {
-            get { return mCenter - mExtents; }
-            set { SetMinMax(value, max); }
-        }
-
-        public Vector3 max
-        {
-            get { return mCenter + mExtents; }
-            set { SetMinMax(min, value); }
-        }
-
-        public void SetMinMax(Vector3 min, Vector3 max)
-        {
-            mExtents = (max - min) * 0.5f;
-            mCenter = min + mExtents;
-        }
+        public Vector3 min { get { return mCenter - mExtents; } }
+        public Vector3 max { get { return mCenter + mExtents; } }
 
         public Vector3 ClosestPoint(Vector3 point)
         {
             Vector3 lo = min, hi = max;
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         }
 
         /// <summary>
@@ -360,10 +339,12 @@ namespace UnityEngine
 
         public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(mNormal, point) + mDistance; }
 
+        /// <summary>
+        /// True when the two points' distances have the same sign: both in front, both behind, or both on the plane.
+        /// </summary>
         public bool SameSide(Vector3 inPt0, Vector3 inPt1)
         {
-            float d0 = GetDistanceToPoint(inPt0), d1 = GetDistanceToPoint(inPt1);
-            return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
+            return Math.Sign(GetDistanceToPoint(inPt0)) == Math.Sign(GetDistanceToPoint(inPt1));
         }
     }
 
@@ -413,71 +394,32 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// One key of an AnimationCurve.
-    /// </summary>
-    public struct Keyframe
-    {
-        public float time;
-        public float value;
-        public float inTangent;
-        public float outTangent;
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
-    }
-
-    /// <summary>
-    /// A curve of keys evaluated by cubic Hermite interpolation, clamped at both ends.
+    /// A curve that goes in a straight line from its first key to its second, holding each key's value beyond it.
     /// </summary>
     [Serializable]
     public class AnimationCurve
     {
-        private List<Keyframe> mKeys = new List<Keyframe>();
+        private float mTimeStart;
+        private float mValueStart;
+        private float mTimeEnd;
+        private float mValueEnd;
 
-        public AnimationCurve(params Keyframe[] keys)
+        private AnimationCurve(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
-            mKeys.AddRange(keys);
-            mKeys.Sort((a, b) => a.time.CompareTo(b.time));
+            mTimeStart = timeStart;
+            mValueStart = valueStart;
+            mTimeEnd = timeEnd;
+            mValueEnd = valueEnd;
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
-            float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+            return new AnimationCurve(timeStart, valueStart, timeEnd, valueEnd);
         }
 
         public float Evaluate(float time)
         {
-            if (mKeys.Count == 0)
-            {
-                return 0f;
-            }
-            if (time <= mKeys[0].time)
-            {
-                return mKeys[0].value;
-            }
-            for (int i = 1; i < mKeys.Count; i++)
-            {
-                Keyframe k0 = mKeys[i - 1], k1 = mKeys[i];
-                if (time <= k1.time)
-                {
-                    float dt = k1.time - k0.time;
-                    if (dt <= 0f)
-                    {
-                        return k1.value;
-                    }
-                    float t = (time - k0.time) / dt;
-                    float t2 = t * t, t3 = t2 * t;
-                    return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * k0.outTangent * dt
-                        + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * k1.inTangent * dt;
-                }
-            }
-            return mKeys[mKeys.Count - 1].value;
+            return Mathf.Lerp(mValueStart, mValueEnd, Mathf.InverseLerp(mTimeStart, mTimeEnd, time));
         }
     }
 }

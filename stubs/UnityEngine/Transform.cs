@@ -303,14 +303,8 @@ namespace UnityEngine
     {
         internal RectTransform()
         {
-            pivot = new Vector2(0.5f, 0.5f);
-            anchorMin = new Vector2(0.5f, 0.5f);
-            anchorMax = new Vector2(0.5f, 0.5f);
         }
 
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 anchorMax { get; set; }
-        public Vector2 pivot { get; set; }
     }
 }

@@ -43,7 +43,7 @@ namespace UnityEngine
         public void Normalize()
         {
             float m = magnitude;
-            if (m > 1e-5f)
+            if (m > Vector3.cShortestDirection)
             {
                 x /= m;
                 y /= m;
@@ -93,6 +93,12 @@ namespace UnityEngine
     /// </summary>
     public struct Vector3 : IEquatable<Vector3>
     {
+        /// <summary>
+        /// The shortest vector that has a direction, a ten-thousandth of a unit (a tile): more than rounding
+        /// leaves between two positions on the game's maps (62 tiles at most), so nearly equal ones give none.
+        /// </summary>
+        internal const float cShortestDirection = 1e-4f;
+
         public float x;
         public float y;
         public float z;
@@ -149,7 +155,7 @@ namespace UnityEngine
         public void Normalize()
         {
             float m = magnitude;
-            if (m > 1e-5f)
+            if (m > cShortestDirection)
             {
                 x /= m;
                 y /= m;
@@ -178,14 +184,14 @@ namespace UnityEngine
             return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
         }
 
+        /// <summary>
+        /// The angle between the two directions in degrees, 0 to 180: the length of their cross product is
+        /// |from| |to| sin(angle) and their dot product |from| |to| cos(angle), so atan2 of the two gives it
+        /// (0 when either is zero).
+        /// </summary>
         public static float Angle(Vector3 from, Vector3 to)
         {
-            float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (d < 1e-15f)
-            {
-                return 0f;
-            }
-            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
+            return (float)Math.Atan2(Cross(from, to).magnitude, Dot(from, to)) * Mathf.Rad2Deg;
         }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
@@ -260,25 +266,25 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
+        /// <summary>
+        /// Turns by r, then by l (the Hamilton product): with vector parts lv and rv, its vector part is
+        /// l.w rv + r.w lv + lv x rv and its scalar part l.w r.w - lv . rv.
+        /// </summary>
         public static Quaternion operator *(Quaternion l, Quaternion r)
         {
-            return new Quaternion(
-                l.w * r.x + l.x * r.w + l.y * r.z - l.z * r.y,
-                l.w * r.y + l.y * r.w + l.z * r.x - l.x * r.z,
-                l.w * r.z + l.z * r.w + l.x * r.y - l.y * r.x,
-                l.w * r.w - l.x * r.x - l.y * r.y - l.z * r.z);
+            Vector3 lv = new Vector3(l.x, l.y, l.z);
+            Vector3 rv = new Vector3(r.x, r.y, r.z);
+            Vector3 v = rv * l.w + lv * r.w + Vector3.Cross(lv, rv);
+            return new Quaternion(v.x, v.y, v.z, l.w * r.w - Vector3.Dot(lv, rv));
         }
 
+        /// <summary>
+        /// The point turned by the rotation: the vector part of rotation (point, 0) Inverse(rotation).
+        /// </summary>
         public static Vector3 operator *(Quaternion rotation, Vector3 point)
         {
-            float x2 = rotation.x * 2f, y2 = rotation.y * 2f, z2 = rotation.z * 2f;
-            float xx = rotation.x * x2, yy = rotation.y * y2, zz = rotation.z * z2;
-            float xy = rotation.x * y2, xz = rotation.x * z2, yz = rotation.y * z2;
-            float wx = rotation.w * x2, wy = rotation.w * y2, wz = rotation.w * z2;
-            return new Vector3(
-                (1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z,
-                (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
-                (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
+            Quaternion turned = rotation * new Quaternion(point.x, point.y, point.z, 0f) * Inverse(rotation);
+            return new Vector3(turned.x, turned.y, turned.z);
         }
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
@@ -417,10 +423,9 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
         {
+            t = Mathf.Clamp01(t);
             float d = Dot(a, b);
             if (d < 0f)
             {

@@ -10,11 +10,11 @@ using System.IO.Compression;
 public class ZipStorer : IDisposable
 {
     /// <summary>
-    /// How an entry is stored: as it is, or deflated.
+    /// How an entry is stored: the game stores each as it is.
     /// </summary>
-    public enum Compression : ushort
+    public enum Compression
     {
-        Store = 0
+        Store
     }
 
     protected ZipArchive mArchive;
