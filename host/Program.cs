@@ -44,7 +44,8 @@ public static class Program
         {
             using (ItemGrantServer server = new ItemGrantServer())
             {
-                Console.WriteLine("Item grant stand-in: ItemGrantAddress=" + server.Address + " (Enter stops it)");
+                Console.WriteLine("Item grant stand-in (Enter stops it); its key line for UserConfig.txt:");
+                Console.WriteLine("ItemGrantAddress=" + server.Address);
                 Console.ReadLine();
             }
             return 0;

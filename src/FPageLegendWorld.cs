@@ -282,6 +282,14 @@ public class FPageLegendWorld : FUIPage
         get { return mDialogueOnScreen; }
     }
 
+    /// <summary>
+    /// True once the touch down has lasted long enough to become a hold, until it ends.
+    /// </summary>
+    public bool IsHolding
+    {
+        get { return mIsHolding; }
+    }
+
     #endregion // Properties
 
     #region Layout & Linkage

@@ -376,6 +376,6 @@ using UnityEngine;
         
        	protected void HandleEditConfigButton(FUIButton button, FTouch touch)
         {
-            FDebugFileEditor.Show(FApp.UserConfigFilename);
+            FDebugFileEditor.Show(FApp.UserConfigFilename, "FAppConfigSaved");
         }
 	}

@@ -639,8 +639,9 @@ public class FWorldVanChase : FWorld
 		{
 			return false;
 		}
-		// A press (not forced) starts a new drag; its release after a hold comes forced.
-		if (!force)
+		// A new press (not forced, not yet a hold) starts a new drag; its release after a hold comes
+		// forced, and a hold cancelled off the road comes as a tap that is not forced.
+		if (!force && !FApp.HUD.PageLegendWorld.IsHolding)
 		{
 			mSwitchedThisDrag = false;
 		}

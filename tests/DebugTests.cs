@@ -213,17 +213,48 @@ public class DebugTests
         }
     }
 
+    // Issue 25: a save that can't be read.
     [Fact]
-    public void ACrashReportIsZippedAtTheNextStartAndNotAgain()
+    public void AnUnreadableSaveIsReadFromItsBackupOrCountsAsMissingAndCrashesNoStart()
     {
-        // The theater loaded from the console crashes when its clip ends (README, Known limits).
         string dataDir = HostRun.NewDataDir();
         try
         {
-            File.WriteAllText(Path.Combine(dataDir, "UserCommands.txt"), "Load Theater\n");
-            HostRun.Run("wait 6\nquit\n", dataDir);
-            Assert.True(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
-            File.Delete(Path.Combine(dataDir, "UserCommands.txt"));
+            // The coin at (4,2) is picked up, and leaving the Hall saves it.
+            HostRun.Run(PlayTests.cStartNormalGame + "tap 560 281\nwait 2\n" + PlayTests.cLeaveHall + "quit\n", dataDir);
+            // The player data cut short, with its good copy as its .bak; the profiles as plain text, as
+            // before the saves were encrypted, with no .bak.
+            string playerData = Path.Combine(dataDir, "PlayerData_Online.xml");
+            File.Copy(playerData, playerData + ".bak");
+            byte[] bytes = File.ReadAllBytes(playerData);
+            File.WriteAllBytes(playerData, bytes.Take(bytes.Length / 2).ToArray());
+            string profiles = Path.Combine(dataDir, "PlayerProfiles.xml");
+            File.WriteAllText(profiles, HostRun.ReadSave(dataDir, "PlayerProfiles.xml"));
+            File.Delete(profiles + ".bak");
+
+            // The main menu; Start, Normal, and out of the Hall again, which saves.
+            string output = HostRun.Run("wait 3\ntap 667 500\nwait 1\nscreen\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n"
+                + PlayTests.cLeaveHall + "quit\n", dataDir);
+
+            Assert.False(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
+            Assert.Contains("button PageMainMenu.OptionsButton", HostRun.Screens(output)[1]);
+            Assert.Contains("Default|Room_0|Coin|4,2", HostRun.ReadSave(dataDir, "PlayerData_Online.xml"));
+            Assert.Contains("Save file can't be read", output);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void ACrashReportIsZippedAtTheNextStartAndNotAgain()
+    {
+        // A crash report left by the last run, as the game writes it.
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            File.WriteAllText(Path.Combine(dataDir, "CrashReport.txt"), "Crash in Version: 1\nException: NullReferenceException\nStack:\n");
 
             HostRun.Run("wait 3\nquit\n", dataDir);
             Assert.Single(Directory.GetFiles(dataDir, "CrashReport-*.zip"));

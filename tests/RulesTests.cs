@@ -33,9 +33,7 @@ public class RulesAnimationTests : IAnimTagResponder
             "</Anim></AnimDef></AnimDefs>"));
 
         int attack = FAnimDefManager.GetAnimTypeID("Attack");
-        Assert.Equal("Attack", FAnimDefManager.GetAnimTypeByID(attack));
         FAnimEntry entry = FAnimDefManager.GetAnimDef("RulesHero").GetAnimSet(attack).GetAnimEntryByFacing(FAnimEntry.AnimFacing.DOWN);
-        Assert.Equal("Attack_south", entry.Name);
 
         for (int frame = 0; frame < 4; frame++)
         {

@@ -39,11 +39,13 @@ public class SpecialWorldTests
     public void VanChaseShowsTheVanThatFollowsThePlayerIntoTheLaneATapBelowMovesTo()
     {
         // The intro ends about 3 s in (the boss bar shows the van); the first obstacles come a second
-        // later and reach no one before 3 s more. A tap below the player moves it one lane down; the
-        // van follows a second later, revving. One tap moves one lane: a second tap below still finds a
-        // lane to move to, and the van revs again. The boss bar (512 x 64) is framed, and filled to the
-        // van's full health: all but 16 at each end.
-        string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\ntap 667 150\nwait 1.3\nscreen\ntouch 667 150\nwait 1.3\nscreen\n");
+        // later and reach no one before 3 s more. A press below the player moves it one lane down; the
+        // van follows a second later, revving. One press moves one lane, even dragged off the road onto
+        // the HUD column and released there: a tap below still finds a lane to move to, and the van revs
+        // again. The boss bar (512 x 64) is framed, and filled to the van's full health: all but 16 at
+        // each end.
+        string[] screens = RunScreens("Load VanChase", "wait 3\nscreen\npress 667 150\nwait 0.1\nmove 1278 150\nwait 0.1\n"
+            + "release 1278 150\nwait 1.1\nscreen\ntouch 667 150\nwait 1.3\nscreen\n");
 
         Assert.Contains("label \"The van\"", screens[1]);
         Assert.Contains("sprite PageLegendWorld.BossHealth.RightFrameCap (752,678)-(816,742)", screens[1]);

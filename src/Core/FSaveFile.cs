@@ -57,7 +57,8 @@ public class FSaveFile
 
     /// <summary>
     /// Reads the file, decrypting and decompressing it as its flags say; raises BadHashEvent when a
-    /// hash is kept and the text does not match it.
+    /// hash is kept and the text does not match it. A file that does not decrypt or decompress is
+    /// unreadable: its name.bak is read in its place where there is one, else there is no data.
     /// </summary>
     public void Load()
     {
@@ -66,27 +67,16 @@ public class FSaveFile
         {
             return;
         }
-        byte[] bytes = File.ReadAllBytes(mPath);
-        if (mEncrypt)
+        mData = Read(mPath);
+        if (mData == null)
         {
-            using (Aes aes = Aes.Create())
+            // The hash is the file's own, so the backup's text is not checked against it.
+            if (File.Exists(mPath + ".bak"))
             {
-                aes.Key = sKey;
-                bytes = aes.DecryptCbc(new ReadOnlySpan<byte>(bytes, 16, bytes.Length - 16), new ReadOnlySpan<byte>(bytes, 0, 16));
+                mData = Read(mPath + ".bak");
             }
+            return;
         }
-        if (mCompress)
-        {
-            using (MemoryStream output = new MemoryStream())
-            {
-                using (GZipStream gzip = new GZipStream(new MemoryStream(bytes), CompressionMode.Decompress))
-                {
-                    gzip.CopyTo(output);
-                }
-                bytes = output.ToArray();
-            }
-        }
-        mData = Encoding.UTF8.GetString(bytes);
         if (mHash && File.Exists(HashPath) && File.ReadAllText(HashPath).Trim() != FCoreUtil.SHA1HashToString(mData))
         {
             FLog.Warning("Save file does not match its hash: " + mPath);
@@ -95,6 +85,42 @@ public class FSaveFile
                 BadHashEvent();
             }
         }
+    }
+
+    /// <summary>
+    /// The text of the file at path, or null, with a warning, when it does not decrypt or decompress.
+    /// </summary>
+    protected string Read(string path)
+    {
+        byte[] bytes = File.ReadAllBytes(path);
+        try
+        {
+            if (mEncrypt)
+            {
+                using (Aes aes = Aes.Create())
+                {
+                    aes.Key = sKey;
+                    bytes = aes.DecryptCbc(new ReadOnlySpan<byte>(bytes, 16, bytes.Length - 16), new ReadOnlySpan<byte>(bytes, 0, 16));
+                }
+            }
+            if (mCompress)
+            {
+                using (MemoryStream output = new MemoryStream())
+                {
+                    using (GZipStream gzip = new GZipStream(new MemoryStream(bytes), CompressionMode.Decompress))
+                    {
+                        gzip.CopyTo(output);
+                    }
+                    bytes = output.ToArray();
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            FLog.Warning("Save file can't be read: " + path + ": " + ex.Message);
+            return null;
+        }
+        return Encoding.UTF8.GetString(bytes);
     }
 
     public void Save(XmlElement root)
