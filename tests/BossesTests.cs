@@ -49,12 +49,14 @@ public class BossesTests
         // librarian at (16,5), whose last words heal; then straight on east into the Armory (middle
         // (22,5)), where the gunman at (24,6) stands behind its blockers and takes 20 hits in four stages.
         string[] screens = RunScreens("wait 1\ntap 936 375\nwait 7\n" + Taps(466, 469, 3) + Taps(466, 281, 3) +
-            Taps(842, 375, 8) + "tap 936 375\nwait 9\nscreen\n" + Taps(748, 469, 40) + "wait 12\nscreen\n");
+            Taps(842, 375, 6) + "tap 936 375\nwait 9\nscreen\n" + Taps(748, 469, 40) + "wait 12\nscreen\n");
 
         Assert.Contains("label \"The library\"", screens[1]);
         Assert.Contains("sound BossTheme", screens[1]);
-        // The librarian's last words, then, once they are closed, the encounter ends: bar gone, fanfare.
-        Assert.Contains(screens, s => s.Contains("label \"Shh... fine. The library is yours.\""));
+        // The librarian's last words over the bar at zero (its frame without fill), then, once they are
+        // closed, the encounter ends: bar gone, fanfare.
+        Assert.Contains(screens, s => s.Contains("label \"Shh... fine. The library is yours.\"") &&
+            s.Contains("BossHealth.LeftFrameCap") && !s.Contains("BossHealth.LeftFillCap"));
         Assert.Contains(screens, s => s.Contains("sound FanfareTheme") && !s.Contains("label \"The library\"") && !s.Contains("Shh"));
         // The gunman's fight keeps its music though the library's win brings back the level's 6 s later.
         int gunman = Array.FindIndex(screens, s => s.Contains("label \"The gunman\""));
@@ -106,7 +108,7 @@ public class BossesTests
         string nest = "tap 700 422\nwait 2\ntap 1077 609\nwait 3\n" +
             Repeat("tap 278 609\nwait 0.4\ntap 278 609\nwait 0.4\nscreen\n", 40);
         string[] screens = RunScreens("wait 1\ntap 936 375\nwait 7\n" + Taps(466, 469, 3) + Taps(466, 281, 3) +
-            Taps(842, 375, 8) + lab + grove + nest);
+            Taps(842, 375, 6) + lab + grove + nest);
 
         // Each fight shows its boss's bar to BossTheme, and once won the bar goes as the fanfare plays.
         string[] names = { "The scientist", "The guards", "The nest" };

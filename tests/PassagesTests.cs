@@ -25,17 +25,24 @@ public class PassagesTests
             "tap 372 375\nwait 1.5\ntap 372 281\nwait 2\ntap 654 375\nwait 2\n" +
             "tap 748 469\nwait 1.5\ntap 748 563\nwait 1\ntap 654 563\nwait 1\ntap 842 563\nwait 2\ntap 936 375\nwait 3\nscreen\n" +
             "tap 654 469\nwait 2\ntap 654 563\nwait 1\ntap 748 563\nwait 1\ntap 842 563\nwait 2\ntap 936 375\nwait 3\nscreen\n" +
-            // The ramp (30,3) jumps the player on the bike over the wall to (33,3), beside the pool (33,2),
-            // which leads back to the Gate's arrival.
-            "tap 466 375\nwait 2\ntap 748 281\nwait 3\nscreen\nquit\n";
+            // The ramp (30,3) is Mike's: Hopper's tap on it does nothing, so the pool (33,2) beyond the wall is out
+            // of reach. Mike, from the picker (735,483 pressed twice), rides it on his bike over the wall to (33,3),
+            // beside the pool, which leads back to the Gate's arrival; from there east into the Switch hall, which saves.
+            "tap 466 375\nwait 2\ntap 748 281\nwait 3\nscreen\ntap 1278 206\nwait 1\ntap 735 483\nwait 0.5\ntap 735 483\nwait 1\n" +
+            "tap 466 375\nwait 2\ntap 748 281\nwait 3\nscreen\ntap 936 375\nwait 2\ntap 936 375\nwait 3\nquit\n";
         string[] screens = HostRun.Screens(HostRun.Run(script, dataDir));
+        string save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
         Directory.Delete(dataDir, true);
 
         Assert.DoesNotContain("label \"Plate hall\"", screens[1]);
         Assert.Contains("label \"Plate hall\"", screens[2]);
         Assert.DoesNotContain("label \"Ramps\"", screens[3]);
         Assert.Contains("label \"Ramps\"", screens[4]);
-        Assert.Contains("label \"Gate\"", screens[5]);
+        Assert.DoesNotContain("label \"Gate\"", screens[5]);
+        // After the pool he is Mike, off the bike, and the save keeps him.
+        Assert.Contains("label \"Gate\"", screens[6]);
+        Assert.Contains("ChangeCharButton \"\" (1230,158)-(1326,254) Button001.png Mike_Icon_Head.png", screens[6]);
+        Assert.Contains("<CurrentCharacter>Mike</CurrentCharacter>", WebUtility.HtmlDecode(save));
     }
 
     [Fact]
