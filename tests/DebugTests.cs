@@ -233,7 +233,7 @@ public class DebugTests
             File.Delete(profiles + ".bak");
 
             // The main menu; Start, Normal, and out of the Hall again, which saves.
-            string output = HostRun.Run("wait 3\ntap 667 500\nwait 1\nscreen\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n"
+            string output = HostRun.Run(cBoot + "screen\ntap 200 205\nwait 0.5\ntap 667 615\nwait 3\n"
                 + PlayTests.cLeaveHall + "quit\n", dataDir);
 
             Assert.False(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
