@@ -17,6 +17,11 @@ namespace UnityEngine
         internal bool mDestroyQueued;
         internal int mInstanceID = sNextInstanceID++;
 
+        public int GetInstanceID()
+        {
+            return mInstanceID;
+        }
+
         /// <summary>
         /// A component's name is its GameObject's name.
         /// </summary>
