@@ -154,6 +154,7 @@ public class FAnimationController : IAnimTagResponder
         mFacing = facing;
 
         if (refreshNeeded
+            && mAnimator != null
             && mAnimator.CurrentAnimTypeID >= 0
             && mAnimator.Playing)
         {
