@@ -63,7 +63,7 @@ public class FAnimator : MonoBehaviour
                 {
                     // Replaying the running looping clip with no start frame carries on from the
                     // next frame instead of restarting.
-                    startFrame = CurrentFrame + 1;
+                    startFrame = CurrentFrame + 1 < CurrentAnimation.Frames.Length ? CurrentFrame + 1 : 0;
                 }
                 else
                 {
@@ -122,7 +122,8 @@ public class FAnimator : MonoBehaviour
     public void SetAnimSpeed(float speed)
     {
         mAnimSpeed = speed;
-        SyncAnimSpeed();
+        if (CurrentAnimation != null)
+            SyncAnimSpeed();
     }
 
     protected void SyncAnimSpeed()
@@ -215,6 +216,7 @@ public class FAnimator : MonoBehaviour
         CurrentFrame++;
         if (CurrentFrame >= animation.Frames.Length)
         {
+            CheckTags();
             if (Loop)
             {
                 mLoopWaitTime = CurrentAnimation.AnimEntry.LoopInterval;
@@ -224,6 +226,7 @@ public class FAnimator : MonoBehaviour
             else
             {
                 CurrentFrame = animation.Frames.Length - 1;
+                return;
             }
         }
 
