@@ -1425,6 +1425,8 @@ public class FApp
 	{
 		yield return null; // add an extra frame for the transition stuff
 		
+		DestroyWorld(false);
+		
 		if (afterDestroyAction != null)
 		{
 			afterDestroyAction();
@@ -1446,6 +1448,7 @@ public class FApp
 					()=>
 					{
 						HUD.RemoveAllUIPages();
+						HUD.PushPage(HUD.PageLegendMainMenu);
 					}));
 			}
 		);
