@@ -24,6 +24,6 @@ public class FDebugFileEditor {
         methodArgs[0].l = AndroidJNI.NewStringUTF(filename);
         // A null saveMethod is passed straight to NewStringUTF.
         methodArgs[1].l = AndroidJNI.NewStringUTF(saveMethod);
-        AndroidJNI.CallBooleanMethod(activity.GetRawObject(), javaMethod, methodArgs);
+        AndroidJNI.CallObjectMethod(activity.GetRawObject(), javaMethod, methodArgs);
     }
 }

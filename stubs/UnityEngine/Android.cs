@@ -75,6 +75,11 @@ namespace UnityEngine
         {
             return false;
         }
+
+        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
+        {
+            return IntPtr.Zero;
+        }
     }
 
     public static class AndroidJNIHelper
