@@ -158,6 +158,10 @@ public class FEmail
 		args[7].l = AndroidJNI.NewStringUTF(sendMethod);
 		args[8].l = AndroidJNI.NewStringUTF(cancelMethod);
 
-		return AndroidJNI.CallBooleanMethod(currentActivity.GetRawObject(), methodID, args);
+		IntPtr result = AndroidJNI.CallObjectMethod(currentActivity.GetRawObject(), methodID, args);
+		if (result == IntPtr.Zero)
+			return false;
+		IntPtr booleanValueID = AndroidJNI.GetMethodID(AndroidJNI.GetObjectClass(result), "booleanValue", "()Z");
+		return AndroidJNI.CallBooleanMethod(result, booleanValueID, new jvalue[0]);
     }
 }

@@ -80,6 +80,16 @@ namespace UnityEngine
         {
             return IntPtr.Zero;
         }
+
+        public static IntPtr GetObjectClass(IntPtr obj)
+        {
+            return IntPtr.Zero;
+        }
+
+        public static IntPtr GetMethodID(IntPtr javaClass, string methodName, string signature)
+        {
+            return IntPtr.Zero;
+        }
     }
 
     public static class AndroidJNIHelper
