@@ -50,8 +50,12 @@ public class FLoopingSound
     /// </summary>
     protected void VolumeChanged(float volume)
     {
+        // A loop let go by StopAllLoopingSounds keeps its count but has no helper; it stays stopped.
+        if(AudioHelper == null) return;
         ReleaseHelper();
         if(NumPlaying <= 0) return;
+        int numPlaying = NumPlaying;
         Init();
+        NumPlaying = numPlaying;
     }
 }

@@ -40,6 +40,25 @@ public class HazardsTests
     }
 
     [Fact]
+    public void TheLowHealthLoopEndsWithTheGameAndTheSoundToggleDoesNotBringItBack()
+    {
+        // Four steps into the science pool leave one heart: the low-health loop plays. Quit game from the
+        // menu (top right), then Sound off and on in the main menu's Options: the loop stays gone.
+        string pools = "";
+        for (int i = 0; i < 4; i++)
+        {
+            pools += "tap 748 469\nwait 2\n";
+        }
+        string[] screens = HostRun.Screens(HostRun.Run(cToHazards + cRideTheWater + "tap 372 281\nwait 2\n" + pools + "screen\n" +
+            "tap 1278 694\nwait 1\ntap 667 577\nwait 1\ntap 815 199\nwait 5\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n" +
+            "tap 667 313\nwait 0.5\ntap 667 313\nwait 1\nscreen\nquit\n"));
+
+        Assert.Contains("sound LowHealthLoop", screens[1]);
+        Assert.Contains("\"Sound: on\"", screens[2]);
+        Assert.DoesNotContain("sound LowHealthLoop", screens[2]);
+    }
+
+    [Fact]
     public void TheEggsBlastClearsTheTentaclesAndTheWayStaysOpenAfterASave()
     {
         // In the last room the Vines (32,2)-(32,4) close the way to the entry back to the Default world at
