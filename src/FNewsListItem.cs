@@ -95,7 +95,7 @@ public class FNewsListItem : FUIScrollListItem
 			? cTitleLabelWidth - cMoreInfoButtonWidth
 			: cTitleLabelWidth;
 
-		mTitleLabel.DockInside(this, InnerDock.TopCenter, desiredTitleLabelWidth, titleLabelHeight, -15.0f, 0.0f);
+		mTitleLabel.DockInside(this, InnerDock.TopLeft, desiredTitleLabelWidth, titleLabelHeight, cTitleBorder, 0.0f);
 
 		float descLabelHeight = 0f;
 		if (!string.IsNullOrEmpty(mDescriptionLabel.Text))
@@ -103,7 +103,7 @@ public class FNewsListItem : FUIScrollListItem
 			descLabelHeight = mDescriptionLabel.TextHeight;
 		}
 
-		mDescriptionLabel.DockOutside(mTitleLabel, OuterDock.BottomCenter, cTextLabelWidth, descLabelHeight, 0.0f, -15.0f);
+		mDescriptionLabel.DockOutside(mTitleLabel, OuterDock.BottomLeft, cTextLabelWidth, descLabelHeight, cTextBorder - cTitleBorder, -15.0f);
 
 		// Height is a fixed 95 for the title area plus the description plus 60 spacing; a 200 high
 		// description gives 355.
