@@ -166,7 +166,7 @@ public class FObjectManager : MonoBehaviour
             Rigidbody rb = go.transform.GetComponent<Rigidbody>();
             if (rb != null)
             {
-                rb.isKinematic = false;
+                rb.isKinematic = objectList.IsKinematic;
             }            
         }
 
