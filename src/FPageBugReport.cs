@@ -274,7 +274,7 @@ public class FPageBugReport : FUIPage
 	
 		// A null focus makes the next HandleUpdate choose the initial focus, so each opening
 		// starts fresh.
-		mFocusNode = null;
+		SetFocus( null );
 
 		if ( mNameTextEntry != null && mDetailsTextEntry != null )
 		{
@@ -292,6 +292,8 @@ public class FPageBugReport : FUIPage
 	HandleRemovedFromStage()
 	{
 		base.HandleRemovedFromStage();
+
+		SetFocus( null );
 	}
 
 

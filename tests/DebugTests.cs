@@ -66,6 +66,18 @@ public class DebugTests
     }
 
     [Fact]
+    public void BugReportOpenedAgainTypesOnlyIntoTheFieldItFocuses()
+    {
+        // F11 focuses the details; the name field is tapped, then Escape closes. Opened again, the
+        // details have the focus and the name field takes no text.
+        string output = HostRun.Run(cBoot + "key F11\nwait 1\ntap 600 590\nkey Escape\nwait 1\n"
+            + "key F11\nwait 1\ntext xyz\nscreen\nquit\n");
+
+        Assert.Contains("label \"[Enter Name Please]\"", HostRun.Screens(output)[1]);
+        Assert.Contains("label \"xyz\"", HostRun.Screens(output)[1]);
+    }
+
+    [Fact]
     public void UserConfigAndUserCommandsRunAtStartAndBadLinesAreReported()
     {
         string dataDir = HostRun.NewDataDir();
