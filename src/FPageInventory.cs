@@ -533,7 +533,7 @@ public class FPageInventory : FPageLegend
 		{
 			this.mNodeFilmGrid.RemoveItems(true);
 			this.mNodeFilmGrid.UpdateSizes(vector, vector2);
-			for (int j = 0; j < numberProtoCollectibleOfType; j++)
+			for (int j = 0; j < FApp.ProtoCollectibleManager.GetNumberProtoCollectibleOfType(FProtoCollectible.Types.Film); j++)
 			{
 				FUIFilmItem fUIFilmItem = new FUIFilmItem(j, false, false, new Action<int>(this.SelectFilmIndex));
 				this.mNodeFilmGrid.AddItem(fUIFilmItem);
