@@ -1559,6 +1559,7 @@ public class FPageLegendWorld : FUIPage
         // typing sound never starts.
         if (mDialogueLabel.LetterQuadLines == null)
         {
+            mDialogueTypeRoutine = null;
             FinalizeDialogue();
             yield break;
         }
