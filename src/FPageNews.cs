@@ -61,8 +61,8 @@ public class FPageNews : FUIPage
 		
 		TransitionStyle = FUIPage.TransitionStyles.Fade;
 
-		// The list is filled once here, with the default BuildNotes mode; changing Mode afterwards
-		// does not refill it.
+		// The list is filled here with the default BuildNotes mode, and refilled for the current
+		// Mode each time the page is added to the stage.
 		AddNewsItemsToList();
 	}
 
@@ -102,6 +102,7 @@ public class FPageNews : FUIPage
 	public override void HandleAddedToStage()
 	{
 		base.HandleAddedToStage();
+		AddNewsItemsToList();
 		LayoutPage();
 		TransitionIn(mDialog);
 	}
