@@ -124,9 +124,8 @@ using UnityEngine;
 
 			// Create the display
 			string sender = (mItemData.SenderLocalized == true) ? FLoc.GetString(mItemData.Sender) : mItemData.Sender;
-			// The body is localized according to SenderLocalized; the Localized flag is not read
-			// here.
-			string body = (mItemData.SenderLocalized == true) ? FLoc.GetString(mItemData.Text) : mItemData.Text;
+			// The body is localized according to its own Localized flag.
+			string body = (mItemData.Localized == true) ? FLoc.GetString(mItemData.Text) : mItemData.Text;
 			
 			// With a sender the line uses the localized chat format; without one the body is shown
 			// alone.
@@ -528,10 +527,10 @@ using UnityEngine;
         
         public void PageUp()
         {		 
-			// Scrolls by one panel height less one line, so one line from the previous page stays
+			// Scrolls by one list height less one line, so one line from the previous page stays
 			// in view.
 			if (mHistoryList.IsAtTop() == false)
-				mHistoryList.ScrollUp(cDefaultSize.y - FPanelHistoryItem.cHeight);
+				mHistoryList.ScrollUp(cHistorySize.y - FPanelHistoryItem.cHeight);
 			
 			// Make sure it's visible
 			mBackground.Visible = true;
@@ -540,7 +539,7 @@ using UnityEngine;
         public void PageDown()
         {	   
             if (mHistoryList.IsAtBottom() == false)
-				mHistoryList.ScrollDown(cDefaultSize.y - FPanelHistoryItem.cHeight);
+				mHistoryList.ScrollDown(cHistorySize.y - FPanelHistoryItem.cHeight);
 
             // Make sure it's visible
             mBackground.Visible = true;
