@@ -86,9 +86,10 @@ public class FPhysicsLayers
         mLayerIndices = new int[count];
         for (int i = 0; i < count; ++i)
         {
-            // Each Layers enum name must match a layer name in the project settings; an unmatched
-            // name stores -1.
-            mLayerIndices[i] = LayerMask.NameToLayer(names[i]);
+            // Each Layers enum name must match a layer name in the project settings (IgnoreRaycast
+            // maps to the built-in "Ignore Raycast"); an unmatched name stores -1.
+            string layerName = names[i] == Layers.IgnoreRaycast.ToString() ? "Ignore Raycast" : names[i];
+            mLayerIndices[i] = LayerMask.NameToLayer(layerName);
         }
 
         mLayerCollisionMasks = new int[cLayerMax];
