@@ -421,6 +421,9 @@ where sig = SHA1( token salt + id_in_database + client supplied random + sequenc
 				// Appending name and amount values for checking a signature.
 				shaSource += name;
 				shaSource += amount.ToString();
+				string displayName = node.GetAttrib("displayName");
+				if (string.IsNullOrEmpty(displayName)) { displayName = name; }
+				messageText += displayName + " x" + amount.ToString() + "\n";
 			}
 
 			string local_sig = FCoreUtil.SHA1HashToString(shaSource);
