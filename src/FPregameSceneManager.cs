@@ -12,13 +12,14 @@ public class FPregameSceneManager : MonoBehaviour {
 
 
 	public void Start() {
+		string requestedAreaName = mLastRequestedAreaName;
 		DeactivateAll();
 		if (mInstance != null) {
 			FAssert.Fail("Two pregame scene managers!");
 		}
 		mInstance = this;
-		if (!string.IsNullOrEmpty(mLastRequestedAreaName)) {
-			ActivateArea(mLastRequestedAreaName);
+		if (!string.IsNullOrEmpty(requestedAreaName)) {
+			ActivateArea(requestedAreaName);
 		}
 	}
 
