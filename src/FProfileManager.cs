@@ -93,7 +93,8 @@ public class FProfileManager
             profile.mOnline = bOnline;
             profile.mEmulatedOnline = bEmulatedOnline;
             // A missing SaveTime passes an empty string to XmlConvert.ToDateTime, which throws;
-            // Init catches that and logs the whole profiles file as failed to load.
+            // Init catches that, logs the whole profiles file as failed to load and falls back to
+            // the default profile.
             profile.mSaveTime = System.Xml.XmlConvert.ToDateTime( profileXml.GetChildValue( "SaveTime", string.Empty ), XmlDateTimeSerializationMode.Local );
 
             return profile;
@@ -109,9 +110,8 @@ public class FProfileManager
             //  Add the online / offline child element.
             if( Online )
             {
-                // Emulate is always written as false, so the emulated flag is not kept in the
-                // file; on reload it is false unless the Steam check in Create forces it to true.
-                profileRoot.AddChild( "Online", string.Empty, "Emulate", false );
+                // Emulate records the emulated flag so it is kept in the file across reloads.
+                profileRoot.AddChild( "Online", string.Empty, "Emulate", mEmulatedOnline );
             }
             else
             {
@@ -119,7 +119,7 @@ public class FProfileManager
             }
 
             //  Name of file we'll use to save the profile in
-            profileRoot.AddChild( "SaveTime", System.Xml.XmlConvert.ToString( System.DateTime.Now, XmlDateTimeSerializationMode.Local ) );
+            profileRoot.AddChild( "SaveTime", System.Xml.XmlConvert.ToString( mSaveTime, XmlDateTimeSerializationMode.Local ) );
             profileRoot.AddChild( "LocalFilename", mLocalFilename );
             profileRoot.AddChild( "MetaFilename", mMetaFilename );
 
@@ -414,6 +414,10 @@ public class FProfileManager
             catch( System.Exception e )
             {
                 FLog.UnityError( "Failed to load/parse player data: " + e );
+                if( !sProfiles.ContainsKey( sDefaultProfileName ) )
+                    PopulateDefault();
+                if( sActiveProfileName == null || !sProfiles.ContainsKey( sActiveProfileName ) )
+                    sActiveProfileName = sDefaultProfileName;
             }
         }
     }

@@ -260,6 +260,26 @@ public class DebugTests
     }
 
     [Fact]
+    public void AProfilesFileWhoseEntryLacksItsSaveTimeStillStartsTheGame()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            HostRun.WriteSave(dataDir, "PlayerProfiles.xml", "<Profiles Active=\"Online\"><Profile Name=\"Online\"><Online Emulate=\"False\" />"
+                + "<LocalFilename>PlayerData_Online.xml</LocalFilename></Profile></Profiles>");
+
+            string output = HostRun.Run(cBoot + "screen\nquit\n", dataDir);
+
+            Assert.False(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
+            Assert.Contains("button PageMainMenu.OptionsButton", HostRun.Screens(output)[1]);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
     public void ACrashReportIsZippedAtTheNextStartAndNotAgain()
     {
         // A crash report left by the last run, as the game writes it.
