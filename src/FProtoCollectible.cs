@@ -129,6 +129,7 @@ public class FProtoCollectibleManager
             return false;
         }
 
+        mProtoCollectibles.Clear();
         return LoadXml( root );
     }
 
