@@ -216,6 +216,7 @@ public class FProtoQuestManager
             return false;
         }
 
+        mProtoQuests.Clear();
         return LoadXml( root );
     }
 
