@@ -711,7 +711,7 @@ public class FProtoWorld
 	{
 		object value = default(T);
 
-		if(dict.ContainsKey(propName))
+		if(dict != null && dict.ContainsKey(propName))
 		{
 			value = dict[propName];
 		}
