@@ -83,9 +83,9 @@ public class FRequirementPlayerAttackTargetIsTag : FPlayerStatsRequirement
 			return EvaluateReturnCode.FAILURE;
 		}
 
-		// Unlike the stunned check, Player.AI is not null-checked here before LastAttackTargetID
+		// As in the stunned check, Player.AI is null-checked here before LastAttackTargetID
 		// is read.
-		if (FWorld.Player == null)
+		if (FWorld.Player == null || FWorld.Player.AI == null)
 		{
 			return EvaluateReturnCode.FAILURE;
 		}
