@@ -135,16 +135,11 @@ public class FRoom : MonoBehaviour
     
     public void ResetPlayerPos()
     {
-    	FPoint2 point;
-    	// Unlike EntranceUsed, this indexes mEntrances directly, so a saved index past the end, or
-    	// an empty entrance list, throws here.
-    	if (mEntranceUsed > -1)
+    	// EntranceUsed falls back to entrance 0. With no entrances the player is left where they are.
+    	FPoint2 point = GetEntrance(EntranceUsed);
+    	if (point == FPoint2.invalid)
     	{
-    		point = mEntrances[mEntranceUsed];
-    	}
-    	else
-    	{
-    		point = mEntrances[0];
+    		return;
     	}
     	
     	FWorld.Player.AI.StopActions();
