@@ -18,6 +18,10 @@ public class FStatItemCounterInt : FStatItemCounter<int>
 		// The lifetime maxima are only raised here, so a negative amount lowers the totals but
 		// never the recorded peaks.
 		mCurrent += amount;
+		if (mCurrent > mSessionLevelMax)
+		{
+			mSessionLevelMax = mCurrent;
+		}
 		if (mCurrent > mLifetimeLevelMax)
 		{
 			mLifetimeLevelMax = mCurrent;
