@@ -203,8 +203,8 @@ public class FUIProgressBar : FNode
     public void FlashForeground(Color color, float duration)
     {
         FEntityActionSequence seq = new FEntityActionSequence(
-            new FEntityActionTweenPropertyToColor(duration / 2.0f, "Color", Color.white),
-            new FEntityActionTweenPropertyToColor(duration / 2.0f, "Color", Color.red));
+            new FEntityActionTweenPropertyToColor(duration / 2.0f, "Color", color),
+            new FEntityActionTweenPropertyToColor(duration / 2.0f, "Color", mForeground.Color));
         mForeground.AddAction(seq);
     }
 
