@@ -182,14 +182,11 @@ public class FUIScrollListGrid : FUIScrollList
     // if the index is too low, min could be negative....
     public float GetMinScrollYToShowIndex(int index)
     {
-        // Adds the height of every earlier item as if each were its own row, and reads ItemSize
-        // directly, so items without a set size count as zero.
-        float desiredMin = GetMinScrollY();
-        for (int i = 0; i < index && i < mListItems.Count; ++i)
-        {
-            FUIScrollListItem itemInButtomRow = mListItems[i];
-            desiredMin += itemInButtomRow.ItemSize.y;
-        }
+        // Adds the height of every row above the row holding this index, with the default size
+        // used for items without a set size.
+        float rowTop, heightBelow;
+        GetRowSpanY(index, out rowTop, out heightBelow);
+        float desiredMin = GetMinScrollY() + rowTop;
 
         return desiredMin;
     }
@@ -199,16 +196,49 @@ public class FUIScrollListGrid : FUIScrollList
     // too tall to fit on the screen
     public float GetMaxScrollYToShowIndex(int index)
     {
-        // Subtracts the heights of every later item from the maximum scroll, again treating each
-        // item as one row.
-        float desiredMax = GetMaxScrollY();
-        for (int i = mListItems.Count - 1; i >= 0 && i > index; --i)
-        {
-            FUIScrollListItem itemInTopRow = mListItems[i];
-            desiredMax -= itemInTopRow.ItemSize.y;
-        }
+        // Subtracts the heights of every row below the row holding this index from the maximum
+        // scroll.
+        float rowTop, heightBelow;
+        GetRowSpanY(index, out rowTop, out heightBelow);
+        float desiredMax = GetMaxScrollY() - heightBelow;
 
         return desiredMax;
+    }
+
+    // Distance from the top of the grid to the top of the row holding index, and the height of
+    // the rows below that row, using the same wrapping as LayoutListContents.
+    private void GetRowSpanY(int index, out float rowTop, out float heightBelow)
+    {
+        float top = 0, rowHeight = 0, penX = 0, rowBottom = -1;
+        rowTop = 0;
+        for (int i = 0; i < mListItems.Count; ++i)
+        {
+            Vector2 itemSize = mListItems[i].HasItemSize ? mListItems[i].ItemSize : mDefaultListItemSize;
+            rowHeight = Mathf.Max(rowHeight, itemSize.y);
+            penX += itemSize.x;
+            if (i < mListItems.Count - 1)
+            {
+                float nextItemWidth = mListItems[i + 1].HasItemSize ? mListItems[i + 1].ItemSize.x : mDefaultListItemSize.x;
+                if (penX + GridMargin.x + nextItemWidth <= mDefaultListSize.x)
+                {
+                    penX += GridMargin.x;
+                    continue;
+                }
+            }
+            if (i < index)
+            {
+                rowTop = top + rowHeight + GridMargin.y;
+            }
+            else if (rowBottom < 0)
+            {
+                rowBottom = top + rowHeight;
+            }
+            top += rowHeight + GridMargin.y;
+            rowHeight = 0;
+            penX = 0;
+        }
+        float totalHeight = Mathf.Max(0, top - GridMargin.y);
+        heightBelow = rowBottom < 0 ? 0 : totalHeight - rowBottom;
     }
 
     public override void ScrollToIndex(int index, bool center)
@@ -219,7 +249,6 @@ public class FUIScrollListGrid : FUIScrollList
             return;
         }
 
-        // it's easier now since each item is it's own row
         float minYShow = GetMinScrollYToShowIndex(index);
         float maxYShow = GetMaxScrollYToShowIndex(index);
 
