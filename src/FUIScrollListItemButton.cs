@@ -65,22 +65,32 @@ public class FUIScrollListItemButton : FUIScrollListItem
         mBackground = background;
         mSelectedBackground = selectedBackground;
 
-        mSelectionBackground = new FSprite("BlackSquare.png");
-        mSelectionBackground.SetParent(this);
+        if (mSelectionBackground == null)
+        {
+            mSelectionBackground = new FSprite("BlackSquare.png");
+            mSelectionBackground.SetParent(this);
+        }
         // Selection highlight is 12 units larger than the item, 6 on each side.
         mSelectionBackground.DockInside(this, CenterDock.Center, mItemSize.x + 12.0f, mItemSize.y + 12.0f);
         mSelectionBackground.Visible = false;
 
-        // Button name is the item name with the index appended.
-        mButton = new FUIButton(Name + index);
-        mButton.SetParent(this);
+        // Button name is the item name with the index from the first Initialize appended.
+        bool createButton = mButton == null;
+        if (createButton)
+        {
+            mButton = new FUIButton(Name + index);
+            mButton.SetParent(this);
+        }
         if (!string.IsNullOrEmpty(mBackground))
         {
             mButton.SetBackground(mBackground);
         }
         mButton.DockInside(this, CenterDock.Center, ItemSize);
 
-        mButton.AddHandleRelease(HandleButton);
+        if (createButton)
+        {
+            mButton.AddHandleRelease(HandleButton);
+        }
         mButton.ScalePressed = 1.0f;
 
         return true;
