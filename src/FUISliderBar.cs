@@ -63,7 +63,7 @@ public class FUISliderBar : FDimNode
 			{
 				// Rounds to a multiple of the step from zero, not from MinValue. With step 0.25, a
 				// value of 0.6 becomes 0.5.
-				mValue = UnityEngine.Mathf.Round(mValue / QuantizeStep) * QuantizeStep;
+				mValue = UnityEngine.Mathf.Clamp(UnityEngine.Mathf.Round(mValue / QuantizeStep) * QuantizeStep, MinValue, MaxValue);
 			}
 			
 			UpdateSliderButtonPos();
