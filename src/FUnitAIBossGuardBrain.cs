@@ -477,7 +477,7 @@ public class FUnitAIBossGuardBrain : FUnitAIBase
 			
 			case BossGuardState.CHARGE_WINDUP:
 				
-				if (mState == BossGuardState.ROTATION)
+				if (mState == BossGuardState.ROTATION || (mBossStage >= 1 && (mState == BossGuardState.IDLE || mState == BossGuardState.CHARGE)))
 				{
 					DoWindup();
 				}
@@ -543,9 +543,9 @@ public class FUnitAIBossGuardBrain : FUnitAIBase
 			path.AddWaypoints(pathPoints);
 
 			guardUnit.StopActions();
-			// Every guard's completion callback calls SetState(CHARGE_WINDUP). DoWindup runs only
-			// when leaving ROTATION, so the first arrival winds everyone up. Later arrivals only
-			// reset mTimer.
+			// Every guard's completion callback calls SetState(CHARGE_WINDUP). In stage 0 DoWindup
+			// runs only when leaving ROTATION, so the first arrival winds everyone up. Later
+			// arrivals only reset mTimer.
 			guardUnit.DoMoveToPoint(null, 0, path, false, false, string.Empty, false, (FUnit unit) => 
 				{
 					SetState(BossGuardState.CHARGE_WINDUP);
