@@ -71,8 +71,8 @@ public class FUnitAIBossLibrary : FUnitAIBase
         mOwner.World.ZoomOut();
         mOwner.World.BeginBossEncounter( mOwner );
 
-        // Total health is the summed HP of all tracked enemies at this moment.
-        mTotalHealth = mEnemyUnits.Aggregate( mTotalHealth, ( i, unit ) => i += unit.HP );
+        // Total health is the number of tracked enemies at this moment.
+        mTotalHealth = mEnemyUnits.Count;
         mCurrHealth = mTotalHealth;
 
         FApp.HUD.PageLegendWorld.SetBossHealth( mTotalHealth, mTotalHealth );
@@ -124,8 +124,8 @@ public class FUnitAIBossLibrary : FUnitAIBase
                 continue;
             }
 
-            // Each enemy lost lowers the bar by only 1, whatever its HP, while the total is summed
-            // HP. So the bar need not reach zero when the last enemy falls.
+            // Each enemy lost lowers the bar by 1, matching the total, which counts enemies.
+            // So the bar reaches zero when the last enemy falls.
             mCurrHealth--;
             mEnemyUnits.RemoveAt( i );
         }

@@ -49,7 +49,7 @@ public class BossesTests
         // librarian at (16,5), whose last words heal; then straight on east into the Armory (middle
         // (22,5)), where the gunman at (24,6) stands behind its blockers and takes 20 hits in four stages.
         string[] screens = RunScreens("wait 1\ntap 936 375\nwait 7\n" + Taps(466, 469, 3) + Taps(466, 281, 3) +
-            Taps(842, 375, 6) + "tap 936 375\nwait 9\nscreen\n" + Taps(748, 469, 40) + "wait 12\nscreen\n");
+            Taps(842, 375, 8) + "tap 936 375\nwait 9\nscreen\n" + Taps(748, 469, 40) + "wait 12\nscreen\n");
 
         Assert.Contains("label \"The library\"", screens[1]);
         Assert.Contains("sound BossTheme", screens[1]);
@@ -108,7 +108,7 @@ public class BossesTests
         string nest = "tap 700 422\nwait 2\ntap 1077 609\nwait 3\n" +
             Repeat("tap 278 609\nwait 0.4\ntap 278 609\nwait 0.4\nscreen\n", 40);
         string[] screens = RunScreens("wait 1\ntap 936 375\nwait 7\n" + Taps(466, 469, 3) + Taps(466, 281, 3) +
-            Taps(842, 375, 6) + lab + grove + nest);
+            Taps(842, 375, 8) + lab + grove + nest);
 
         // Each fight shows its boss's bar to BossTheme, and once won the bar goes as the fanfare plays.
         string[] names = { "The scientist", "The guards", "The nest" };
