@@ -292,7 +292,7 @@ public class FUnitAIBossScientist : FUnitAIEnemy
                     FUnit sender = mOwner.World.GetUnitByID(m.SenderID);
                     // From stage 1 on, ranged hits are handled here, so base damage handling is
                     // skipped for them and the projectile bounces back.
-                    if (sender != null && mBossStage >= 1 && sender.Weapon.Type == "Ranged") {
+                    if (sender != null && mBossStage >= 1 && sender.Weapon != null && sender.Weapon.Type == "Ranged") {
                         handled = true;
                         DoTaunt();
                         DeflectProjectile(sender.Weapon);

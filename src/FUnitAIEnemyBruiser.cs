@@ -53,8 +53,8 @@ public class FUnitAIEnemyBruiser : FUnitAIEnemy
                     {
                         mOwner.World.SpawnFlyOffText(FLoc.GetString("Immune", false), mOwner.Position, new Vector2(0f, 50f));
                     }
-                    // Assumes the attacker has a weapon; Weapon is read without a null check.
-                    if (sender.Weapon.Type == "Melee")
+                    // Attackers without a weapon are not knocked back.
+                    if (sender.Weapon != null && sender.Weapon.Type == "Melee")
                     {
                         if (!sender.ProtoUnit.ImmuneToKnockback)
                         {
