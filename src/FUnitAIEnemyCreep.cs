@@ -57,8 +57,8 @@ public class FUnitAIEnemyCreep : FUnitAIEnemy
                 {
                     FPoint2 r = dirs[i];
                     flyToTile = mOwner.World.GetTile(r);
-                    // GetTile results are used without a null check here.
-                    if (flyToTile.GetPassable(player, new List<int>()))
+                    // A missing side tile is skipped.
+                    if (flyToTile != null && flyToTile.GetPassable(player, new List<int>()))
                     {
                         break;
                     }
