@@ -144,8 +144,8 @@ public class FUnitAIWaterSegment : FUnitAIBase
 
 	protected void CheckIfTurn()
 	{
-		// The checks below leave only k == 0, j == ±1, so only the tiles directly above and below
-		// are looked at, for both orientations.
+		// The checks below leave only the tiles directly left and right of a vertical segment, and
+		// directly above and below a horizontal one.
 		for (int k = -1; k < 2; k++)
 		{
 			for (int j = -1; j < 2; j++)
@@ -156,7 +156,7 @@ public class FUnitAIWaterSegment : FUnitAIBase
 				if (mIsVert && j != 0)
 					continue;
 
-				if (k != 0)
+				if (!mIsVert && k != 0)
 					continue;
 
 				var tile = mOwner.World.GetTile(new FPoint2(mOwner.TilePosition.x + k, mOwner.TilePosition.y + j));
