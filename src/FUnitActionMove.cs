@@ -160,7 +160,7 @@ public class FUnitActionMove : FUnitActionBase {
         //animating in the last loop so it doesn't look like it's still moving.
         mOwner.AnimController.EndCurrentLoop();
 
-        if(IsSuccessful) {
+        if(IsSuccessful || mState == States.Fail) {
             return;
         }
 
