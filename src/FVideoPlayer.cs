@@ -22,6 +22,7 @@ public static class FVideoPlayer
 
 	static float mBeforeSoundVolume = 0;
 	static float mBeforeMusicVolume = 0;
+	static bool mVolumesSaved = false;
 
 	static VideoPlayer mCurrentPlayer = null;
 	static string mCurrentVideoName = string.Empty;
@@ -89,8 +90,12 @@ public static class FVideoPlayer
 
 	static void VideoStarted()
 	{
-		mBeforeSoundVolume = FApp.SoundManager.EffectVolume;
-		mBeforeMusicVolume = FApp.SoundManager.MusicVolume;
+		if (!mVolumesSaved)
+		{
+			mBeforeSoundVolume = FApp.SoundManager.EffectVolume;
+			mBeforeMusicVolume = FApp.SoundManager.MusicVolume;
+			mVolumesSaved = true;
+		}
 
 		FApp.SoundManager.EffectVolume = 0;
 		FApp.SoundManager.MusicVolume = 0;
@@ -142,6 +147,7 @@ public static class FVideoPlayer
 		// sets the same values again.
 		FApp.SoundManager.EffectVolume = mBeforeSoundVolume;
 		FApp.SoundManager.MusicVolume = mBeforeMusicVolume;
+		mVolumesSaved = false;
 
 		if(mLoopPointReachedAction != null)
 		{
