@@ -105,10 +105,9 @@ public class FWorldCinematic : FWorld
             }
             else
             {
-                // With no LeadsTo, returns to the player's current world as a fresh cinematic
-                // world.
-                FApp.DestroyWorld(false);
-                StartCoroutine(Init(FApp.PlayerStats.CurrentWorld, new FPlayerStartParams()));
+                // With no LeadsTo, returns to the player's current world through the normal
+                // world transition.
+                TryWorldTransition(FApp.PlayerStats.CurrentWorld);
             }
         }
     }
