@@ -17,9 +17,14 @@ namespace TiledSharp
         {
             string name = t.name;
 
+            if (!FCoreUtil.Valid(name))
+            {
+                name = "Unnamed";
+            }
+
             // The count for a name is raised before base.Add, because GetKeyForItem reads it to
             // build the suffix for the new item.
-            if (Contains(name))
+            if (nameCount.ContainsKey(name))
             {
                 nameCount[name]++;
             }
