@@ -66,6 +66,18 @@ public class DebugTests
     }
 
     [Fact]
+    public void BugReportOpenedAgainTypesOnlyIntoTheFieldItFocuses()
+    {
+        // F11 focuses the details; the name field is tapped, then Escape closes. Opened again, the
+        // details have the focus and the name field takes no text.
+        string output = HostRun.Run(cBoot + "key F11\nwait 1\ntap 600 590\nkey Escape\nwait 1\n"
+            + "key F11\nwait 1\ntext xyz\nscreen\nquit\n");
+
+        Assert.Contains("label \"[Enter Name Please]\"", HostRun.Screens(output)[1]);
+        Assert.Contains("label \"xyz\"", HostRun.Screens(output)[1]);
+    }
+
+    [Fact]
     public void UserConfigAndUserCommandsRunAtStartAndBadLinesAreReported()
     {
         string dataDir = HostRun.NewDataDir();
@@ -240,6 +252,26 @@ public class DebugTests
             Assert.Contains("button PageMainMenu.OptionsButton", HostRun.Screens(output)[1]);
             Assert.Contains("Default|Room_0|Coin|4,2", HostRun.ReadSave(dataDir, "PlayerData_Online.xml"));
             Assert.Contains("Save file can't be read", output);
+        }
+        finally
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [Fact]
+    public void AProfilesFileWhoseEntryLacksItsSaveTimeStillStartsTheGame()
+    {
+        string dataDir = HostRun.NewDataDir();
+        try
+        {
+            HostRun.WriteSave(dataDir, "PlayerProfiles.xml", "<Profiles Active=\"Online\"><Profile Name=\"Online\"><Online Emulate=\"False\" />"
+                + "<LocalFilename>PlayerData_Online.xml</LocalFilename></Profile></Profiles>");
+
+            string output = HostRun.Run(cBoot + "screen\nquit\n", dataDir);
+
+            Assert.False(File.Exists(Path.Combine(dataDir, "CrashReport.txt")));
+            Assert.Contains("button PageMainMenu.OptionsButton", HostRun.Screens(output)[1]);
         }
         finally
         {

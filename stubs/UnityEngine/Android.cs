@@ -75,6 +75,21 @@ namespace UnityEngine
         {
             return false;
         }
+
+        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
+        {
+            return IntPtr.Zero;
+        }
+
+        public static IntPtr GetObjectClass(IntPtr obj)
+        {
+            return IntPtr.Zero;
+        }
+
+        public static IntPtr GetMethodID(IntPtr javaClass, string methodName, string signature)
+        {
+            return IntPtr.Zero;
+        }
     }
 
     public static class AndroidJNIHelper
