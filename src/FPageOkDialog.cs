@@ -557,8 +557,8 @@ public class FPageOkDialog : FUIPage
 			this.mSpinner.Color = FUI.Colors.UIEmphasisDark;
 			// The spinner is 64 square, centered, with its middle placed 192 below the top when
 			// Button0 is visible and 128 below otherwise.
-			int num = (this.mButton0 != null && this.mButton0.Visible) ? 192 : 128;
-			this.mSpinner.DockCustom(this.mDialog, HorizSide.Center, -32f, this.mDialog, HorizSide.Center, 32f, this.mDialog, VertSide.Top, (float)(32 + num), this.mDialog, VertSide.Top, (float)(-32 + num));
+			int spinnerOffset = (this.mButton0 != null && this.mButton0.Visible) ? 192 : 128;
+			this.mSpinner.DockCustom(this.mDialog, HorizSide.Center, -32f, this.mDialog, HorizSide.Center, 32f, this.mDialog, VertSide.Top, (float)(32 + spinnerOffset), this.mDialog, VertSide.Top, (float)(-32 + spinnerOffset));
 			// A repeat count of -1 is passed here, with one full turn every 1.5 s, linear.
 			this.mSpinner.AddAction(new FEntityActionRepeat(-1, new FEntityActionTweenPropertyByFloat(1.5f, "Rotation", 360f, GoEaseType.Linear)));
 		}

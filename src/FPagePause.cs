@@ -69,13 +69,13 @@ public class FPagePause : FUIPage
 		this.mCollider.DockInside(this, InnerDock.Middle, Futile.Screen.Size, 0f, 0f);
 		this.mDialog.DockInside(this, InnerDock.Middle, Futile.Screen.Size, 0f, 0f);
 		this.mBackground.DockInside(this.mDialog, InnerDock.Middle, FPagePause.cSize, 0f, 0f);
-		float num = 24f;
-		Vector2 size = new Vector2(FPagePause.cSize.x - num * 2f, 64f);
-		this.mTitleText.DockInside(this.mBackground, InnerDock.TopCenter, size, 0f, -num);
+		float margin = 24f;
+		Vector2 titleSize = new Vector2(FPagePause.cSize.x - margin * 2f, 64f);
+		this.mTitleText.DockInside(this.mBackground, InnerDock.TopCenter, titleSize, 0f, -margin);
 		// The stack height is 700 - 3*24 - 64 = 564: the top, middle and bottom margins plus the
 		// title row. Its width is 600 - 48 = 552.
-		Vector2 size2 = new Vector2(FPagePause.cSize.x - num * 2f, FPagePause.cSize.y - num * 3f - size.y);
-		this.mButtonStack.DockInside(this.mBackground, InnerDock.BottomCenter, size2, 0f, num);
+		Vector2 stackSize = new Vector2(FPagePause.cSize.x - margin * 2f, FPagePause.cSize.y - margin * 3f - titleSize.y);
+		this.mButtonStack.DockInside(this.mBackground, InnerDock.BottomCenter, stackSize, 0f, margin);
 		this.mButtonStack.ClearStack(false);
 		this.mButtonStack.StackChild(this.mQuitButton, FPagePause.cTextButtonSize, default(Vector2));
 		this.mButtonStack.StackChild(this.mSoundFXButton, FPagePause.cTextButtonSize, default(Vector2));
@@ -190,13 +190,13 @@ public class FPagePause : FUIPage
 	{
 		// This toggles between 0 and the default, not the player's earlier level. Any volume above
 		// 0 counts as on.
-		float num = FPlayerData.DefaultEffectVolume;
+		float volume = FPlayerData.DefaultEffectVolume;
 		if (FApp.SoundManager.EffectVolume > 0f)
 		{
-			num = 0f;
+			volume = 0f;
 		}
-		FApp.SoundManager.EffectVolume = num;
-		FApp.PlayerData.EffectVolume = num;
+		FApp.SoundManager.EffectVolume = volume;
+		FApp.PlayerData.EffectVolume = volume;
 		// The click plays after the change, so switching effects off is silent.
 		FApp.SoundManager.PlaySoundSet("UIButton");
 		this.SyncButtonText();
@@ -204,13 +204,13 @@ public class FPagePause : FUIPage
 
 	protected void HandleMusicButton(FUIButton button, FTouch touch)
 	{
-		float num = FPlayerData.DefaultMusicVolume;
+		float volume = FPlayerData.DefaultMusicVolume;
 		if (FApp.SoundManager.MusicVolume > 0f)
 		{
-			num = 0f;
+			volume = 0f;
 		}
-		FApp.SoundManager.MusicVolume = num;
-		FApp.PlayerData.MusicVolume = num;
+		FApp.SoundManager.MusicVolume = volume;
+		FApp.PlayerData.MusicVolume = volume;
 		FApp.SoundManager.PlaySoundSet("UIButton");
 		this.SyncButtonText();
 	}

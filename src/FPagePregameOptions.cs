@@ -89,13 +89,13 @@ public class FPagePregameOptions : FUIPage
 		mCollider.DockInside(this, FNode.InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
 		mDialog.DockInside(this, FNode.InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
 		mBackground.DockInside(mDialog, FNode.InnerDock.CENTER, FPagePregameOptions.cSize, 0f, 0f);
-		float num = 24f;
-		Vector2 size = new Vector2(FPagePregameOptions.cSize.x - num * 2f, 64f);
-		mTitleText.DockInside(mBackground, FNode.InnerDock.TOP, size, 0f, 0f - num);
+		float margin = 24f;
+		Vector2 titleSize = new Vector2(FPagePregameOptions.cSize.x - margin * 2f, 64f);
+		mTitleText.DockInside(mBackground, FNode.InnerDock.TOP, titleSize, 0f, 0f - margin);
 		// The stack gets what is left of the panel after three 24 margins and the 64 title: 700 -
 		// 72 - 64 = 564 high.
-		Vector2 size2 = new Vector2(FPagePregameOptions.cSize.x - num * 2f, FPagePregameOptions.cSize.y - num * 3f - size.y);
-		mButtonStack.DockInside(mBackground, FNode.InnerDock.BOTTOM, size2, 0f, num);
+		Vector2 stackSize = new Vector2(FPagePregameOptions.cSize.x - margin * 2f, FPagePregameOptions.cSize.y - margin * 3f - titleSize.y);
+		mButtonStack.DockInside(mBackground, FNode.InnerDock.BOTTOM, stackSize, 0f, margin);
 		// The stack is cleared before refilling so repeated layouts do not add the buttons twice.
 		mButtonStack.ClearStack();
 		mButtonStack.StackChild(mAchievementsButton, FPagePregameOptions.cTextButtonSize);
@@ -104,9 +104,9 @@ public class FPagePregameOptions : FUIPage
 		mButtonStack.StackChild(mSoundFXButton, FPagePregameOptions.cTextButtonSize);
 		mButtonStack.StackChild(mMusicButton, FPagePregameOptions.cTextButtonSize);
 		mButtonStack.StackChild(mResetSaveButton, FPagePregameOptions.cTextButtonSize);
-		int num2 = 64;
-		mPGSIcon_Leaderboards.DockInside(mLeaderboardButton, FNode.InnerDock.LEFT, num2, num2);
-		mPGSIcon_Achievements.DockInside(mAchievementsButton, FNode.InnerDock.LEFT, num2, num2, -20f, 0f);
+		int iconSize = 64;
+		mPGSIcon_Leaderboards.DockInside(mLeaderboardButton, FNode.InnerDock.LEFT, iconSize, iconSize);
+		mPGSIcon_Achievements.DockInside(mAchievementsButton, FNode.InnerDock.LEFT, iconSize, iconSize, -20f, 0f);
 		MarkDirtyRecursive();
 	}
 
@@ -176,15 +176,15 @@ public class FPagePregameOptions : FUIPage
 	protected void HandleSoundFXButton(FUIButton button, FTouch touch)
 	{
 		// This is a toggle: off goes back to the default volume, not to the earlier one.
-		float num = FPlayerData.DefaultEffectVolume;
+		float volume = FPlayerData.DefaultEffectVolume;
 		if (FApp.SoundManager.EffectVolume > 0f)
 		{
-			num = 0f;
+			volume = 0f;
 		}
-		FApp.SoundManager.EffectVolume = num;
+		FApp.SoundManager.EffectVolume = volume;
 		// The value is written to the sound manager for immediate effect and to the player data so
 		// it persists.
-		FApp.PlayerData.EffectVolume = num;
+		FApp.PlayerData.EffectVolume = volume;
 		// The click plays after the change, so turning effects on is audible and turning them off
 		// is not.
 		FApp.SoundManager.PlaySoundSet("UIButton");
@@ -193,13 +193,13 @@ public class FPagePregameOptions : FUIPage
 
 	protected void HandleMusicButton(FUIButton button, FTouch touch)
 	{
-		float num = FPlayerData.DefaultMusicVolume;
+		float volume = FPlayerData.DefaultMusicVolume;
 		if (FApp.SoundManager.MusicVolume > 0f)
 		{
-			num = 0f;
+			volume = 0f;
 		}
-		FApp.SoundManager.MusicVolume = num;
-		FApp.PlayerData.MusicVolume = num;
+		FApp.SoundManager.MusicVolume = volume;
+		FApp.PlayerData.MusicVolume = volume;
 		FApp.SoundManager.PlaySoundSet("UIButton");
 		SyncButtonText();
 	}

@@ -56,11 +56,11 @@ public class FPageSaveSlots : FUIPage
 		mCollider.DockInside(this, FNode.InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
 		mDialog.DockInside(this, FNode.InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
 		mBackground.DockInside(mDialog, FNode.InnerDock.CENTER, FPageSaveSlots.cSize, 0f, 0f);
-		float num = 24f;
-		Vector2 size = new Vector2(FPageSaveSlots.cSize.x - num * 2f, 64f);
-		mTitleText.DockInside(mBackground, FNode.InnerDock.TOP, size, 0f, 0f - num);
-		Vector2 size2 = new Vector2(FPageSaveSlots.cSize.x - num * 2f, FPageSaveSlots.cSize.y - num * 3f - size.y);
-		mButtonlist.DockInside(mBackground, FNode.InnerDock.BOTTOM, size2, 0f, num);
+		float margin = 24f;
+		Vector2 titleSize = new Vector2(FPageSaveSlots.cSize.x - margin * 2f, 64f);
+		mTitleText.DockInside(mBackground, FNode.InnerDock.TOP, titleSize, 0f, 0f - margin);
+		Vector2 listSize = new Vector2(FPageSaveSlots.cSize.x - margin * 2f, FPageSaveSlots.cSize.y - margin * 3f - titleSize.y);
+		mButtonlist.DockInside(mBackground, FNode.InnerDock.BOTTOM, listSize, 0f, margin);
 		// Items are taken off without being destroyed so the same buttons can be added again.
 		mButtonlist.RemoveItems(false);
 		if (mSaveSlots == null)

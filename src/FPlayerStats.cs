@@ -1010,7 +1010,7 @@ public class FPlayerStats : IRequirementManager<FPlayerStats>
 
     public int GetNumberHeartPieceCollectibles()
     {
-        int num = 0;
+        int heartPieces = 0;
         for (int i = 0; i < mCurrentPlayerState.Collectibles.Count; ++i)
         {
             FProtoCollectible pc = FApp.ProtoCollectibleManager.GetProtoCollectible(mCurrentPlayerState.Collectibles[i]);
@@ -1018,9 +1018,9 @@ public class FPlayerStats : IRequirementManager<FPlayerStats>
             {
                 continue;
             }
-            num += pc.NumberHeartPieces;
+            heartPieces += pc.NumberHeartPieces;
         }
-        return num;
+        return heartPieces;
     }
     public void CalculateMaximumHealth()
     {

@@ -146,9 +146,9 @@ public class FUnitAIEnemyOwl : FUnitAIEnemy
             return false;
         }
         // Hits within 0.4 units of the owl's centre count; mUnitsHit is a reused buffer and only
-        // the first num entries are valid.
-        int num = mOwner.World.GetUnitsByCircleCast(mOwner.Position, 0.4f, mUnitsHit);
-        for (int i = 0; i < num; i++)
+        // the first hitCount entries are valid.
+        int hitCount = mOwner.World.GetUnitsByCircleCast(mOwner.Position, 0.4f, mUnitsHit);
+        for (int i = 0; i < hitCount; i++)
         {
             FUnit unit = mUnitsHit[i];
             if (!unit.IsPlayer)

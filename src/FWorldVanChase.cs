@@ -238,9 +238,9 @@ public class FWorldVanChase : FWorld
 				{
 					SpawnObstacle();
 				}
-				for (int num = mObstacles.Count - 1; num >= 0; num--)
+				for (int i = mObstacles.Count - 1; i >= 0; i--)
 				{
-					FUnit unit = mObstacles[num];
+					FUnit unit = mObstacles[i];
 					// Obstacles are culled one unit past the left screen edge.
 					if (unit != null && !(unit.GO == null) && unit.GO.transform.position.x < mCamera.transform.position.x - mCameraHalfWidth - 1f)
 					{
@@ -314,9 +314,9 @@ public class FWorldVanChase : FWorld
 		{
 			return;
 		}
-		for (int num = mObstacles.Count - 1; num >= 0; num--)
+		for (int i = mObstacles.Count - 1; i >= 0; i--)
 		{
-			FUnit unit = mObstacles[num];
+			FUnit unit = mObstacles[i];
 			int unitLane = GetCurrentLane(unit);
 			if (unitLane == contestant.CurrentLane && contestant.Unit.DistanceToUnitEdge(unit) < FUnitAIBase.cMoveTolerance)
 			{
@@ -529,12 +529,12 @@ public class FWorldVanChase : FWorld
 				mLaneWarningBubbles[i].QueueAnim(FAnimDefManager.GetAnimTypeID("Play"), loop: true);
 			}
 		}
-		for (int num = mLaneWarningBubbles.Length - 1; num >= 0; num--)
+		for (int i = mLaneWarningBubbles.Length - 1; i >= 0; i--)
 		{
-			mLaneWarningBubbles[num].Update(deltaTime);
-			Vector3 bubblePos = mLaneWarningBubbles[num].GO.transform.position;
+			mLaneWarningBubbles[i].Update(deltaTime);
+			Vector3 bubblePos = mLaneWarningBubbles[i].GO.transform.position;
 			bubblePos.x = mCamera.transform.position.x + mCameraHalfWidth - 0.5f;
-			mLaneWarningBubbles[num].GO.transform.position = bubblePos;
+			mLaneWarningBubbles[i].GO.transform.position = bubblePos;
 		}
 	}
 

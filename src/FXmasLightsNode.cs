@@ -40,7 +40,7 @@ public class FXmasLightsNode : FNode
 	{
 		// Each light is square, sized to the bar's short side less 16, so a 64-high bar gives
 		// 48x48 lights.
-		float num = ((!Futile.Screen.IsWidescreen) ? Extents.height : Extents.width) - 16.0f;
+		float lightSize = ((!Futile.Screen.IsWidescreen) ? Extents.height : Extents.width) - 16.0f;
 		// Lights are created only on the first layout; later resizes only re-dock the stack.
 		if (mLights == null)
 		{
@@ -48,16 +48,16 @@ public class FXmasLightsNode : FNode
 			for (int i = 0; i < mLights.Length; i++)
 			{
 				mLights[i] = new FSprite(this.Name + ".Light_" + i, "WhiteSquare.png");
-				mLightStack.StackChild(mLights[i], new Vector2(num, num), new Vector2(0f, 0f));
+				mLightStack.StackChild(mLights[i], new Vector2(lightSize, lightSize), new Vector2(0f, 0f));
 			}
 		}
 		if (Futile.Screen.IsWidescreen)
 		{
-			mLightStack.DockInside(mBG, FNode.InnerDock.CENTER, num, Extents.height - 32f, 0.0f, 0.0f);
+			mLightStack.DockInside(mBG, FNode.InnerDock.CENTER, lightSize, Extents.height - 32f, 0.0f, 0.0f);
 		}
 		else
 		{
-			mLightStack.DockInside(mBG, FNode.InnerDock.CENTER, Extents.width - 32f, num, 0.0f, 0.0f);
+			mLightStack.DockInside(mBG, FNode.InnerDock.CENTER, Extents.width - 32f, lightSize, 0.0f, 0.0f);
 		}
 	}
 
@@ -109,34 +109,34 @@ public class FXmasLightsNode : FNode
 		}
 		// The search starts at the 15-tile cap, so secrets at 15 tiles or farther never count as
 		// found.
-		float num = 15f;
-		bool flag = false;
-		foreach (FRoom current in FApp.World.Rooms)
+		float nearestDistance = 15f;
+		bool secretInRange = false;
+		foreach (FRoom room in FApp.World.Rooms)
 		{
-			foreach (FProtoUnitStartData current2 in from sd in current.ActiveStartDatas
+			foreach (FProtoUnitStartData startData in from sd in room.ActiveStartDatas
 			where sd.IsSecret()
 			select sd)
 			{
-				float num2 = current2.Position.DistanceTo(FWorld.Player.TilePosition);
-				if (num2 < num)
+				float distance = startData.Position.DistanceTo(FWorld.Player.TilePosition);
+				if (distance < nearestDistance)
 				{
-					num = num2;
-					flag = true;
+					nearestDistance = distance;
+					secretInRange = true;
 				}
 			}
 		}
 		// 15 tiles maps to 0 and 2 tiles or closer to 1; for example 8.5 tiles gives 0.5.
-		float num3 = Mathf.InverseLerp(15f, 2f, num);
+		float closeness = Mathf.InverseLerp(15f, 2f, nearestDistance);
 		// Thresholds are 0, 0.5 and 1 for three lights, so with 0.5 the first two are lit; this
 		// divides by zero if only one light exists.
-		float num4 = 1f / (float)(mLights.Length - 1);
+		float thresholdStep = 1f / (float)(mLights.Length - 1);
 		for (int i = 0; i < mLights.Length; i++)
 		{
 			FSprite fSprite = mLights[i];
-			float num5 = num4 * (float)i;
+			float threshold = thresholdStep * (float)i;
 			// The first light needs both a secret in range and a threshold of 0, so it lights as
 			// soon as any secret is closer than 15 tiles.
-			if (flag && num5 <= num3)
+			if (secretInRange && threshold <= closeness)
 			{
 				fSprite.Color = FXmasLightsNode.cLightColors[i];
 			}
