@@ -105,7 +105,7 @@ public class FPageDebug : FUIPage
             float fps = mAccum / mFrames;
 
             // A memory reading of zero or less is treated as unavailable and left out of the text.
-            float memUsageMB = (float)FMemDebug.GetMemUsage() / (1024.0f * 1024.0f);
+            float memUsageMB = FMemDebug.GetMemUsage() / (1024.0f * 1024.0f);
             string textString = string.Empty;
             textString += memUsageMB > 0.0f
                         ? string.Format("\n{0:F2} ({1:F1}MB)", fps, memUsageMB)

@@ -225,9 +225,9 @@ public class FPageOkDialog : FUIPage
 				FGameObjectNode fGameObjectNode = this.mVisual as FGameObjectNode;
 				// A game-object node uses a 205x205 box with a 32 offset. Any other node uses
 				// 160x330 with a 44 offset.
-				float x = (float)((fGameObjectNode == null) ? 160 : 205);
-				float x2 = (float)((fGameObjectNode == null) ? 44 : 32);
-				float x3 = (float)((fGameObjectNode == null) ? 330 : 205);
+				float x = (fGameObjectNode == null) ? 160 : 205;
+				float x2 = (fGameObjectNode == null) ? 44 : 32;
+				float x3 = (fGameObjectNode == null) ? 330 : 205;
 				this.mVisual.DockInside(this.mDialog, InnerDock.Left, x, x3, x2, 0f);
 				// The title spans from 718 (590 + 128) left of the right edge to 36 left of it,
 				// which leaves the left side free for the visual.
@@ -558,7 +558,7 @@ public class FPageOkDialog : FUIPage
 			// The spinner is 64 square, centered, with its middle placed 192 below the top when
 			// Button0 is visible and 128 below otherwise.
 			int spinnerOffset = (this.mButton0 != null && this.mButton0.Visible) ? 192 : 128;
-			this.mSpinner.DockCustom(this.mDialog, HorizSide.Center, -32f, this.mDialog, HorizSide.Center, 32f, this.mDialog, VertSide.Top, (float)(32 + spinnerOffset), this.mDialog, VertSide.Top, (float)(-32 + spinnerOffset));
+			this.mSpinner.DockCustom(this.mDialog, HorizSide.Center, -32f, this.mDialog, HorizSide.Center, 32f, this.mDialog, VertSide.Top, 32 + spinnerOffset, this.mDialog, VertSide.Top, -32 + spinnerOffset);
 			// A repeat count of -1 is passed here, with one full turn every 1.5 s, linear.
 			this.mSpinner.AddAction(new FEntityActionRepeat(-1, new FEntityActionTweenPropertyByFloat(1.5f, "Rotation", 360f, GoEaseType.Linear)));
 		}

@@ -59,11 +59,11 @@ public class FParabolicMotion : MonoBehaviour
 
         if (FlightTime > 0.001f)
         {
-            float velocityX = (float)(FinalPosition.x - mInitialPosition.x) / FlightTime;
+            float velocityX = (FinalPosition.x - mInitialPosition.x) / FlightTime;
             // Upward speed that reaches MaxHeight and lands at FinalPosition.y at FlightTime.
             // Example: start 0, end 0, peak 2, time 1 gives 2 * (2 + 2) / 1 = 16.
             float velocityY = 2 * (Mathf.Sqrt((MaxHeight - FinalPosition.y) * (MaxHeight - mInitialPosition.y)) + MaxHeight - mInitialPosition.y) / FlightTime;
-            float velocityZ = (float)(FinalPosition.z - mInitialPosition.z) / FlightTime;
+            float velocityZ = (FinalPosition.z - mInitialPosition.z) / FlightTime;
 
             mInitialVelocity = new Vector3(velocityX, velocityY, velocityZ);
 

@@ -594,7 +594,7 @@ public class FUnitAIBossTentacles : FUnitAIBase
 
 		if (healthRemaining > 0)
 		{
-			mOwner.World.ZoomInToPosition(new Vector3(mOwner.Room.X + (mOwner.Room.Width / 2), (float)mOwner.Room.Y));
+			mOwner.World.ZoomInToPosition(new Vector3(mOwner.Room.X + (mOwner.Room.Width / 2), mOwner.Room.Y));
 			yield return new WaitForSeconds(2.0f);
 
 			// Player lands badly if he's above tentacles

@@ -94,7 +94,7 @@ public class FWorldTheater : FWorld
         float orthoSize = CameraOrthographicSize;
         // Half the visible width in world units, for example ortho 5 at 1920x1080 with full rect
         // width gives about 8.89.
-        float zoomWidth = orthoSize * Screen.width / (float)Screen.height * mCamera.rect.width;
+        float zoomWidth = orthoSize * Screen.width / Screen.height * mCamera.rect.width;
 
         var playerCharacters = FApp.ProtoUnitManager.GetProtoUnitsWithTag("PlayerCharacter");
         var i = 0;

@@ -102,7 +102,7 @@ public class FWorldVanChase : FWorld
 		{
 			// Lane 0 is the player's start row, and each next lane is 1.3 units lower. Lane 0 is
 			// the top lane, which matches the "Top" obstacle tag.
-			mLanes[i] = FWorld.Player.Position + Vector3.down * ((float)i * 1.3f);
+			mLanes[i] = FWorld.Player.Position + Vector3.down * (i * 1.3f);
 		}
 		for (int j = 0; j < mLaneWarningBubbles.Length; j++)
 		{
@@ -176,7 +176,7 @@ public class FWorldVanChase : FWorld
 		float cameraHeight = mCamera.orthographicSize * 2f;
 		// Example: orthographicSize 3 gives a height of 6. On a 16:9 screen with a full-width
 		// viewport the width is 6 * 16/9 = 10.67, so the half width is 5.33.
-		float cameraWidth = cameraHeight * (float)Futile.Screen.Width / (float)Futile.Screen.Height * mCamera.rect.width;
+		float cameraWidth = cameraHeight * Futile.Screen.Width / Futile.Screen.Height * mCamera.rect.width;
 		mCameraHalfWidth = cameraWidth / 2f;
 		mCameraHalfHeight = cameraHeight / 2f;
 		Vector3 camPos = mCamera.transform.position;
@@ -278,7 +278,7 @@ public class FWorldVanChase : FWorld
 			// Two copies of the room sprite sit side by side and leapfrog. When one is more than a
 			// room width behind the camera's left edge, it jumps two widths ahead to continue the
 			// scroll.
-			if (sprite.position.x - (mCamera.transform.position.x - mCameraHalfWidth) < (float)(-mCurrentRoom.Width))
+			if (sprite.position.x - (mCamera.transform.position.x - mCameraHalfWidth) < -mCurrentRoom.Width)
 			{
 				sprite.Translate(Vector3.right * mCurrentRoom.Width * 2);
 			}

@@ -129,11 +129,11 @@ public class FXmasLightsNode : FNode
 		float closeness = Mathf.InverseLerp(15f, 2f, nearestDistance);
 		// Thresholds are 0, 0.5 and 1 for three lights, so with 0.5 the first two are lit; this
 		// divides by zero if only one light exists.
-		float thresholdStep = 1f / (float)(mLights.Length - 1);
+		float thresholdStep = 1f / (mLights.Length - 1);
 		for (int i = 0; i < mLights.Length; i++)
 		{
 			FSprite fSprite = mLights[i];
-			float threshold = thresholdStep * (float)i;
+			float threshold = thresholdStep * i;
 			// The first light needs both a secret in range and a threshold of 0, so it lights as
 			// soon as any secret is closer than 15 tiles.
 			if (secretInRange && threshold <= closeness)
