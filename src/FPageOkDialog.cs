@@ -225,10 +225,10 @@ public class FPageOkDialog : FUIPage
 				FGameObjectNode fGameObjectNode = this.mVisual as FGameObjectNode;
 				// A game-object node uses a 205x205 box with a 32 offset. Any other node uses
 				// 160x330 with a 44 offset.
-				float x = (fGameObjectNode == null) ? 160 : 205;
-				float x2 = (fGameObjectNode == null) ? 44 : 32;
-				float x3 = (fGameObjectNode == null) ? 330 : 205;
-				this.mVisual.DockInside(this.mDialog, InnerDock.Left, x, x3, x2, 0f);
+				float visualWidth = (fGameObjectNode == null) ? 160 : 205;
+				float visualOffset = (fGameObjectNode == null) ? 44 : 32;
+				float visualHeight = (fGameObjectNode == null) ? 330 : 205;
+				this.mVisual.DockInside(this.mDialog, InnerDock.Left, visualWidth, visualHeight, visualOffset, 0f);
 				// The title spans from 718 (590 + 128) left of the right edge to 36 left of it,
 				// which leaves the left side free for the visual.
 				this.mTitleLabel.DockCustom(this.mDialog, HorizSide.Right, -FPageOkDialog.cBodyWithCharacterDimensions.x - 128f, this.mDialog, HorizSide.Right, -36f, this.mDialog, VertSide.Top, FPageOkDialog.cBodyDimensions.y, this.mDialog, VertSide.Top, 0f);
@@ -250,21 +250,21 @@ public class FPageOkDialog : FUIPage
 		this.mVisual.DockInside(this.mDialog, InnerDock.TopLeft, spriteSize, 48f, -48f);
 		if (!string.IsNullOrEmpty(backSprite))
 		{
-			FSprite fSprite = new FSprite(backSprite);
-			fSprite.SetParent(this.mVisual);
-			fSprite.DockInside(this.mVisual, InnerDock.Middle, spriteSize, 0f, 0f);
+			FSprite backLayer = new FSprite(backSprite);
+			backLayer.SetParent(this.mVisual);
+			backLayer.DockInside(this.mVisual, InnerDock.Middle, spriteSize, 0f, 0f);
 		}
 		if (!string.IsNullOrEmpty(mainSprite))
 		{
-			FSprite fSprite2 = new FSprite(mainSprite);
-			fSprite2.SetParent(this.mVisual);
-			fSprite2.DockInside(this.mVisual, InnerDock.Middle, spriteSize, 0f, 0f);
+			FSprite mainLayer = new FSprite(mainSprite);
+			mainLayer.SetParent(this.mVisual);
+			mainLayer.DockInside(this.mVisual, InnerDock.Middle, spriteSize, 0f, 0f);
 		}
 		if (!string.IsNullOrEmpty(foreSprite))
 		{
-			FSprite fSprite3 = new FSprite(foreSprite);
-			fSprite3.SetParent(this.mVisual);
-			fSprite3.DockInside(this.mVisual, InnerDock.Middle, spriteSize, 0f, 0f);
+			FSprite foreLayer = new FSprite(foreSprite);
+			foreLayer.SetParent(this.mVisual);
+			foreLayer.DockInside(this.mVisual, InnerDock.Middle, spriteSize, 0f, 0f);
 		}
 		// These are the same label placements as in SetupModel.
 		this.mTitleLabel.DockCustom(this.mDialog, HorizSide.Right, -FPageOkDialog.cBodyWithCharacterDimensions.x - 128f, this.mDialog, HorizSide.Right, -36f, this.mDialog, VertSide.Top, FPageOkDialog.cBodyDimensions.y, this.mDialog, VertSide.Top, 0f);

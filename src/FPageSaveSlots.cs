@@ -124,20 +124,20 @@ public class FPageSaveSlots : FUIPage
 			mSaveSlots[j].Initialize(j, FPageSaveSlots.cTextButtonSize, Vector2.zero, "Button002.png", "Button003.png", HandleSaveSlotButton);
 			// A SaveType of 0 shows as Normal and any other value as Classic.
 			mSaveSlots[j].Button.SetText(((state.SaveType != 0) ? "Classic" : "Normal") + "\n<image name='HUDHeartFull.png'/>x" + state.MaxHealth + " <image name='HUDCoin.png'/>x" + state.Coins + " <image name='HUDKeyCard.png'/>x" + state.KeyCards + "\nv" + state.SaveVersion + ", " + FLoc.GetFormattedTime(state.TotalGameTime) + ", " + state.GetPercentComplete() + "%", "DefaultStyle", 24f, 0f);
-			FUIButton fUIButton = new FUIButton("Delete_Button");
+			FUIButton deleteButton = new FUIButton("Delete_Button");
 			// The slot index is stored in the button name; the delete and copy handlers parse it
 			// back.
-			fUIButton.Name = j.ToString();
-			fUIButton.SetBackground("ButtonClose.png");
-			fUIButton.AddHandleTap(HandleDeleteSave);
-			fUIButton.SetParent(mSaveSlots[j]);
-			fUIButton.DockInside(mSaveSlots[j], FNode.InnerDock.RIGHT, 64f, 64f, -8f, 0f);
-			FUIButton fUIButton2 = new FUIButton("Copy_Button");
-			fUIButton2.Name = j.ToString();
-			fUIButton2.SetBackground("UIButtonOptions.png");
-			fUIButton2.AddHandleTap(HandleCopySave);
-			fUIButton2.SetParent(mSaveSlots[j]);
-			fUIButton2.DockInside(mSaveSlots[j], FNode.InnerDock.LEFT, 64f, 64f, 8f, 0f);
+			deleteButton.Name = j.ToString();
+			deleteButton.SetBackground("ButtonClose.png");
+			deleteButton.AddHandleTap(HandleDeleteSave);
+			deleteButton.SetParent(mSaveSlots[j]);
+			deleteButton.DockInside(mSaveSlots[j], FNode.InnerDock.RIGHT, 64f, 64f, -8f, 0f);
+			FUIButton copyButton = new FUIButton("Copy_Button");
+			copyButton.Name = j.ToString();
+			copyButton.SetBackground("UIButtonOptions.png");
+			copyButton.AddHandleTap(HandleCopySave);
+			copyButton.SetParent(mSaveSlots[j]);
+			copyButton.DockInside(mSaveSlots[j], FNode.InnerDock.LEFT, 64f, 64f, 8f, 0f);
 		}
 	}
 

@@ -132,17 +132,17 @@ public class FXmasLightsNode : FNode
 		float thresholdStep = 1f / (mLights.Length - 1);
 		for (int i = 0; i < mLights.Length; i++)
 		{
-			FSprite fSprite = mLights[i];
+			FSprite light = mLights[i];
 			float threshold = thresholdStep * i;
 			// The first light needs both a secret in range and a threshold of 0, so it lights as
 			// soon as any secret is closer than 15 tiles.
 			if (secretInRange && threshold <= closeness)
 			{
-				fSprite.Color = FXmasLightsNode.cLightColors[i];
+				light.Color = FXmasLightsNode.cLightColors[i];
 			}
 			else
 			{
-				fSprite.Color = Color.gray;
+				light.Color = Color.gray;
 			}
 		}
 		mLastUpdate = Time.time;
