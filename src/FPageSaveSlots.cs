@@ -67,8 +67,7 @@ public class FPageSaveSlots : FUIPage
 		{
 			PopSaveSlots();
 		}
-		FUIScrollListItemButton[] array = mSaveSlots;
-		foreach (FUIScrollListItemButton item in array)
+		foreach (FUIScrollListItemButton item in mSaveSlots)
 		{
 			mButtonlist.AddItem(item);
 		}
@@ -108,8 +107,7 @@ public class FPageSaveSlots : FUIPage
 		}
 		if (mSaveSlots != null)
 		{
-			FUIScrollListItemButton[] array = mSaveSlots;
-			foreach (FUIScrollListItemButton item in array)
+			foreach (FUIScrollListItemButton item in mSaveSlots)
 			{
 				FNode.Cleanup(item);
 			}

@@ -159,8 +159,7 @@ public class FPageShell : FUIPage
 		// The area is activated only when PregameArea is set. A null area deactivates all areas.
 		if (this.PregameAreaValid)
 		{
-			bool flag = true;
-			if (flag && this.PregameArea != null)
+			if (this.PregameArea != null)
 			{
 				FPregameSceneManager.ActivateArea(this.PregameArea);
 			}
