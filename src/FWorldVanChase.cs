@@ -14,7 +14,7 @@ public class FWorldVanChase : FWorld
 
 	protected const float cDefaultTimeBetweenVanEvents = 5f;
 
-	protected float mTimeBetweenLaneChecks = 0.5f;
+	protected float mTimeBetweenLaneChecks = cDefaultTimeBetweenLaneChecks;
 
 	protected float mCameraHalfWidth;
 
@@ -148,7 +148,7 @@ public class FWorldVanChase : FWorld
 			mVanContestant = new FBikeContestant
 			{
 				Unit = vanUnit,
-				MoveSpeed = 7f
+				MoveSpeed = cDefaultMoveSpeed
 			};
 			Transform vis = mVanContestant.Unit.GO.transform.Find("Vis");
 			// The van's visual is pushed 2 units off to the left. DoChaseIntro tweens it back to
@@ -199,7 +199,7 @@ public class FWorldVanChase : FWorld
 		pos.z = mLanes[startingLane].z;
 		mVanContestant.Unit.GO.transform.position = pos;
 		mVanContestant.CurrentLane = startingLane;
-		mTimeBetweenLaneChecks = 0.5f;
+		mTimeBetweenLaneChecks = cDefaultTimeBetweenLaneChecks;
 		InputEnabled = false;
 		FGameUtil.StartCoroutine(DoChaseIntro());
 	}
@@ -334,7 +334,7 @@ public class FWorldVanChase : FWorld
 		{
 			contestant.LastLaneCheck = Gametime;
 			// This restores the normal 0.5s interval after a player switch raised it to 1s.
-			mTimeBetweenLaneChecks = 0.5f;
+			mTimeBetweenLaneChecks = cDefaultTimeBetweenLaneChecks;
 			// The van steps toward the player's lane, passing the full lane difference.
 			// SwitchLanes clamps the result to the valid lanes.
 			if (contestant.CurrentLane != mPlayerContestant.CurrentLane && SwitchLanes(contestant, mPlayerContestant.CurrentLane - contestant.CurrentLane))
@@ -680,7 +680,7 @@ public class FWorldVanChase : FWorld
 			// If the player leaves the van's lane, the van waits 1s before following. This gives
 			// the player a window to dodge.
 			mVanContestant.LastLaneCheck = Gametime;
-			mTimeBetweenLaneChecks = 1f;
+			mTimeBetweenLaneChecks = cTimeBetweenLaneChecksAfterPlayerMove;
 		}
 		return false;
 	}

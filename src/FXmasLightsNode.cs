@@ -94,8 +94,8 @@ public class FXmasLightsNode : FNode
 		{
 			return;
 		}
-		// This matches cTimeBetweenUpdates; mLastUpdate is reset only inside UpdateLights.
-		if (Time.time - mLastUpdate >= 1f)
+		// mLastUpdate is reset only inside UpdateLights.
+		if (Time.time - mLastUpdate >= cTimeBetweenUpdates)
 		{
 			UpdateLights();
 		}
@@ -109,7 +109,7 @@ public class FXmasLightsNode : FNode
 		}
 		// The search starts at the 15-tile cap, so secrets at 15 tiles or farther never count as
 		// found.
-		float nearestDistance = 15f;
+		float nearestDistance = cMaxSecretDistance;
 		bool secretInRange = false;
 		foreach (FRoom room in FApp.World.Rooms)
 		{
@@ -126,7 +126,7 @@ public class FXmasLightsNode : FNode
 			}
 		}
 		// 15 tiles maps to 0 and 2 tiles or closer to 1; for example 8.5 tiles gives 0.5.
-		float closeness = Mathf.InverseLerp(15f, 2f, nearestDistance);
+		float closeness = Mathf.InverseLerp(cMaxSecretDistance, 2f, nearestDistance);
 		// Thresholds are 0, 0.5 and 1 for three lights, so with 0.5 the first two are lit; this
 		// divides by zero if only one light exists.
 		float thresholdStep = 1f / (mLights.Length - 1);
