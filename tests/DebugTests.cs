@@ -189,7 +189,7 @@ public class DebugTests
         }
     }
 
-    // Issue 14: the save slots' delete and the crash report at the next start.
+    // The save slots' delete: the slot left keeps its saved progress.
     [Fact]
     public void DeletingOneOfTwoSaveSlotsKeepsTheOthersSavedProgress()
     {
@@ -213,7 +213,7 @@ public class DebugTests
         }
     }
 
-    // Issue 25: a save that can't be read.
+    // A save that can't be read: its backup is read, or it counts as missing; the start goes on.
     [Fact]
     public void AnUnreadableSaveIsReadFromItsBackupOrCountsAsMissingAndCrashesNoStart()
     {
