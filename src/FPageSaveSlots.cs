@@ -56,19 +56,18 @@ public class FPageSaveSlots : FUIPage
 		mCollider.DockInside(this, FNode.InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
 		mDialog.DockInside(this, FNode.InnerDock.CENTER, Futile.Screen.Size, 0f, 0f);
 		mBackground.DockInside(mDialog, FNode.InnerDock.CENTER, FPageSaveSlots.cSize, 0f, 0f);
-		float num = 24f;
-		Vector2 size = new Vector2(FPageSaveSlots.cSize.x - num * 2f, 64f);
-		mTitleText.DockInside(mBackground, FNode.InnerDock.TOP, size, 0f, 0f - num);
-		Vector2 size2 = new Vector2(FPageSaveSlots.cSize.x - num * 2f, FPageSaveSlots.cSize.y - num * 3f - size.y);
-		mButtonlist.DockInside(mBackground, FNode.InnerDock.BOTTOM, size2, 0f, num);
+		float margin = 24f;
+		Vector2 titleSize = new Vector2(FPageSaveSlots.cSize.x - margin * 2f, 64f);
+		mTitleText.DockInside(mBackground, FNode.InnerDock.TOP, titleSize, 0f, 0f - margin);
+		Vector2 listSize = new Vector2(FPageSaveSlots.cSize.x - margin * 2f, FPageSaveSlots.cSize.y - margin * 3f - titleSize.y);
+		mButtonlist.DockInside(mBackground, FNode.InnerDock.BOTTOM, listSize, 0f, margin);
 		// Items are taken off without being destroyed so the same buttons can be added again.
 		mButtonlist.RemoveItems(false);
 		if (mSaveSlots == null)
 		{
 			PopSaveSlots();
 		}
-		FUIScrollListItemButton[] array = mSaveSlots;
-		foreach (FUIScrollListItemButton item in array)
+		foreach (FUIScrollListItemButton item in mSaveSlots)
 		{
 			mButtonlist.AddItem(item);
 		}
@@ -108,8 +107,7 @@ public class FPageSaveSlots : FUIPage
 		}
 		if (mSaveSlots != null)
 		{
-			FUIScrollListItemButton[] array = mSaveSlots;
-			foreach (FUIScrollListItemButton item in array)
+			foreach (FUIScrollListItemButton item in mSaveSlots)
 			{
 				FNode.Cleanup(item);
 			}
@@ -124,20 +122,20 @@ public class FPageSaveSlots : FUIPage
 			mSaveSlots[j].Initialize(j, FPageSaveSlots.cTextButtonSize, Vector2.zero, "Button002.png", "Button003.png", HandleSaveSlotButton);
 			// A SaveType of 0 shows as Normal and any other value as Classic.
 			mSaveSlots[j].Button.SetText(((state.SaveType != 0) ? "Classic" : "Normal") + "\n<image name='HUDHeartFull.png'/>x" + state.MaxHealth + " <image name='HUDCoin.png'/>x" + state.Coins + " <image name='HUDKeyCard.png'/>x" + state.KeyCards + "\nv" + state.SaveVersion + ", " + FLoc.GetFormattedTime(state.TotalGameTime) + ", " + state.GetPercentComplete() + "%", "DefaultStyle", 24f, 0f);
-			FUIButton fUIButton = new FUIButton("Delete_Button");
+			FUIButton deleteButton = new FUIButton("Delete_Button");
 			// The slot index is stored in the button name; the delete and copy handlers parse it
 			// back.
-			fUIButton.Name = j.ToString();
-			fUIButton.SetBackground("ButtonClose.png");
-			fUIButton.AddHandleTap(HandleDeleteSave);
-			fUIButton.SetParent(mSaveSlots[j]);
-			fUIButton.DockInside(mSaveSlots[j], FNode.InnerDock.RIGHT, 64f, 64f, -8f, 0f);
-			FUIButton fUIButton2 = new FUIButton("Copy_Button");
-			fUIButton2.Name = j.ToString();
-			fUIButton2.SetBackground("UIButtonOptions.png");
-			fUIButton2.AddHandleTap(HandleCopySave);
-			fUIButton2.SetParent(mSaveSlots[j]);
-			fUIButton2.DockInside(mSaveSlots[j], FNode.InnerDock.LEFT, 64f, 64f, 8f, 0f);
+			deleteButton.Name = j.ToString();
+			deleteButton.SetBackground("ButtonClose.png");
+			deleteButton.AddHandleTap(HandleDeleteSave);
+			deleteButton.SetParent(mSaveSlots[j]);
+			deleteButton.DockInside(mSaveSlots[j], FNode.InnerDock.RIGHT, 64f, 64f, -8f, 0f);
+			FUIButton copyButton = new FUIButton("Copy_Button");
+			copyButton.Name = j.ToString();
+			copyButton.SetBackground("UIButtonOptions.png");
+			copyButton.AddHandleTap(HandleCopySave);
+			copyButton.SetParent(mSaveSlots[j]);
+			copyButton.DockInside(mSaveSlots[j], FNode.InnerDock.LEFT, 64f, 64f, 8f, 0f);
 		}
 	}
 

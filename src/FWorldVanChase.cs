@@ -14,7 +14,7 @@ public class FWorldVanChase : FWorld
 
 	protected const float cDefaultTimeBetweenVanEvents = 5f;
 
-	protected float mTimeBetweenLaneChecks = 0.5f;
+	protected float mTimeBetweenLaneChecks = cDefaultTimeBetweenLaneChecks;
 
 	protected float mCameraHalfWidth;
 
@@ -102,7 +102,7 @@ public class FWorldVanChase : FWorld
 		{
 			// Lane 0 is the player's start row, and each next lane is 1.3 units lower. Lane 0 is
 			// the top lane, which matches the "Top" obstacle tag.
-			mLanes[i] = FWorld.Player.Position + Vector3.down * ((float)i * 1.3f);
+			mLanes[i] = FWorld.Player.Position + Vector3.down * (i * 1.3f);
 		}
 		for (int j = 0; j < mLaneWarningBubbles.Length; j++)
 		{
@@ -148,7 +148,7 @@ public class FWorldVanChase : FWorld
 			mVanContestant = new FBikeContestant
 			{
 				Unit = vanUnit,
-				MoveSpeed = 7f
+				MoveSpeed = cDefaultMoveSpeed
 			};
 			Transform vis = mVanContestant.Unit.GO.transform.Find("Vis");
 			// The van's visual is pushed 2 units off to the left. DoChaseIntro tweens it back to
@@ -176,7 +176,7 @@ public class FWorldVanChase : FWorld
 		float cameraHeight = mCamera.orthographicSize * 2f;
 		// Example: orthographicSize 3 gives a height of 6. On a 16:9 screen with a full-width
 		// viewport the width is 6 * 16/9 = 10.67, so the half width is 5.33.
-		float cameraWidth = cameraHeight * (float)Futile.Screen.Width / (float)Futile.Screen.Height * mCamera.rect.width;
+		float cameraWidth = cameraHeight * Futile.Screen.Width / Futile.Screen.Height * mCamera.rect.width;
 		mCameraHalfWidth = cameraWidth / 2f;
 		mCameraHalfHeight = cameraHeight / 2f;
 		Vector3 camPos = mCamera.transform.position;
@@ -199,7 +199,7 @@ public class FWorldVanChase : FWorld
 		pos.z = mLanes[startingLane].z;
 		mVanContestant.Unit.GO.transform.position = pos;
 		mVanContestant.CurrentLane = startingLane;
-		mTimeBetweenLaneChecks = 0.5f;
+		mTimeBetweenLaneChecks = cDefaultTimeBetweenLaneChecks;
 		InputEnabled = false;
 		FGameUtil.StartCoroutine(DoChaseIntro());
 	}
@@ -238,9 +238,9 @@ public class FWorldVanChase : FWorld
 				{
 					SpawnObstacle();
 				}
-				for (int num = mObstacles.Count - 1; num >= 0; num--)
+				for (int i = mObstacles.Count - 1; i >= 0; i--)
 				{
-					FUnit unit = mObstacles[num];
+					FUnit unit = mObstacles[i];
 					// Obstacles are culled one unit past the left screen edge.
 					if (unit != null && !(unit.GO == null) && unit.GO.transform.position.x < mCamera.transform.position.x - mCameraHalfWidth - 1f)
 					{
@@ -278,7 +278,7 @@ public class FWorldVanChase : FWorld
 			// Two copies of the room sprite sit side by side and leapfrog. When one is more than a
 			// room width behind the camera's left edge, it jumps two widths ahead to continue the
 			// scroll.
-			if (sprite.position.x - (mCamera.transform.position.x - mCameraHalfWidth) < (float)(-mCurrentRoom.Width))
+			if (sprite.position.x - (mCamera.transform.position.x - mCameraHalfWidth) < -mCurrentRoom.Width)
 			{
 				sprite.Translate(Vector3.right * mCurrentRoom.Width * 2);
 			}
@@ -314,9 +314,9 @@ public class FWorldVanChase : FWorld
 		{
 			return;
 		}
-		for (int num = mObstacles.Count - 1; num >= 0; num--)
+		for (int i = mObstacles.Count - 1; i >= 0; i--)
 		{
-			FUnit unit = mObstacles[num];
+			FUnit unit = mObstacles[i];
 			int unitLane = GetCurrentLane(unit);
 			if (unitLane == contestant.CurrentLane && contestant.Unit.DistanceToUnitEdge(unit) < FUnitAIBase.cMoveTolerance)
 			{
@@ -334,7 +334,7 @@ public class FWorldVanChase : FWorld
 		{
 			contestant.LastLaneCheck = Gametime;
 			// This restores the normal 0.5s interval after a player switch raised it to 1s.
-			mTimeBetweenLaneChecks = 0.5f;
+			mTimeBetweenLaneChecks = cDefaultTimeBetweenLaneChecks;
 			// The van steps toward the player's lane, passing the full lane difference.
 			// SwitchLanes clamps the result to the valid lanes.
 			if (contestant.CurrentLane != mPlayerContestant.CurrentLane && SwitchLanes(contestant, mPlayerContestant.CurrentLane - contestant.CurrentLane))
@@ -529,12 +529,12 @@ public class FWorldVanChase : FWorld
 				mLaneWarningBubbles[i].QueueAnim(FAnimDefManager.GetAnimTypeID("Play"), loop: true);
 			}
 		}
-		for (int num = mLaneWarningBubbles.Length - 1; num >= 0; num--)
+		for (int i = mLaneWarningBubbles.Length - 1; i >= 0; i--)
 		{
-			mLaneWarningBubbles[num].Update(deltaTime);
-			Vector3 bubblePos = mLaneWarningBubbles[num].GO.transform.position;
+			mLaneWarningBubbles[i].Update(deltaTime);
+			Vector3 bubblePos = mLaneWarningBubbles[i].GO.transform.position;
 			bubblePos.x = mCamera.transform.position.x + mCameraHalfWidth - 0.5f;
-			mLaneWarningBubbles[num].GO.transform.position = bubblePos;
+			mLaneWarningBubbles[i].GO.transform.position = bubblePos;
 		}
 	}
 
@@ -680,7 +680,7 @@ public class FWorldVanChase : FWorld
 			// If the player leaves the van's lane, the van waits 1s before following. This gives
 			// the player a window to dodge.
 			mVanContestant.LastLaneCheck = Gametime;
-			mTimeBetweenLaneChecks = 1f;
+			mTimeBetweenLaneChecks = cTimeBetweenLaneChecksAfterPlayerMove;
 		}
 		return false;
 	}
