@@ -168,15 +168,15 @@ public class FPageInventory : FPageLegend
 	public override void LayoutPage()
 	{
 		base.LayoutPage();
-		// Splits the background width into four tab slots. For width 1000, num is 250: each tab is
-		// 234x64 and the X offsets are -372, -124, 124 and 372. The ±1 and ±3 pull the outer tabs
-		// slightly inward.
-		float num = this.mBackgroundSize.x / 4f;
-		Vector2 outerSize = new Vector2(num - 16f, 64f);
-		this.mInventoryButton.DockOutside(this.mBackground, OuterDock.UpLeft, outerSize, -num / 2f - num + 3f, -15f);
-		this.mHeartsButton.DockOutside(this.mBackground, OuterDock.UpLeft, outerSize, -num / 2f + 1f, -15f);
-		this.mGnomesButton.DockOutside(this.mBackground, OuterDock.UpLeft, outerSize, num / 2f - 1f, -15f);
-		this.mWafflesButton.DockOutside(this.mBackground, OuterDock.UpLeft, outerSize, num / 2f + num - 3f, -15f);
+		// Splits the background width into four tab slots. For width 1000, tabSlotWidth is 250:
+		// each tab is 234x64 and the X offsets are -372, -124, 124 and 372. The ±1 and ±3 pull the
+		// outer tabs slightly inward.
+		float tabSlotWidth = this.mBackgroundSize.x / 4f;
+		Vector2 tabSize = new Vector2(tabSlotWidth - 16f, 64f);
+		this.mInventoryButton.DockOutside(this.mBackground, OuterDock.UpLeft, tabSize, -tabSlotWidth / 2f - tabSlotWidth + 3f, -15f);
+		this.mHeartsButton.DockOutside(this.mBackground, OuterDock.UpLeft, tabSize, -tabSlotWidth / 2f + 1f, -15f);
+		this.mGnomesButton.DockOutside(this.mBackground, OuterDock.UpLeft, tabSize, tabSlotWidth / 2f - 1f, -15f);
+		this.mWafflesButton.DockOutside(this.mBackground, OuterDock.UpLeft, tabSize, tabSlotWidth / 2f + tabSlotWidth - 3f, -15f);
 		// All tabs first go grey and to the bottom of the draw order. The switch below then lifts
 		// and reds only the active tab, so it draws over the dialog collider while the others stay
 		// behind it.
@@ -226,125 +226,125 @@ public class FPageInventory : FPageLegend
 		this.mNodeGnomes.Unparent();
 		this.mNodeWaffles.Unparent();
 		this.mNodeInventory.DockInside(this.mBackground, InnerDock.Center, this.mContentSize, 0f, this.mBorderMargin);
-		Vector2 vector = new Vector2(80f, 80f);
+		Vector2 itemSize = new Vector2(80f, 80f);
 		// Tools take five sixths of the width and ammo takes the rest. For a content width of 900
 		// and a margin of 16, tools are 734 wide and ammo is 900 - 734 - 16 = 150.
-		Vector2 outerSize = new Vector2(this.mContentSize.x / 6f * 5f - this.mBorderMargin, 96f);
-		Vector2 innerSize = new Vector2(128f, 36f);
-		Vector2 outerSize2 = new Vector2(this.mContentSize.x - outerSize.x - this.mBorderMargin, 96f);
-		Vector2 innerSize2 = new Vector2(110f, 36f);
-		Vector2 outerSize3 = new Vector2(this.mContentSize.x, 96f);
-		Vector2 innerSize3 = new Vector2(160f, 36f);
-		Vector2 outerSize4 = new Vector2(this.mContentSize.x, 96f);
-		Vector2 innerSize4 = new Vector2(200f, 36f);
-		List<FUIScrollListItem> list = new List<FUIScrollListItem>();
+		Vector2 toolsSize = new Vector2(this.mContentSize.x / 6f * 5f - this.mBorderMargin, 96f);
+		Vector2 toolsTitleSize = new Vector2(128f, 36f);
+		Vector2 ammoSize = new Vector2(this.mContentSize.x - toolsSize.x - this.mBorderMargin, 96f);
+		Vector2 ammoTitleSize = new Vector2(110f, 36f);
+		Vector2 upgradesSize = new Vector2(this.mContentSize.x, 96f);
+		Vector2 upgradesTitleSize = new Vector2(160f, 36f);
+		Vector2 questItemsSize = new Vector2(this.mContentSize.x, 96f);
+		Vector2 questItemsTitleSize = new Vector2(200f, 36f);
+		List<FUIScrollListItem> toolItems = new List<FUIScrollListItem>();
 		// The item index counts only the entries that were actually added, so skipped collectibles
 		// leave no gaps in the grid.
 		int index = 0;
-		foreach (string current in FApp.PlayerStats.Collectibles)
+		foreach (string collectibleName in FApp.PlayerStats.Collectibles)
 		{
-			FProtoCollectible protoCollectible = FApp.ProtoCollectibleManager.GetProtoCollectible(current);
+			FProtoCollectible protoCollectible = FApp.ProtoCollectibleManager.GetProtoCollectible(collectibleName);
 			// Collectible names with no prototype are skipped, as are any that are not tools.
 			if (protoCollectible == null || protoCollectible.Type != FProtoCollectible.Types.Tool)
 			{
 				continue;
 			}
-			string details = FLoc.GetString("Tool." + current + ".Details", false);
-			list.Add(new FUIInventoryItem(index, current + "_ToolIcon.png", FLoc.GetString("Tool." + current + ".Label", false), details, new Action<string>(this.SelectInventoryItem)));
+			string details = FLoc.GetString("Tool." + collectibleName + ".Details", false);
+			toolItems.Add(new FUIInventoryItem(index, collectibleName + "_ToolIcon.png", FLoc.GetString("Tool." + collectibleName + ".Label", false), details, new Action<string>(this.SelectInventoryItem)));
 			index++;
 		}
-		this.mNodeInventoryTools.DockInside(this.mNodeInventory, InnerDock.Left, outerSize, 0f, -18f);
-		this.mNodeInventoryTools.Layout(outerSize, new Vector2(outerSize.x - 16f, outerSize.y - 16f), innerSize, vector, list);
-		List<FUIScrollListItem> list2 = new List<FUIScrollListItem>();
+		this.mNodeInventoryTools.DockInside(this.mNodeInventory, InnerDock.Left, toolsSize, 0f, -18f);
+		this.mNodeInventoryTools.Layout(toolsSize, new Vector2(toolsSize.x - 16f, toolsSize.y - 16f), toolsTitleSize, itemSize, toolItems);
+		List<FUIScrollListItem> ammoItems = new List<FUIScrollListItem>();
 		FProtoUnit[] protoUnitsWithTag = FApp.ProtoUnitManager.GetProtoUnitsWithTag("PlayerCharacter");
 		index = 0;
 		FProtoUnit[] array = protoUnitsWithTag;
 		for (int i = 0; i < array.Length; i++)
 		{
-			FProtoUnit fProtoUnit = array[i];
-			FProtoWeapon fProtoWeapon = FApp.ProtoWeaponManager.GetProtoWeapon(fProtoUnit.Weapon);
-			if (fProtoWeapon == null)
+			FProtoUnit protoUnit = array[i];
+			FProtoWeapon weapon = FApp.ProtoWeaponManager.GetProtoWeapon(protoUnit.Weapon);
+			if (weapon == null)
 			{
 				continue;
 			}
 			// If the primary weapon uses no ammo, the first alternate weapon that does is used. A
 			// unit with neither gets no ammo slot at all.
-			if (!fProtoWeapon.HasAmmoResource)
+			if (!weapon.HasAmmoResource)
 			{
-				fProtoWeapon = null;
-				if (fProtoUnit.AlternateWeapons != null)
+				weapon = null;
+				if (protoUnit.AlternateWeapons != null)
 				{
-					fProtoWeapon = (from w in from w in fProtoUnit.AlternateWeapons
+					weapon = (from w in from w in protoUnit.AlternateWeapons
 					select FApp.ProtoWeaponManager.GetProtoWeapon(w)
                      where w != null && w.HasAmmoResource
                      select w).FirstOrDefault();
 				}
-				if (fProtoWeapon == null)
+				if (weapon == null)
 				{
 					continue;
 				}
 			}
-			string ammoResource = fProtoWeapon.AmmoResource;
+			string ammoResource = weapon.AmmoResource;
 			int ammoAmount = FApp.PlayerStats.GetAmmoAmount(ammoResource);
 			// Locked units, or units with a negative ammo amount, still take a slot but show the
 			// unknown icon with empty text and details.
-			if (fProtoUnit.CheckUnlockRequirements() && ammoAmount >= 0)
+			if (protoUnit.CheckUnlockRequirements() && ammoAmount >= 0)
 			{
-				string details2 = FLoc.GetString(fProtoUnit.Name + ".Ammo.Details", false);
-				list2.Add(new FUIInventoryItem(index, fProtoUnit.Name + "_Icon_Weapon.png", ammoAmount.ToString(), details2, new Action<string>(this.SelectInventoryItem)));
+				string ammoDetails = FLoc.GetString(protoUnit.Name + ".Ammo.Details", false);
+				ammoItems.Add(new FUIInventoryItem(index, protoUnit.Name + "_Icon_Weapon.png", ammoAmount.ToString(), ammoDetails, new Action<string>(this.SelectInventoryItem)));
 			}
 			else
 			{
-				list2.Add(new FUIInventoryItem(index, "InventoryItemUnknown.png", string.Empty, string.Empty, new Action<string>(this.SelectInventoryItem)));
+				ammoItems.Add(new FUIInventoryItem(index, "InventoryItemUnknown.png", string.Empty, string.Empty, new Action<string>(this.SelectInventoryItem)));
 			}
 			index++;
 		}
-		this.mNodeInventoryAmmo.DockInside(this.mNodeInventory, InnerDock.Right, outerSize2, 0f, -18f);
-		this.mNodeInventoryAmmo.Layout(outerSize2, new Vector2(outerSize2.x - 16f, outerSize2.y - 16f), innerSize2, vector, list2);
-		List<FUIScrollListItem> list3 = new List<FUIScrollListItem>();
+		this.mNodeInventoryAmmo.DockInside(this.mNodeInventory, InnerDock.Right, ammoSize, 0f, -18f);
+		this.mNodeInventoryAmmo.Layout(ammoSize, new Vector2(ammoSize.x - 16f, ammoSize.y - 16f), ammoTitleSize, itemSize, ammoItems);
+		List<FUIScrollListItem> upgradeItems = new List<FUIScrollListItem>();
 		index = 0;
-		List<FProtoCollectible> list4 = (from c in FApp.PlayerStats.Collectibles
+		List<FProtoCollectible> upgrades = (from c in FApp.PlayerStats.Collectibles
 		select FApp.ProtoCollectibleManager.GetProtoCollectible(c) into col
 		where col != null && col.Type == FProtoCollectible.Types.CharacterUpgrade
 		select col).ToList<FProtoCollectible>();
-		foreach (FProtoCollectible current2 in list4)
+		foreach (FProtoCollectible upgrade in upgrades)
 		{
-			string details3 = FLoc.GetString("Upgrade." + current2.Name + ".Details", false);
-			list3.Add(new FUIInventoryItem(index, current2.Name + "_Icon.png", string.Empty, details3, new Action<string>(this.SelectInventoryItem)));
+			string upgradeDetails = FLoc.GetString("Upgrade." + upgrade.Name + ".Details", false);
+			upgradeItems.Add(new FUIInventoryItem(index, upgrade.Name + "_Icon.png", string.Empty, upgradeDetails, new Action<string>(this.SelectInventoryItem)));
 			index++;
 		}
-		this.mNodeInventoryUpgrades.DockOutside(this.mNodeInventoryTools, OuterDock.RightDown, outerSize3, 0f, -this.mBorderMargin);
-		this.mNodeInventoryUpgrades.Layout(outerSize3, new Vector2(outerSize3.x - 16f, outerSize3.y - 16f), innerSize3, vector, list3);
-		List<FUIScrollListItem> list5 = new List<FUIScrollListItem>();
+		this.mNodeInventoryUpgrades.DockOutside(this.mNodeInventoryTools, OuterDock.RightDown, upgradesSize, 0f, -this.mBorderMargin);
+		this.mNodeInventoryUpgrades.Layout(upgradesSize, new Vector2(upgradesSize.x - 16f, upgradesSize.y - 16f), upgradesTitleSize, itemSize, upgradeItems);
+		List<FUIScrollListItem> questItems = new List<FUIScrollListItem>();
 		index = 0;
-		List<FProtoCollectible> list6 = (from c in FApp.PlayerStats.Collectibles
+		List<FProtoCollectible> questCollectibles = (from c in FApp.PlayerStats.Collectibles
 		select FApp.ProtoCollectibleManager.GetProtoCollectible(c) into col
 		where col != null && col.Type == FProtoCollectible.Types.QuestItem
 		select col).ToList<FProtoCollectible>();
-		Vector2 totalSize = new Vector2(outerSize4.x - 16f, outerSize4.y - 16f);
+		Vector2 totalSize = new Vector2(questItemsSize.x - 16f, questItemsSize.y - 16f);
 		// Caps quest items at what fits in one row. For a content width of 900, (900 - 16) / 80
 		// floors to 11 items. Only items that are actually added count toward the cap.
-		int num = Mathf.FloorToInt(totalSize.x / vector.x);
-		foreach (FProtoCollectible current3 in list6)
+		int maxQuestItems = Mathf.FloorToInt(totalSize.x / itemSize.x);
+		foreach (FProtoCollectible questCollectible in questCollectibles)
 		{
-			if (index >= num)
+			if (index >= maxQuestItems)
 			{
 				break;
 			}
-			FProtoQuest protoQuestRequiresItemDBID = FApp.ProtoQuestManager.GetProtoQuestRequiresItemDBID(current3.DBID);
+			FProtoQuest protoQuestRequiresItemDBID = FApp.ProtoQuestManager.GetProtoQuestRequiresItemDBID(questCollectible.DBID);
 			if (protoQuestRequiresItemDBID != null)
 			{
 				// A quest item is listed only when its quest can be completed (checked with false)
 				// and has a valid icon. UpdateQuestItems then refreshes the status using true.
 				if (FApp.PlayerStats.CanCompleteQuest(protoQuestRequiresItemDBID.DBID, false) && FCoreUtil.Valid(protoQuestRequiresItemDBID.Icon))
 				{
-					list5.Add(new FUIInventoryQuestItem(index, protoQuestRequiresItemDBID.DBID, protoQuestRequiresItemDBID.Icon, string.Empty, protoQuestRequiresItemDBID.Details, new Action<string>(this.SelectInventoryItem)));
+					questItems.Add(new FUIInventoryQuestItem(index, protoQuestRequiresItemDBID.DBID, protoQuestRequiresItemDBID.Icon, string.Empty, protoQuestRequiresItemDBID.Details, new Action<string>(this.SelectInventoryItem)));
 					index++;
 				}
 			}
 		}
-		this.mNodeInventoryQuestItems.DockOutside(this.mNodeInventoryUpgrades, OuterDock.RightDown, outerSize4, 0f, -this.mBorderMargin);
-		this.mNodeInventoryQuestItems.Layout(outerSize4, totalSize, innerSize4, vector, list5);
+		this.mNodeInventoryQuestItems.DockOutside(this.mNodeInventoryUpgrades, OuterDock.RightDown, questItemsSize, 0f, -this.mBorderMargin);
+		this.mNodeInventoryQuestItems.Layout(questItemsSize, totalSize, questItemsTitleSize, itemSize, questItems);
 		// This must run after Layout so that GridItems holds the items just added.
 		this.UpdateQuestItems();
 		this.mNodeInventoryDetails.DockInside(this.mNodeInventory, InnerDock.Up, new Vector2(this.mContentSize.x - this.mCloseButtonSize.x - this.mBorderMargin, 96f), 0f, -16f);
@@ -358,12 +358,12 @@ public class FPageInventory : FPageLegend
 	/// </summary>
 	protected void UpdateQuestItems()
 	{
-		foreach (FUIScrollListItem current in this.mNodeInventoryQuestItems.GridItems)
+		foreach (FUIScrollListItem gridItem in this.mNodeInventoryQuestItems.GridItems)
 		{
-			FUIInventoryQuestItem fUIInventoryQuestItem = current as FUIInventoryQuestItem;
-			if (fUIInventoryQuestItem != null)
+			FUIInventoryQuestItem questItem = gridItem as FUIInventoryQuestItem;
+			if (questItem != null)
 			{
-				fUIInventoryQuestItem.UpdateStatus(FApp.PlayerStats.CanCompleteQuest(fUIInventoryQuestItem.DBID, true));
+				questItem.UpdateStatus(FApp.PlayerStats.CanCompleteQuest(questItem.DBID, true));
 			}
 		}
 	}
@@ -391,15 +391,15 @@ public class FPageInventory : FPageLegend
 			numberProtoCollectibleOfType
 		});
 		this.mNodeHeartsDetails.DockInside(this.mNodeHearts, InnerDock.Up, new Vector2(this.mContentSize.x - this.mCloseButtonSize.x - this.mBorderMargin, 96f), 0f, 0f);
-		Vector2 vector = new Vector2(this.mContentSize.x, this.mContentSize.y - 96f);
-		Vector2 vector2 = new Vector2(96f, 96f);
-		this.mNodeHeartsGrid.DockInside(this.mNodeHearts, InnerDock.Down, vector, 0f, 0f);
+		Vector2 gridSize = new Vector2(this.mContentSize.x, this.mContentSize.y - 96f);
+		Vector2 itemSize = new Vector2(96f, 96f);
+		this.mNodeHeartsGrid.DockInside(this.mNodeHearts, InnerDock.Down, gridSize, 0f, 0f);
 		// The grid is built only on the first layout. After that, the existing items are indexed
 		// by position, which assumes the heart-piece count has not changed since then.
 		if (!this.mNodeHeartsGridFilled)
 		{
 			this.mNodeHeartsGrid.RemoveItems(true);
-			this.mNodeHeartsGrid.UpdateSizes(vector, vector2);
+			this.mNodeHeartsGrid.UpdateSizes(gridSize, itemSize);
 			for (int i = 0; i < numberProtoCollectibleOfType; i++)
 			{
 				// Heart pieces are looked up by collectible ID 100 + grid index.
@@ -415,8 +415,8 @@ public class FPageInventory : FPageLegend
 		{
 			for (int j = 0; j < numberProtoCollectibleOfType; j++)
 			{
-				bool curHas2 = FApp.PlayerStats.HasCollectible(100 + j);
-				this.mNodeHeartsGridItems[j].UpdateStatus(curHas2);
+				bool curHas = FApp.PlayerStats.HasCollectible(100 + j);
+				this.mNodeHeartsGridItems[j].UpdateStatus(curHas);
 			}
 		}
 	}
@@ -431,15 +431,15 @@ public class FPageInventory : FPageLegend
 		this.mNodeGnomes.DockInside(this.mBackground, InnerDock.Center, this.mContentSize, 0f, this.mBorderMargin);
 		int numberProtoCollectibleOfType = FApp.ProtoCollectibleManager.GetNumberProtoCollectibleOfType(FProtoCollectible.Types.Gnome);
 		this.mNodeGnomesDetails.DockInside(this.mNodeGnomes, InnerDock.Up, new Vector2(this.mContentSize.x - this.mCloseButtonSize.x - this.mBorderMargin, 96f), 0f, 0f);
-		Vector2 vector = new Vector2(96f, 96f);
+		Vector2 itemSize = new Vector2(96f, 96f);
 		// The grid is six 96-pixel cells wide, so 576 wide in all, and fills the height below the
 		// 96-high details label.
-		Vector2 vector2 = new Vector2(vector.x * 6f, this.mContentSize.y - 96f);
-		this.mNodeGnomesGrid.DockInside(this.mNodeGnomes, InnerDock.Down, vector2, 0f, 0f);
+		Vector2 gridSize = new Vector2(itemSize.x * 6f, this.mContentSize.y - 96f);
+		this.mNodeGnomesGrid.DockInside(this.mNodeGnomes, InnerDock.Down, gridSize, 0f, 0f);
 		if (!this.mNodeGnomesGridFilled)
 		{
 			this.mNodeGnomesGrid.RemoveItems(true);
-			this.mNodeGnomesGrid.UpdateSizes(vector2, vector);
+			this.mNodeGnomesGrid.UpdateSizes(gridSize, itemSize);
 			for (int i = 0; i < numberProtoCollectibleOfType; i++)
 			{
 				FUIGnomeItem fUIGnomeItem = new FUIGnomeItem(i, false, false, new Action<int>(this.SelectGnomeIndex));
@@ -510,13 +510,13 @@ public class FPageInventory : FPageLegend
 		// Both selections are cleared on each layout, so returning to this tab always shows the
 		// default details text.
 		this.mSelectedWaffleIndex = -1;
-		Vector2 vector = new Vector2(this.mContentSize.x / 2f - this.mBorderMargin, this.mContentSize.y - 96f);
-		Vector2 vector2 = new Vector2(96f, 96f);
-		this.mNodeWafflesGrid.DockInside(this.mNodeWaffles, InnerDock.Left, vector, 0f, 0f);
+		Vector2 gridSize = new Vector2(this.mContentSize.x / 2f - this.mBorderMargin, this.mContentSize.y - 96f);
+		Vector2 itemSize = new Vector2(96f, 96f);
+		this.mNodeWafflesGrid.DockInside(this.mNodeWaffles, InnerDock.Left, gridSize, 0f, 0f);
 		if (!this.mNodeWafflesGridFilled)
 		{
 			this.mNodeWafflesGrid.RemoveItems(true);
-			this.mNodeWafflesGrid.UpdateSizes(vector, vector2);
+			this.mNodeWafflesGrid.UpdateSizes(gridSize, itemSize);
 			for (int i = 0; i < numberProtoCollectibleOfType; i++)
 			{
 				FUIWaffleItem fUIWaffleItem = new FUIWaffleItem(i, false, false, new Action<int>(this.SelectWaffleIndex));
@@ -528,11 +528,11 @@ public class FPageInventory : FPageLegend
 		}
 		this.UpdateWaffleStatus();
 		this.mSelectedFilmIndex = -1;
-		this.mNodeFilmGrid.DockInside(this.mNodeWaffles, InnerDock.Right, vector, 0f, 0f);
+		this.mNodeFilmGrid.DockInside(this.mNodeWaffles, InnerDock.Right, gridSize, 0f, 0f);
 		if (!this.mNodeFilmGridFilled)
 		{
 			this.mNodeFilmGrid.RemoveItems(true);
-			this.mNodeFilmGrid.UpdateSizes(vector, vector2);
+			this.mNodeFilmGrid.UpdateSizes(gridSize, itemSize);
 			for (int j = 0; j < FApp.ProtoCollectibleManager.GetNumberProtoCollectibleOfType(FProtoCollectible.Types.Film); j++)
 			{
 				FUIFilmItem fUIFilmItem = new FUIFilmItem(j, false, false, new Action<int>(this.SelectFilmIndex));
