@@ -166,14 +166,14 @@ public class FProtoCollectibleManager
     //  Get the number of proto collectibles defined of a specific type (example: number of Gnomes, Eggo or HeartPiece)
     public int GetNumberProtoCollectibleOfType( FProtoCollectible.Types t )
     {
-        int num = 0;
+        int count = 0;
         foreach ( FProtoCollectible pc in mProtoCollectibles.Values )
         {
             if ( pc.Type == t ) 
-                ++num;
+                ++count;
         }
         
-        return num;
+        return count;
     }
 
     //  Lookup a protocollectible by name.

@@ -40,15 +40,15 @@ public class FUnitAIEnemyCreep : FUnitAIEnemy
             // a distance-weighted threshold.
             if (Vector3.Dot(forward, player.Position - mOwner.Position) > 0.4f)
             {
-                FPoint2 dir2 = new FPoint2((int)forward.x, (int)forward.y);
-                FPoint2 attackTilePosition = mOwner.TilePosition + dir2;
+                FPoint2 facingStep = new FPoint2((int)forward.x, (int)forward.y);
+                FPoint2 attackTilePosition = mOwner.TilePosition + facingStep;
                 FTile attackTile = mOwner.World.GetTile(attackTilePosition);
                 
                 List<FPoint2> dirs = new List<FPoint2>();
                 // Candidate knockback tiles are the two tiles perpendicular to the creep's facing
                 // beside the attack tile, nearest to the player first.
-                dirs.Add(attackTilePosition + new FPoint2(dir2.y, -dir2.x));
-                dirs.Add(attackTilePosition + new FPoint2(-dir2.y, dir2.x));
+                dirs.Add(attackTilePosition + new FPoint2(facingStep.y, -facingStep.x));
+                dirs.Add(attackTilePosition + new FPoint2(-facingStep.y, facingStep.x));
 
                 dirs = dirs.OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), player.Position)).ToList();
 
