@@ -258,10 +258,9 @@ public class FPageInventory : FPageLegend
 		List<FUIScrollListItem> ammoItems = new List<FUIScrollListItem>();
 		FProtoUnit[] protoUnitsWithTag = FApp.ProtoUnitManager.GetProtoUnitsWithTag("PlayerCharacter");
 		index = 0;
-		FProtoUnit[] array = protoUnitsWithTag;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < protoUnitsWithTag.Length; i++)
 		{
-			FProtoUnit protoUnit = array[i];
+			FProtoUnit protoUnit = protoUnitsWithTag[i];
 			FProtoWeapon weapon = FApp.ProtoWeaponManager.GetProtoWeapon(protoUnit.Weapon);
 			if (weapon == null)
 			{
