@@ -196,7 +196,7 @@ public class FObjectManager : MonoBehaviour
         }
         else
         {
-            o.transform.position = new Vector3(-1000.0f + 2.0f * (float)id, -1000.0f + 2.0f * (float)objectList.Objects.Count, 0.0f);
+            o.transform.position = new Vector3(-1000.0f + 2.0f * id, -1000.0f + 2.0f * objectList.Objects.Count, 0.0f);
 
             Rigidbody rb = o.transform.GetComponent<Rigidbody>();
             if (rb != null && !rb.isKinematic)

@@ -682,7 +682,7 @@ public class FPageLegendWorld : FUIPage
 
     protected void SyncCurrency(int currency)
     {
-        mCurrencyLabel.SetNumber((int)currency, 1, false);
+        mCurrencyLabel.SetNumber(currency, 1, false);
     }
 
     protected void SyncKeyCards(int keyCards)

@@ -576,7 +576,7 @@ public class FRoom : MonoBehaviour
 		}
 		// Returns FPoint2.invalid when there are no entrances. Ties go to the earliest entrance
 		// because OrderBy is stable.
-		return FCoreUtil.First(mEntrances.OrderBy(e => (float) e.DistanceTo(point)));
+		return FCoreUtil.First(mEntrances.OrderBy(e => e.DistanceTo(point)));
 	}
 	
 	public FTile GetClosestOpenTile(FPoint2 position, bool fullPassableCheck = false, FUnit ignoreUnit = null, bool onlyHorz = false, bool onlyVert = false, List<FPoint2> excludePoints = null)
@@ -602,7 +602,7 @@ public class FRoom : MonoBehaviour
 		{
 			list = list.Where(t => t.TerrainPassable);
 		}
-		FTile closestTile = list.OrderBy(t => (float)t.Position.DistanceTo(position)).FirstOrDefault();
+		FTile closestTile = list.OrderBy(t => t.Position.DistanceTo(position)).FirstOrDefault();
 		return closestTile;
 	}
 	
@@ -616,7 +616,7 @@ public class FRoom : MonoBehaviour
 		{
 			list = list.Where(t => !excludePoints.Contains(t.Position));
 		}
-		FTile closestTile = list.OrderBy(t => (float)t.Position.DistanceTo(position)).FirstOrDefault();
+		FTile closestTile = list.OrderBy(t => t.Position.DistanceTo(position)).FirstOrDefault();
 		return closestTile;
 	}
 	
