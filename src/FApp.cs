@@ -951,7 +951,7 @@ public class FApp
 	{
 		if (World != null)
 		{
-			Time.timeScale = 1.0f;
+			Time.timeScale = cDefaultTimeScale;
             Futile.EnableCameraClearing(true);
 
             FLog.Log("FApp::DestroyWorld: Calling World.ReleaseStuff.");

@@ -638,7 +638,7 @@ public class FPageLegendWorld : FUIPage
 
     protected void SyncTimeScaleDisplay()
     {
-        if (Time.timeScale == 1f)
+        if (Time.timeScale == FApp.cDefaultTimeScale)
         {
             mDebugGameSpeedLabel.Unparent();
         }

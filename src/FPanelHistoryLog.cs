@@ -470,8 +470,7 @@ using UnityEngine;
         
         public void TurnOn(bool chat, bool showBackground)
         {
-            // Five seconds matches cDefaultTimeout.
-            TurnOn(chat, showBackground, 5.0f);
+            TurnOn(chat, showBackground, cDefaultTimeout);
         }
         
         public void TurnOn(bool chat, bool showBackground, float timeout)
