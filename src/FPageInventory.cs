@@ -403,9 +403,9 @@ public class FPageInventory : FPageLegend
 			{
 				// Heart pieces are looked up by collectible ID 100 + grid index.
 				bool curHas = FApp.PlayerStats.HasCollectible(100 + i);
-				FUIHeartPieceItem fUIHeartPieceItem = new FUIHeartPieceItem(i, curHas);
-				this.mNodeHeartsGrid.AddItem(fUIHeartPieceItem);
-				this.mNodeHeartsGridItems.Add(fUIHeartPieceItem);
+				FUIHeartPieceItem heartPieceItem = new FUIHeartPieceItem(i, curHas);
+				this.mNodeHeartsGrid.AddItem(heartPieceItem);
+				this.mNodeHeartsGridItems.Add(heartPieceItem);
 			}
 			this.mNodeHeartsGrid.LayoutListContents();
 			this.mNodeHeartsGridFilled = true;
@@ -441,9 +441,9 @@ public class FPageInventory : FPageLegend
 			this.mNodeGnomesGrid.UpdateSizes(gridSize, itemSize);
 			for (int i = 0; i < numberProtoCollectibleOfType; i++)
 			{
-				FUIGnomeItem fUIGnomeItem = new FUIGnomeItem(i, false, false, new Action<int>(this.SelectGnomeIndex));
-				this.mNodeGnomesGrid.AddItem(fUIGnomeItem);
-				this.mNodeGnomesGridItems.Add(fUIGnomeItem);
+				FUIGnomeItem gnomeItem = new FUIGnomeItem(i, false, false, new Action<int>(this.SelectGnomeIndex));
+				this.mNodeGnomesGrid.AddItem(gnomeItem);
+				this.mNodeGnomesGridItems.Add(gnomeItem);
 			}
 			this.mNodeGnomesGrid.LayoutListContents();
 			this.mNodeGnomesGridFilled = true;
@@ -518,9 +518,9 @@ public class FPageInventory : FPageLegend
 			this.mNodeWafflesGrid.UpdateSizes(gridSize, itemSize);
 			for (int i = 0; i < numberProtoCollectibleOfType; i++)
 			{
-				FUIWaffleItem fUIWaffleItem = new FUIWaffleItem(i, false, false, new Action<int>(this.SelectWaffleIndex));
-				this.mNodeWafflesGrid.AddItem(fUIWaffleItem);
-				this.mNodeWafflesGridItems.Add(fUIWaffleItem);
+				FUIWaffleItem waffleItem = new FUIWaffleItem(i, false, false, new Action<int>(this.SelectWaffleIndex));
+				this.mNodeWafflesGrid.AddItem(waffleItem);
+				this.mNodeWafflesGridItems.Add(waffleItem);
 			}
 			this.mNodeWafflesGrid.LayoutListContents();
 			this.mNodeWafflesGridFilled = true;
@@ -534,9 +534,9 @@ public class FPageInventory : FPageLegend
 			this.mNodeFilmGrid.UpdateSizes(gridSize, itemSize);
 			for (int j = 0; j < FApp.ProtoCollectibleManager.GetNumberProtoCollectibleOfType(FProtoCollectible.Types.Film); j++)
 			{
-				FUIFilmItem fUIFilmItem = new FUIFilmItem(j, false, false, new Action<int>(this.SelectFilmIndex));
-				this.mNodeFilmGrid.AddItem(fUIFilmItem);
-				this.mNodeFilmGridItems.Add(fUIFilmItem);
+				FUIFilmItem filmItem = new FUIFilmItem(j, false, false, new Action<int>(this.SelectFilmIndex));
+				this.mNodeFilmGrid.AddItem(filmItem);
+				this.mNodeFilmGridItems.Add(filmItem);
 			}
 			this.mNodeFilmGrid.LayoutListContents();
 			this.mNodeFilmGridFilled = true;
