@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // The Hazards world through the start (host/): from the Store of the Default world, the entry at (16,1) leads
@@ -14,6 +15,14 @@ public class HazardsTests
     // The camera's switch at (11,2), then out of the room at (17,3).
     private const string cCameraOffAndOut = "tap 372 281\nwait 2\ntap 936 375\nwait 4\n";
 
+    /// <summary>
+    /// A tap on the science pool at (15,4), count times: each step into it hurts and pushes the player out.
+    /// </summary>
+    private static string StepsIntoThePool(int count)
+    {
+        return string.Concat(Enumerable.Repeat("tap 748 469\nwait 2\n", count));
+    }
+
     [Fact]
     public void TheWaterCarriesThePlayerAndTheCameraSendsThePlayerBackUntilItsSwitchTurnsItOff()
     {
@@ -21,13 +30,8 @@ public class HazardsTests
         // far edge (17,3) crosses its beam: the alarm sounds and the player goes back to the room's entrance
         // (9,3) instead of out; after, the player walks into the science pool at (15,4) five
         // times (it hurts and pushes: from 5 hearts to 1, where it only pushes), then out of the room.
-        string pools = "";
-        for (int i = 0; i < 5; i++)
-        {
-            pools += "tap 748 469\nwait 2\n";
-        }
         string output = HostRun.Run(cToHazards + "screen\n" + cRideTheWater + "screen\n" +
-            "tap 936 375\nwait 1\nscreen\nwait 5\nscreen\n" + "tap 372 281\nwait 2\n" + pools + "tap 936 375\nwait 4\nscreen\nquit\n");
+            "tap 936 375\nwait 1\nscreen\nwait 5\nscreen\n" + "tap 372 281\nwait 2\n" + StepsIntoThePool(5) + "tap 936 375\nwait 4\nscreen\nquit\n");
         string[] screens = HostRun.Screens(output);
 
         Assert.DoesNotContain("sprite Room_1", screens[1]);
@@ -44,12 +48,7 @@ public class HazardsTests
     {
         // Four steps into the science pool leave one heart: the low-health loop plays. Quit game from the
         // menu (top right), then Sound off and on in the main menu's Options: the loop stays gone.
-        string pools = "";
-        for (int i = 0; i < 4; i++)
-        {
-            pools += "tap 748 469\nwait 2\n";
-        }
-        string[] screens = HostRun.Screens(HostRun.Run(cToHazards + cRideTheWater + "tap 372 281\nwait 2\n" + pools + "screen\n" +
+        string[] screens = HostRun.Screens(HostRun.Run(cToHazards + cRideTheWater + "tap 372 281\nwait 2\n" + StepsIntoThePool(4) + "screen\n" +
             "tap 1278 694\nwait 1\ntap 667 577\nwait 1\ntap 815 199\nwait 5\ntap 667 500\nwait 1\ntap 1254 670\nwait 1\n" +
             "tap 667 313\nwait 0.5\ntap 667 313\nwait 1\nscreen\nquit\n"));
 
