@@ -999,8 +999,8 @@ public class FPageLegendWorld : FUIPage
     }
 
     /// <summary>
-    /// Passing force skips the input checks. The Pudding check still applies, so a forced toggle
-    /// with no pudding left shows the no-ammo text instead.
+    /// Passing force skips the input checks and the Pudding check, so a reset always toggles back;
+    /// an unforced toggle with no pudding left shows the no-ammo text instead.
     /// </summary>
     protected void DoSpecialWeaponButton(bool force = false)
     {
@@ -1020,7 +1020,7 @@ public class FPageLegendWorld : FUIPage
         switch (FApp.PlayerStats.CurrentCharacter)
         {
             case "Dustin":
-                if (FApp.PlayerStats.Pudding > 0)
+                if (FApp.PlayerStats.Pudding > 0 || force)
                 {
                     // Toggles between the two weapons. The proto changes first and is then pushed
                     // to the live player.
