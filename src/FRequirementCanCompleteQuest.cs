@@ -73,8 +73,6 @@ public class FRequirementCanCompleteQuest : FPlayerStatsRequirement
 		
 		// Get DBID.
 		DBID = root.GetAttrib("DBID", DBID );
-		// MustHaveQuest is read from XML and copied, but the savegame methods store only DBID, so
-		// after LoadInternal it keeps whatever it held before.
 		MustHaveQuest = root.GetAttrib("MustHaveQuest",  MustHaveQuest );
 		
 		return true;
@@ -107,6 +105,7 @@ public class FRequirementCanCompleteQuest : FPlayerStatsRequirement
 		base.SaveInternal(writer);
 		
 		writer.Write(DBID);
+		writer.Write(MustHaveQuest);
 	}
 	
 	public override void LoadInternal( FSavegameReader reader )
@@ -114,5 +113,6 @@ public class FRequirementCanCompleteQuest : FPlayerStatsRequirement
 		base.LoadInternal(reader);
 		
 		DBID = reader.ReadInt();
+		MustHaveQuest = reader.ReadBool();
 	}
 }
