@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs an FAnimDef on its game object: given a definition it plays the definition's type 0
-/// ("Idle") in a loop, advancing the frames at the entry's FPS and firing each frame's tags at
-/// TagResponder, and the loop tag each time it starts over.
+/// ("Idle"), or the type PlayAnimType asks for, in a loop, advancing the frames at the entry's
+/// FPS and firing each frame's tags at TagResponder, and the loop tag each time it starts over.
 /// </summary>
 public class FAnimRunner : MonoBehaviour
 {
@@ -44,7 +44,10 @@ public class FAnimRunner : MonoBehaviour
         mActionID = actionID;
     }
 
-    protected void PlayAnimType(int animType)
+    /// <summary>
+    /// Null when the definition has no entry for the type.
+    /// </summary>
+    public FAnimState PlayAnimType(int animType)
     {
         AnimEntry = mAnimDef != null ? mAnimDef.SelectForType(animType, null) : null;
         mAnimTypeID = AnimEntry != null ? animType : -1;
@@ -52,6 +55,7 @@ public class FAnimRunner : MonoBehaviour
         mFrame = -1;
         mTimer = 0f;
         mFirstLoop = true;
+        return AnimEntry != null ? new FAnimState() : null;
     }
 
     void Update()

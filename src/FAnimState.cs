@@ -1,5 +1,6 @@
 /// <summary>
-/// The state of an animation started on a game object; the play calls that return it give null.
+/// The state of an animation started on a game object (FAnimRunner.PlayAnimType); FGameObjectWrapper's
+/// play call gives null.
 /// </summary>
 public class FAnimState
 {

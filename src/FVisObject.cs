@@ -444,7 +444,8 @@ public class FVisObject : IDelayedDispose, IAnimTagResponder, FGOTreeItemInterfa
 
         ar.TagResponder = this;
 
-        FAnimState state = null;
+        FAnimState state = ar.PlayAnimType(animType);
+        ar.SetCurrentAnimActionID(actionID);
 
 		if (state == null || ar.AnimEntry == null)
         {
