@@ -223,9 +223,7 @@ public class FPlayerData
 
     QueuedSave = false;
 
-    // RealSave writes no PlayerGuid, ShadowQuality, TipIndex, LastNewsItemSeen, NewThings,
-    // ForceDrag, AllowZoom or AA/Bloom/SSAO/Gibs, so LoadXml returns their defaults for these
-    // keys.
+    // RealSave writes no PlayerGuid, so LoadXml returns its default for this key.
     XmlElement root =
         FCoreUtil.CreateXmlDoc("LegendSave", "Version", CurrentVersion);
 
@@ -243,9 +241,15 @@ public class FPlayerData
 
     root.AddChild("InstalledDateTime", InstalledDateTime);
 
+    XmlElement newThings = root.AddChild("NewThings");
+    foreach (KeyValuePair<string, bool> thing in mNewThings)
+      newThings.AddChild("Thing", null, "Name", thing.Key, "New", thing.Value);
+
     root.AddChild("DoubleTapTimeout", DoubleTapTimeout);
     root.AddChild("PopupTimeout", PopupTimeout);
 
+    root.AddChild("TipIndex", TipIndex);
+    root.AddChild("LastNewsItemSeen", LastNewsItemSeen);
     root.AddChild("HighestBuildNumberSeen", HighestBuildNumberSeen);
 
     root.AddChild("PushScroll", PushScroll);
@@ -254,6 +258,15 @@ public class FPlayerData
     root.AddChild("KeyScrollAcceleration", KeyScrollAcceleration);
     root.AddChild("MouseScrollSpeed", MouseScrollSpeed);
     root.AddChild("MouseScrollAcceleration", MouseScrollAcceleration);
+
+    root.AddChild("ShadowQuality", ShadowQuality);
+    root.AddChild("EnableAA", EnableAA);
+    root.AddChild("EnableBloom", EnableBloom);
+    root.AddChild("EnableSSAO", EnableSSAO);
+    root.AddChild("EnableGibs", EnableGibs);
+
+    root.AddChild("ForceDrag", ForceDrag);
+    root.AddChild("AllowZoom", AllowZoom);
 
     root.AddChild("SavedState", FApp.PlayerStats.Serialize());
 

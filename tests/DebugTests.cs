@@ -42,20 +42,25 @@ public class DebugTests
             Assert.Throws<XmlException>(() => new XmlDocument().Load(Path.Combine(dataDir, "PlayerData_Online.xml")));
             Assert.Contains("Active=\"Online\"", HostRun.ReadSave(dataDir, "PlayerProfiles.xml"));
 
-            // The save edited outside the game: its hash no longer matches, and it is still read.
+            // The save edited outside the game: its hash no longer matches, and it is still read. The
+            // shadow quality and a new thing set in it are written back at the next save.
             string save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
             Assert.Contains("<BugReportName>Ann</BugReportName>", save);
-            HostRun.WriteSave(dataDir, "PlayerData_Online.xml", save.Replace(">Ann<", ">Bob<"));
+            HostRun.WriteSave(dataDir, "PlayerData_Online.xml", save.Replace(">Ann<", ">Bob<").Replace("<BugReportName>",
+                "<ShadowQuality>2</ShadowQuality><NewThings><Thing Name=\"Feature.Map\" New=\"True\" /></NewThings><BugReportName>"));
             foreach (string shot in Directory.GetFiles(dataDir, "Screenshot *"))
             {
                 File.Delete(shot);
             }
 
             // Next start: F10 takes a screenshot (a blank JPEG, nothing is drawn here); F11 shows the name.
-            output = HostRun.Run(cBoot + "key F10\nwait 0.5\nkey F11\nwait 1\nscreen\nquit\n", dataDir);
+            output = HostRun.Run(cBoot + "key F10\nwait 0.5\nkey F11\nwait 1\nscreen\npause\nquit\n", dataDir);
 
             Assert.Contains("does not match its hash", output);
             Assert.Contains("label \"Bob\"", HostRun.Screens(output)[1]);
+            save = HostRun.ReadSave(dataDir, "PlayerData_Online.xml");
+            Assert.Contains("<ShadowQuality>2</ShadowQuality>", save);
+            Assert.Contains("<Thing Name=\"Feature.Map\" New=\"True\" />", save);
             byte[] jpg = File.ReadAllBytes(Directory.GetFiles(dataDir, "Screenshot *.jpg").Single());
             Assert.True(jpg[0] == 0xFF && jpg[1] == 0xD8);
         }
