@@ -1794,6 +1794,8 @@ public class FWorld : MonoBehaviour
 		FRoom currentRoom = mCurrentRoom;
 		// Reveals are grouped by room, and the camera frames the average position of each group.
 		IGrouping<FRoom, FUnitTriggerRevealDesc>[] triggerGroups = mTriggerReveals.GroupBy(r => r.Unit.Room).ToArray();
+		// Requests that come in while the sequence plays stay queued for the next one.
+		int revealCount = mTriggerReveals.Count;
 		FUnitMessage unitMsg = new FUnitMessage { SenderID = 0, Data = "NoReveal" };
 
 		for (int i = 0; i < triggerGroups.Length; i++)
@@ -1855,10 +1857,12 @@ public class FWorld : MonoBehaviour
 		}
 
 		MoveCameraToPosition(Player.Position, cDefaultCameraOrthographicSize, CameraMoveComplete);
-		mTriggerReveals.Clear();
+		mTriggerReveals.RemoveRange(0, revealCount);
 		mTriggerRevealRoutine = null;
 		yield return new WaitForSeconds(cRoomTransitionTime);
 		UnPause();
+		if (mTriggerRevealRoutine == null && mTriggerReveals.Count > 0)
+			mTriggerRevealRoutine = StartCoroutine(DoTriggerReveal());
 	}
 
 	/// <summary>
