@@ -223,7 +223,7 @@ public class FPlayerData
 
     QueuedSave = false;
 
-    // RealSave writes no PlayerGuid, so LoadXml returns its default for this key.
+    // RealSave writes no PlayerGuid, so each start finds none and HandleInstall makes a new one.
     XmlElement root =
         FCoreUtil.CreateXmlDoc("LegendSave", "Version", CurrentVersion);
 
